@@ -1,0 +1,85 @@
+using System.Activities;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Text;
+
+namespace Tasks.Automation.Common
+{
+    public class InvokeProcessActivity : VIPNativeActivity
+    {
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<string> ExecutablePath { get; set; }
+
+        [Category("Input Properties")]
+        public InArgument<string> Arguments { get; set; }
+        [Category("Input Properties")]
+        public InArgument<int?> Timeout { get; set; }
+        [Category("Output Properties")]
+        public OutArgument<string> StdOut { get; set; }
+        private StringBuilder sb = new StringBuilder();
+
+        public InvokeProcessActivity()
+        {
+            this.BackgroundColorName = BackgroundColors.Tan;
+        }
+
+        /// <summary>
+        /// Invoke Windows process
+        /// </summary>
+        /// <param name="context">The workflow context</param>
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            Process p = new Process();
+
+            if (string.IsNullOrEmpty(Arguments.Get(context)))
+            {
+                p.StartInfo = new ProcessStartInfo(ExecutablePath.Get(context));
+            }
+            else
+            {
+                p.StartInfo = new ProcessStartInfo(ExecutablePath.Get(context), Arguments.Get(context));
+            }
+
+            // Configure redirection of StdOut to capture the output of the process
+            p.StartInfo.UseShellExecute = false;
+            p.StartInfo.RedirectStandardOutput = true;
+            p.OutputDataReceived += new DataReceivedEventHandler(process_OutputDataReceived);
+            p.Start();
+
+            // Asynchronously start reading the contents of StdOut
+            p.BeginOutputReadLine();
+
+            // Wait for the process to complete if timeout is not specified. Wait at most Timeout milliseconds if 
+            // timeout is specified.
+            if (Timeout.Get(context).GetValueOrDefault() > 0)
+            {
+                p.WaitForExit(Timeout.Get(context).GetValueOrDefault());
+            }
+            else
+            {
+                p.WaitForExit();
+            }
+
+            // Stop reading the outputs
+            p.CancelOutputRead();
+
+            // Set StdOut
+            StdOut.Set(context, sb.ToString());
+        }
+
+        private void process_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        {
+            sb.Append(e.Data);
+            Logger.LogMessage(e.Data, LoggingMode.Debug);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Activities;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using CsvHelper;
+using CsvHelper.Configuration;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.FileSystem
+{
+    /// <summary>
+    /// Load CSV File into objects based on Mapping Object
+    /// </summary>
+    /// <typeparam name="T"></typeparam>
+    /// <typeparam name="TMap"></typeparam>
+    [Designer(typeof(LoadCsvDesign))]
+    public class ReadCsvToObjectList<T, TMap>
+        : VIPNativeActivity
+        where TMap : CsvClassMap
+    {
+        #region children
+
+        [DefaultValue(null)]
+        private Collection<Activity> _children;
+
+        [Browsable(false)]
+        public Collection<Activity> Children
+        {
+            get
+            {
+                return this._children ?? (this._children = new Collection<Activity>());
+            }
+        }
+
+        protected override void CacheMetadata(NativeActivityMetadata metadata)
+        {
+            metadata.SetChildrenCollection(this.Children);
+            base.CacheMetadata(metadata);
+        }
+
+        #endregion
+
+        private int activityCounter;
+
+        private TextReader reader { get; set; }
+
+        /// <summary>
+        /// Full path to the CSV file
+        /// </summary>
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<string> CsvFilePath { get; set; }
+
+        /// <summary>
+        /// Choose string separator in Csv File (Default is ",")
+        /// </summary>
+        [Category("Input Properties")]
+        public InArgument<string> Separator { get; set; }
+
+        /// <summary>
+        /// Loaded custom delegate objects
+        /// </summary>
+        [Category("Output Properties")]
+        public OutArgument<IEnumerable<T>> OutItems { get; set; }
+
+        /// <summary>
+        /// Executes this instance.
+        /// </summary>
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            if (string.IsNullOrEmpty(Separator.Get(context)))
+            {
+                Separator.Set(context, (","));
+            }
+
+            reader = File.OpenText(CsvFilePath.Get(context));
+
+            CsvReader csv = new CsvReader(reader);
+
+            csv.Configuration.Delimiter = Separator.Get(context);
+
+            csv.Configuration.IgnoreBlankLines = true;
+
+            csv.Configuration.RegisterClassMap<TMap>();
+
+            IEnumerable<T> records = csv.GetRecords<T>();
+
+            OutItems.Set(context, records);
+
+            CallInnerActivities(context);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+
+        private void CallInnerActivities(NativeActivityContext context)
+        {
+            if (this.activityCounter < Children.Count)
+            {
+                context.ScheduleActivity(Children[activityCounter], OnActivityCompleted, OnActivityFaulted);
+                this.activityCounter++;
+            }
+            else
+            {
+                this.activityCounter = 0;
+                CloseReader();
+            }
+        }
+
+        private void OnActivityFaulted(
+            NativeActivityFaultContext faultContext, Exception propagatedException, ActivityInstance propagatedFrom)
+        {
+            this.activityCounter = 0;
+            CloseReader();
+        }
+
+        private void OnActivityCompleted(NativeActivityContext context, ActivityInstance completedInstance)
+        {
+            CallInnerActivities(context);
+        }
+
+        private void CloseReader()
+        {
+            if (this.reader != null)
+            {
+                this.reader.Close();
+            }
+        }
+    }
+}

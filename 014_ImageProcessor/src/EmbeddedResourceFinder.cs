@@ -1,0 +1,9 @@
+using System.Resources;
+
+internal class EmbeddedResourceFinder
+{
+
+    public EmbeddedResourceFinder()
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using ImageProcessor;
+using System.Activities;
+using System.ComponentModel;
+using System.Diagnostics.CodeAnalysis;
+using System.Drawing;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.ImageProcessor
+{
+    [SuppressMessage("Microsoft.Usage", "CA1806:DoNotIgnoreMethodResults", MessageId = "imageFactory.ReplaceColor", Justification = "Modifies internal image state")]
+    public class ReplaceColorImageActivity : VIPNativeActivity
+    {
+        [Category("Input Properties")]
+        [RequiredArgument]
+        public InArgument<ImageFactory> ImageFactory { get; set; }
+
+        [Category("Input Properties")]
+        [RequiredArgument]
+        public InArgument<string> TargetHtmlColor { get; set; }
+
+        [Category("Input Properties")]
+        [RequiredArgument]
+        public InArgument<string> ReplacementHtmlColor { get; set; }
+
+        [Category("Input Properties")]
+        public InArgument<int> Fuzziness { get; set; }
+
+        [Category("Output Properties")]
+        [RequiredArgument]
+        public OutArgument<ImageFactory> OutImageFactory { get; set; }
+
+        /// <summary>
+        /// Executes the activity.
+        /// </summary>
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            Color Target = ColorTranslator.FromHtml(TargetHtmlColor.Get(context));
+            Color Replacement = ColorTranslator.FromHtml(ReplacementHtmlColor.Get(context));
+            OutImageFactory.Set(context, ImageFactory.Get(context).ReplaceColor(Target, Replacement, Fuzziness.Get(context)));
+        }
+
+        /// <summary>
+        /// Performs operations before the execution of the main functionality of activity
+        /// </summary>
+        /// <param name="context">execution context</param>
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+
+        /// <summary>
+        /// Performs operations after the execution the main functionality of activity
+        /// </summary>
+        /// <param name="context">execution context</param>
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Tasks.Automation.Common;
+using System;
+using System.Activities;
+using System.Collections.Generic;
+using System.Linq;
+using MathNet.Numerics;
+using MathNet.Numerics.LinearAlgebra;
+using MathNet.Numerics.LinearAlgebra.Double;
+using MathNet.Numerics.Statistics;
+using MathNet.Numerics.Integration;
+using MathNet.Numerics.IntegralTransforms;
+using MathNet.Numerics.Providers;
+using MathNet.Numerics.Random;
+using MathNet.Numerics.Distributions;
+using MathNet.Numerics.Data.Text;
+using MathNet.Numerics.LinearRegression;
+
+namespace Tasks.Automation.Math
+{
+    public class DistanceMAE : VIPNativeActivity
+    {
+        public InArgument<List<double>> DataA { get; set; }
+
+        public InArgument<List<double>> DataB { get; set; }
+
+
+        public OutArgument<double> MAEDistance { get; set; }
+
+        #region Constructors
+
+        public DistanceMAE()
+        {
+        }
+
+        #endregion
+
+        #region Protected Methods
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            MAEDistance.Set(context, MathNet.Numerics.Distance.MAE(DataA.Get(context).ToArray(), DataB.Get(context).ToArray()));
+        }
+
+        #endregion
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+        
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Activities;
+using net.openstack.Core.Domain;
+using net.openstack.Providers.Rackspace;
+using net.openstack.Providers.Rackspace.Objects.Databases;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudFilesDeleteContainerKeys : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudFilesProvider> CloudFilesProvider { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> Container { get; set; }
+
+        public InArgument<string> CommaSeparatedKeys { get; set; }
+
+        public InArgument<CloudIdentity> InCloudIdentity { get; set; }
+
+        public InArgument<string> Region { get; set; }
+
+        public InArgument<bool> UseInternalURL { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var cloudFilesProvider = CloudFilesProvider.Get(context);
+            if (cloudFilesProvider == null)
+            {
+                throw new Exception("Cloud Files provider cannot be null");
+            }
+
+            cloudFilesProvider.DeleteContainerMetadata(Container.Get(context),
+                HelperFunctions.GetList(CommaSeparatedKeys.Get(context),",",true),
+             Region.Get(context), UseInternalURL.Get(context), InCloudIdentity.Get(context));
+        }
+
+        void NotifyProgress(DatabaseInstance obj)
+        {
+            // No need to implement this method
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+            // No need to implement this method
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+            // No need to implement this method
+        }
+    }
+}

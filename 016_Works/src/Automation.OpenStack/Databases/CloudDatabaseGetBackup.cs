@@ -1,0 +1,60 @@
+using System;
+using System.Activities;
+using Tasks.Automation.Common;
+using net.openstack.Providers.Rackspace;
+using net.openstack.Providers.Rackspace.Objects;
+using System.Threading;
+using net.openstack.Providers.Rackspace.Objects.Databases;
+using net.openstack.Core;
+using net.openstack.Core.Collections;
+using System.Threading.Tasks;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudDatabaseGetBackup : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudDatabasesProvider> CloudDatabasesProvider { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> BackupId { get; set; }
+
+        public OutArgument<bool> IsRequestFaulted { get; set; }
+        
+        public OutArgument<Backup> Backup { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {           
+            CloudDatabasesProvider provider = CloudDatabasesProvider.Get(context);
+            if (provider == null)
+            {
+                throw new Exception("Cloud Database provider cannot be null");
+            }
+
+            CancellationToken cancellationToken = new CancellationToken();
+
+            Task<Backup> task = provider.GetBackupAsync(new BackupId(BackupId.Get(context)), 
+                                                cancellationToken);
+
+            task.Wait();
+
+            Backup.Set(context, task.Result);            
+            IsRequestFaulted.Set(context, task.IsFaulted);            
+        }
+
+        private void NotifyProgress(DatabaseInstance obj)
+        {
+            return;
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Activities;
+using net.openstack.Core.Domain;
+using net.openstack.Providers.Rackspace;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudServerGetServerVolumeDetails : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudServersProvider> CloudServersProvider { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> ServerId { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> VolumeId { get; set; }
+
+        public InArgument<string> Region { get; set; }
+
+        public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
+
+        public OutArgument<ServerVolume> OutServerVolume { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var cloudServersProvider = this.CloudServersProvider.Get(context);
+
+            if (cloudServersProvider == null)
+            {
+                throw new Exception("Cloud Server provider cannot be null");
+            }
+
+            var serverVolume = cloudServersProvider.GetServerVolumeDetails(
+                this.ServerId.Get(context),
+                this.VolumeId.Get(context),
+                this.Region.Get(context),
+                this.CloudIdentityToUse.Get(context));
+
+            this.OutServerVolume.Set(context, serverVolume);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Activities;
+
+using net.openstack.Core.Domain;
+using net.openstack.Providers.Rackspace;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudServerListServerMetadata : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudServersProvider> CloudServersProvider { get; set; }
+
+        public InArgument<string> ServerId { get; set; }
+
+        public InArgument<string> Region { get; set; }
+
+        public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
+
+        public OutArgument<Metadata> OutServerMetadata { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var cloudServersProvider = this.CloudServersProvider.Get(context);
+
+            if (cloudServersProvider == null)
+            {
+                throw new Exception("Cloud Server provider cannot be null");
+            }
+
+            var serverMetadata = cloudServersProvider.ListServerMetadata(
+                this.ServerId.Get(context),
+                this.Region.Get(context),
+                this.CloudIdentityToUse.Get(context));
+
+            this.OutServerMetadata.Set(context, serverMetadata);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+
+        }
+    }
+}

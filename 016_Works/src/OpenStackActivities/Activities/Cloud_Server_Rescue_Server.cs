@@ -1,0 +1,49 @@
+using System;
+using System.Activities;
+
+using net.openstack.Core.Domain;
+using net.openstack.Core.Exceptions;
+using net.openstack.Providers.Rackspace;
+
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+  public class CloudServerRescueServer : VIPNativeActivity
+  {
+    //Provider for the Cloud Servers
+    [RequiredArgument]
+    public InArgument<CloudServersProvider> CloudServersProvider { get; set; }
+
+    //Server ID
+    [RequiredArgument]
+    public InArgument<string> ServerId { get; set; }
+
+    //Region
+    public InArgument<string> Region { get; set; }
+
+    //CloudIdentityToUse
+    public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
+
+    //Admin Password
+    public OutArgument<string> OutResponse { get; set; }
+
+    public override void ExecuteActivity(NativeActivityContext context)
+    {
+      CloudServersProvider _CloudServersProviderValue = CloudServersProvider.Get(context);
+      if (_CloudServersProviderValue == null)
+      {
+        throw new Exception("Cloud Server provider cannot be null");
+      }
+
+      string _OutResponse = _CloudServersProviderValue.RescueServer(ServerId.Get(context), Region.Get(context), CloudIdentityToUse.Get(context));
+      OutResponse.Set(context, _OutResponse);
+    }
+
+    public override void PreExecute(NativeActivityContext context)
+    { }
+
+    public override void PostExecute(NativeActivityContext context)
+    { }
+  }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Activities;
+using Tasks.Automation.Common;
+using System.Activities.Validation;
+
+using System.Threading;
+using net.openstack.Providers.Rackspace.Objects;
+using net.openstack.Core.Collections;
+using net.openstack.Providers.Rackspace.Objects.Databases;
+using net.openstack.Providers.Rackspace;
+using net.openstack.Core;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudDatabaseListDatabaseUsers : VIPNativeActivity
+    {
+        #region REQUIRED INPUT PARAMETERS
+
+        [RequiredArgument]
+        public InArgument<CloudDatabasesProvider> CloudDatabasesProvider { get; set; }
+
+        #endregion REQUIRED INPUT PARAMETERS
+
+        #region OPTIONAL INPUT PARAMETERS
+
+        public InArgument<string> DatabaseInstanceId { get; set; }
+
+        public InArgument<string> MarkerDatabaseUsername { get; set; }
+
+        public InArgument<int?> Limit { get; set; }
+
+        #endregion OPTIONAL INPUT PARAMETERS
+
+        #region OUTPUT PARAMETERS
+
+        public OutArgument<List<DatabaseUser>> DatabaseUsers { get; set; }
+
+        public OutArgument<bool> CanHaveNextPage { get; set; }
+        public OutArgument<string> MarkerDatabaseUserNameForNextPage { get; set; }
+        public OutArgument<bool> IsRequestFaulted { get; set; }
+        public OutArgument<bool> IsRequestCompleted { get; set; }
+
+        #endregion OUTPUT PARAMETERS
+
+        #region Overridden NativeActivity implementation
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            CloudDatabasesProvider cloudDatabasesProvider = CloudDatabasesProvider.Get(context);
+            if (cloudDatabasesProvider == null)
+            {
+                throw new Exception("Cloud Database provider cannot be null");
+            }
+
+            CancellationToken cancellationToken = new CancellationToken();
+
+            UserName marker = null;
+            if (!string.IsNullOrEmpty(MarkerDatabaseUsername.Get(context)))
+            {
+                marker = new UserName(MarkerDatabaseUsername.Get(context));
+            }
+
+            var task = cloudDatabasesProvider.ListDatabaseUsersAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), marker, Limit.Get(context), cancellationToken);
+            task.Wait();
+
+            List<DatabaseUser> dbUsers = new List<DatabaseUser>();
+            DatabaseUser db = null;
+            foreach (DatabaseUser dbUser in task.Result)
+            {
+                dbUsers.Add(dbUser);
+                db = dbUser;
+            }
+
+            if (db != null)
+            {
+                MarkerDatabaseUserNameForNextPage.Set(context, db.UserName.Value);
+            }
+            bool value = task.Result.CanHaveNextPage;
+            CanHaveNextPage.Set(context, value);
+            IsRequestFaulted.Set(context, task.IsFaulted);
+            IsRequestCompleted.Set(context, task.IsCompleted);
+            DatabaseUsers.Set(context, dbUsers);
+
+        }
+        /// <summary>
+        /// Notify progress during the longer informational operations.
+        /// </summary>
+        /// <param name="obj">Database instance object</param>
+        private void NotifyProgress(DatabaseInstance obj)
+        {
+            return;
+        }
+        #endregion
+
+        #region IVIPActivity implementation
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+
+        #endregion
+    }
+}

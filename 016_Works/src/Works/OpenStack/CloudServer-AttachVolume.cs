@@ -1,0 +1,50 @@
+using System;
+using System.Activities;
+using net.openstack.Core.Domain;
+using net.openstack.Providers.Rackspace;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudServerAttachVolume : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudServersProvider> CloudServersProvider { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> ServerId { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> VolumeId { get; set; }
+
+        public InArgument<string> StorageDevice { get; set; }
+        public InArgument<string> Region { get; set; }
+        public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
+
+        public OutArgument<ServerVolume> OutServerVolume { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var provider = CloudServersProvider.Get(context);
+            if (provider == null)
+                throw new Exception("Cloud Server provider cannot be null");
+
+            var outServerVolume = provider.AttachServerVolume(
+                ServerId.Get(context),
+                VolumeId.Get(context),
+                StorageDevice.Get(context),
+                Region.Get(context),
+                CloudIdentityToUse.Get(context));
+
+            OutServerVolume.Set(context, outServerVolume);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+    }
+}

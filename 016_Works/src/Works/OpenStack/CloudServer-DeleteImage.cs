@@ -1,0 +1,44 @@
+using System;
+using System.Activities;
+using net.openstack.Core.Domain;
+using net.openstack.Providers.Rackspace;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudServerDeleteImage : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudServersProvider> CloudServersProvider { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> ImageId { get; set; }
+
+        public InArgument<string> Region { get; set; }
+        public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
+
+        public OutArgument<bool> OutImageDeleted { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var provider = CloudServersProvider.Get(context);
+            if (provider == null)
+                throw new Exception("Cloud Server provider cannot be null");
+
+            var outImageDeleted = provider.DeleteImage(
+                ImageId.Get(context),
+                Region.Get(context),
+                CloudIdentityToUse.Get(context));
+
+            OutImageDeleted.Set(context, outImageDeleted);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+    }
+}

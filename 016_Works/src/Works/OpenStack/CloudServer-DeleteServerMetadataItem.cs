@@ -1,0 +1,48 @@
+using System;
+using System.Activities;
+using net.openstack.Core.Domain;
+using net.openstack.Providers.Rackspace;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.OpenStack
+{
+    public class CloudServerDeleteServerMetadataItem : VIPNativeActivity
+    {
+        [RequiredArgument]
+        public InArgument<CloudServersProvider> CloudServersProvider { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> ServerId { get; set; }
+
+        [RequiredArgument]
+        public InArgument<string> MetadataKey { get; set; }
+
+        public InArgument<string> Region { get; set; }
+        public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
+
+        public OutArgument<bool> OutServerMetadataItemDeleted { get; set; }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var provider = CloudServersProvider.Get(context);
+            if (provider == null)
+                throw new Exception("Cloud Server provider cannot be null");
+
+            var outServerMetadataItemDeleted = provider.DeleteServerMetadataItem(
+                ServerId.Get(context),
+                MetadataKey.Get(context),
+                Region.Get(context),
+                CloudIdentityToUse.Get(context));
+
+            OutServerMetadataItemDeleted.Set(context, outServerMetadataItemDeleted);
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+        }
+    }
+}

@@ -1,0 +1,181 @@
+using MargieBot;
+using Newtonsoft.Json;
+using System;
+using System.Activities;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.Slack
+{
+    public class PostToChannel : VIPNativeActivity
+    {
+        private bool IsMessageReceived;
+        private Bot currentBot;
+        private MessageResponse responseFromSlack;
+        private string MessageFromSlack = string.Empty;
+        private string Identifier = string.Empty;
+        private string botId = string.Empty;
+        private bool DiscardBotMessage;
+        private bool DiscardSelfPostedMessage;
+        private string sentMessage = string.Empty;
+        private ManualResetEvent messageEvent = new ManualResetEvent(false);
+        private string event_ts = string.Empty;
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<Bot> SlackBot { get; set; }
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<string> ChannelName { get; set; }
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<string> Message { get; set; }
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<bool> WaitForResponse { get; set; }
+
+        [Category("Input Properties")]
+        public InArgument<bool> DiscardBotMessages { get; set; }
+
+        [Category("Input Properties")]
+        public InArgument<bool> DiscardSelfPostedMessages { get; set; }
+
+        [Category("Input Properties")]
+        public InArgument<string> ParentThreadTS { get; set; }
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        [Description("Time in secs to wait for new message. Default is -1 for infinite wait")]
+        public InArgument<int> SecsToWaitForMessage { get; set; }
+
+        [Category("Input Properties")]
+        [Description("Waits for no. of milliseconds specified to maintain slack request threshold")]
+        public InArgument<int> WaitTimeInMilliSecondBeforeExit { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<string> OutMessageFromSlack { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<bool> OutIsMessageReceivedFromSlack { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<MessageResponse> OutMessageWithDetails { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<MessageResponse> OutPostedMessage { get; set; }
+
+        public PostToChannel()
+        {
+            WaitTimeInMilliSecondBeforeExit = 200;
+            this.BackgroundColorName = BackgroundColors.LightGray;
+        }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            var CurrbotId = this.SlackBot.Get(context);
+            this.currentBot = CurrbotId;
+            this.botId = CurrbotId.UserID;
+            this.DiscardBotMessage = DiscardBotMessages.Get(context);
+            this.DiscardSelfPostedMessage = DiscardSelfPostedMessages.Get(context);
+
+            sentMessage = this.Message.Get(context);
+            if (this.WaitForResponse.Get(context))
+            {
+                CurrbotId.MessageReceived += Bot_MessageReceived;
+            }
+            var sent = CurrbotId.Say(new BotMessage { ChatHub = CurrbotId.ConnectedChannels.Where(dm => dm.Name.Equals(this.ChannelName.Get(context), StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault(), Text = sentMessage, ThreadTS = ParentThreadTS.Get(context) }).Result;
+            var response = JsonConvert.DeserializeObject<MessageResponse>(sent);
+
+            if (response != null && !string.IsNullOrEmpty(response.user))
+            {
+                if (this.currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
+                {
+                    var UserName = CurrbotId.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
+                    response.user_name = UserName;
+                }
+            }
+            response.text = sentMessage;
+            response.thread_ts = this.ParentThreadTS.Get(context);
+            this.OutPostedMessage.Set(context, response);
+
+            if (WaitForResponse.Get(context))
+            {
+                if (this.SecsToWaitForMessage.Get(context) == -1 | this.SecsToWaitForMessage.Get(context) == 0)
+                {
+                    messageEvent.WaitOne(-1);
+                    CurrbotId.MessageReceived -= Bot_MessageReceived;
+                }
+                else
+                {
+                    messageEvent.WaitOne((this.SecsToWaitForMessage.Get(context)) * 1000);
+                    CurrbotId.MessageReceived -= Bot_MessageReceived;
+                }
+            }
+
+            if (IsMessageReceived)
+            {
+                this.OutMessageWithDetails.Set(context, this.responseFromSlack);
+            }
+            this.OutIsMessageReceivedFromSlack.Set(context, IsMessageReceived);
+            this.OutMessageFromSlack.Set(context, MessageFromSlack);
+            if (this.WaitTimeInMilliSecondBeforeExit.Get(context) > 0)
+            {
+                Thread.Sleep(this.WaitTimeInMilliSecondBeforeExit.Get(context));
+            }
+        }
+
+        private void Bot_MessageReceived(string messageText)
+        {
+            var response = JsonConvert.DeserializeObject<MessageResponse>(messageText);
+
+            if (string.IsNullOrEmpty(response.bot_id) || (!this.DiscardBotMessage))
+            {
+                if (!this.DiscardSelfPostedMessage || response.user_id != this.botId)
+                {
+                    if (response != null && (response.type == "message" || response.type == "file_shared"))
+                    {
+                        if ((response.type == "message" && !string.IsNullOrEmpty(response.text)) || response.type == "file_shared")
+                        {
+                            if (response.text == sentMessage)
+                            {
+                                event_ts = response.event_ts;
+                            }
+                            else if (response.text != sentMessage && response.thread_ts == event_ts)
+                            {
+                                MessageFromSlack = response.text;
+                                responseFromSlack = response;
+                                IsMessageReceived = true;
+                                messageEvent.Set();
+                                messageEvent.Reset();
+                            }
+                            var botConnections = currentBot;
+                            if (response != null && !string.IsNullOrEmpty(response.user) && botConnections != null)
+                            {
+                                if (botConnections.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
+                                {
+                                    var UserName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
+                                    response.user_name = UserName;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using MargieBot;
+using Newtonsoft.Json;
+using System.Activities;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
+using Tasks.Automation.Common;
+
+namespace Tasks.Automation.Slack
+{
+    public class WaitForMessage : VIPNativeActivity
+    {
+        private Bot currentBot;
+        private ManualResetEvent messageEvent = new ManualResetEvent(false);
+        private string ThreadTSToLookFor = string.Empty;
+        private string MessageFromSlack = string.Empty;
+        private string Identifier = string.Empty;
+        private string botId = string.Empty;
+        private string sentMessage = string.Empty;
+        private string event_ts = string.Empty;
+        private Queue<MessageResponse> _queueMessageResponse;
+        private bool DiscardBotMessage;
+        private bool IsMessageReceived;
+        private MessageResponse responseFromSlack;
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<Bot> SlackBot { get; set; }
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<string> ChannelName { get; set; }
+
+
+        [Category("Input Properties")]
+        public InArgument<bool> DiscardBotMessages { get; set; }
+
+        [Category("Input Properties")]
+        public InArgument<string> ParentThreadTS { get; set; }
+
+        [RequiredArgument]
+        [Category("Input Properties")]
+        [Description("Time in secs to wait for new message. Default is -1 for infinite wait")]
+        public InArgument<int> SecsToWaitForMessage { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<MessageResponse> OutMessageWithDetails { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<string> OutMessageFromSlack { get; set; }
+
+        [Category("Output Properties")]
+        public OutArgument<bool> OutIsMessageReceivedFromSlack { get; set; }
+
+        [Category("Input Properties")]
+        [Description("Waits for no. of milliseconds specified to maintain slack request threshold")]
+        public InArgument<int> WaitTimeInMilliSecondBeforeExit { get; set; }
+
+
+        public WaitForMessage()
+        {
+            this.BackgroundColorName = BackgroundColors.LightGray;
+            SecsToWaitForMessage = -1;
+            WaitTimeInMilliSecondBeforeExit = 200;
+            _queueMessageResponse = new Queue<MessageResponse>();
+        }
+
+        public override void ExecuteActivity(NativeActivityContext context)
+        {
+            if (_queueMessageResponse.Count > 0)
+            {
+                IsMessageReceived = true;
+                MessageResponse qMessage = _queueMessageResponse.Dequeue();
+                responseFromSlack = qMessage;
+                MessageFromSlack = qMessage.text;
+                this.OutMessageWithDetails.Set(context, this.responseFromSlack);
+                this.OutIsMessageReceivedFromSlack.Set(context, IsMessageReceived);
+                this.OutMessageFromSlack.Set(context, MessageFromSlack);
+            }
+            else
+            {
+                this.currentBot = SlackBot.Get(context);
+                this.DiscardBotMessage = DiscardBotMessages.Get(context);
+                ThreadTSToLookFor = ParentThreadTS.Get(context);
+                this.SlackBot.Get(context).MessageReceived += WaitForMessage_MessageReceived;
+                if (this.SecsToWaitForMessage.Get(context) == -1 | this.SecsToWaitForMessage.Get(context) == 0)
+                {
+                    messageEvent.WaitOne(-1);
+                }
+                else
+                {
+                    messageEvent.WaitOne((this.SecsToWaitForMessage.Get(context)) * 1000);
+                }
+
+                if (IsMessageReceived)
+                {
+                    this.OutMessageWithDetails.Set(context, this.responseFromSlack);
+                }
+                this.OutIsMessageReceivedFromSlack.Set(context, IsMessageReceived);
+                this.OutMessageFromSlack.Set(context, MessageFromSlack);
+                // dequeue after building response
+                if (_queueMessageResponse.Count > 0)
+                {
+                    _queueMessageResponse.Dequeue();
+                }
+            }
+            if (this.WaitTimeInMilliSecondBeforeExit.Get(context) > 0)
+            {
+                Thread.Sleep(this.WaitTimeInMilliSecondBeforeExit.Get(context));
+            }
+        }
+
+        private void WaitForMessage_MessageReceived(string messageText)
+        {
+            var response = JsonConvert.DeserializeObject<MessageResponse>(messageText);
+            var botConnections = currentBot;
+            if (response != null && !string.IsNullOrEmpty(response.user) && botConnections != null)
+            {
+                if (botConnections.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
+                {
+                    var UserName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
+                    response.user_name = UserName;
+                }
+            }
+            if (string.IsNullOrEmpty(response.bot_id) || (!this.DiscardBotMessage))
+            {
+                if (string.IsNullOrEmpty(ThreadTSToLookFor) || (!string.IsNullOrEmpty(ThreadTSToLookFor) && ThreadTSToLookFor == response.thread_ts))
+                {
+                    if (response != null && (response.type == "message" || response.type == "file_shared"))
+                    {
+                        if ((response.type == "message" && !string.IsNullOrEmpty(response.text)) || response.type == "file_shared")
+                        {
+                            IsMessageReceived = true;
+                            MessageFromSlack = response.text;
+                            responseFromSlack = response;
+                            if(_queueMessageResponse.FirstOrDefault(x => x.ts == response.ts) == null)
+                            {
+                                _queueMessageResponse.Enqueue(responseFromSlack);
+                            }
+                            messageEvent.Set();
+                            messageEvent.Reset();
+                        }
+                    }
+                }
+            }
+        }
+
+        public override void PostExecute(NativeActivityContext context)
+        {
+
+        }
+
+        public override void PreExecute(NativeActivityContext context)
+        {
+
+        }
+    }
+}
