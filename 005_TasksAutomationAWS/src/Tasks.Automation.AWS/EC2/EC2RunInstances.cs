@@ -16,7 +16,7 @@ namespace Tasks.Automation.AWS
         [Category("Input Properties")]
         public InArgument<Amazon.EC2.Model.RunInstancesRequest> RunInstancesRequest { get; set; }
         [Category("Output Properties")]
-        public OutArgument<Amazon.EC2.Model.RunInstancesRequest> OutRunInstancesResponse { get; set; }
+        public OutArgument<Amazon.EC2.Model.RunInstancesResponse> OutRunInstancesResponse { get; set; }
         public override void ExecuteActivity(NativeActivityContext context)
         {
             var runInstancesResponse = EC2Client.Get(context).RunInstances(RunInstancesRequest.Get(context));

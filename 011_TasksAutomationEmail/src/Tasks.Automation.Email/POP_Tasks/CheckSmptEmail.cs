@@ -140,14 +140,14 @@ namespace Tasks.Automation.Email
         /// </summary>
         [Description("Email Subject")]
         [Category("Output Properties")]
-        public OutArgument<List<string>> EmailSubject { get; set; }
+        public OutArgument<string> EmailSubject { get; set; }
 
         /// <summary>
         /// Response email Id.
         /// </summary>
         [Description("Email Subject")]
         [Category("Output Properties")]
-        public OutArgument<List<string>> MessageId { get; set; }
+        public OutArgument<int> MessageId { get; set; }
 
         /// <summary>
         /// Email retrieved or not successfully

@@ -46,13 +46,12 @@ namespace Tasks.Automation.Email
                 {
                     var mesSize = client.GetMessageHeaders(i);
 
-                    emailFrom = mesSize.From.Address;
-                    emailTo = mesSize.To.ConvertAll(x => x.Address);
-                    emailCC = mesSize.Cc.ConvertAll(x => x.Address);
-                    subject = mesSize.Subject;
-
-                    if (mesSize.Subject.ToLower().StartsWith(emailReplyStartsWith.ToLower()) && mesSize.Subject.Contains(messageHeaderToLookFor))
+                    if (mesSize.Subject != null && mesSize.Subject.ToLower().StartsWith(emailReplyStartsWith.ToLower()) && mesSize.Subject.Contains(messageHeaderToLookFor))
                     {
+                        emailFrom = mesSize.From.Address;
+                        emailTo = mesSize.To.ConvertAll(x => x.Address);
+                        emailCC = mesSize.Cc.ConvertAll(x => x.Address);
+                        subject = mesSize.Subject;
                         messageId = i;
                         message = client.GetMessage(i);
                         break;
