@@ -541,9 +541,11 @@ namespace Tasks.Automation.Common
             using (var reader = File.OpenText(csvPath))
             {
                 var csv = new CsvReader(reader);
+                if (csv.Read())
+                    csv.ReadHeader();
                 while (csv.Read())
                 {
-                    var rec = csv.CurrentRecord;
+                    var rec = csv.Context.Record;
                     var v = new AppVariable()
                     {
                         VariableName = rec[0],

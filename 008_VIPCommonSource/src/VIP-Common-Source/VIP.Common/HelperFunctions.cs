@@ -69,9 +69,9 @@ namespace Tasks.Automation.Common
             if (!string.IsNullOrEmpty(rawString))
             {
                 List<string> dicts = rawString.Split(globalSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList<string>();
-                dicts.ForEach(x => x.Replace("&comma;", ","));
-                dicts.ForEach(x => x.Replace("&colon;", ":"));
-                dicts.ForEach(x => x.Replace("&dot;", "."));
+                dicts = dicts.Select(x => x.Replace("&comma;", ",")).ToList();
+                dicts = dicts.Select(x => x.Replace("&colon;", ":")).ToList();
+                dicts = dicts.Select(x => x.Replace("&dot;", ".")).ToList();
                 Dictionary<string, string> retDictionary = new Dictionary<string, string>();
                 foreach (string d in dicts)
                 {
