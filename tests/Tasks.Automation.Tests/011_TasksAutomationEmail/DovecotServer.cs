@@ -20,13 +20,13 @@ namespace Tasks.Automation.Tests.Email
             ImapsPort = LocalServer.FreePort();
             Pop3Port = LocalServer.FreePort();
             Directory.CreateDirectory(Path.Combine(dir, "run"));
-            File.WriteAllText(Path.Combine(dir, "passwd"), "");
+            Directory.CreateDirectory(Path.Combine(dir, "users"));
             Run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=localhost -keyout key.pem -out cert.pem");
             File.WriteAllText(Path.Combine(dir, "dovecot.conf"), string.Join("\n",
                 "protocols = imap pop3", "listen = 127.0.0.1", "base_dir = " + dir + "/run", "state_dir = " + dir + "/run",
                 "log_path = " + dir + "/dovecot.log", "ssl = yes", "ssl_cert = <" + dir + "/cert.pem", "ssl_key = <" + dir + "/key.pem",
                 "disable_plaintext_auth = no", "first_valid_uid = 1", "mail_location = maildir:~/Maildir",
-                "passdb {", "driver = passwd-file", "args = " + dir + "/passwd", "}",
+                "passdb {", "driver = passwd-file", "args = " + dir + "/users/%u", "}",
                 "userdb {", "driver = static", "args = uid=dovecot gid=dovecot home=" + dir + "/home/%u", "}",
                 "service imap-login {", "inet_listener imap {", "port = " + ImapPort, "}", "inet_listener imaps {", "port = " + ImapsPort, "}", "}",
                 "service pop3-login {", "inet_listener pop3 {", "port = " + Pop3Port, "}", "inet_listener pop3s {", "port = 0", "}", "}", ""));
@@ -56,15 +56,16 @@ namespace Tasks.Automation.Tests.Email
                 File.WriteAllText(Path.Combine(maildir, "new", (1600000000 + i) + ".M" + i + ".test"), messages[i].Replace("\n", "\r\n"));
             }
             Run("chown", "-R dovecot:dovecot home/" + user);
-            File.AppendAllText(Path.Combine(dir, "passwd"), user + ":{PLAIN}" + Password + "\n");
+            // a passwd file of its own: dovecot does not see a change to a file within the second it read it
+            File.WriteAllText(Path.Combine(dir, "users", user), user + ":{PLAIN}" + Password + "\n");
             return user;
         }
 
         private void Run(string fileName, string arguments)
         {
-            var process = LocalServer.Start(fileName, arguments, info => info.WorkingDirectory = dir);
-            process.WaitForExit();
-            if (process.ExitCode != 0)
+            // not redirected: the dovecot daemon would hold the pipes open
+            var process = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, WorkingDirectory = dir });
+            if (!process.WaitForExit(60000) || process.ExitCode != 0)
             {
                 throw new InvalidOperationException(fileName + " " + arguments + " exited with " + process.ExitCode);
             }
