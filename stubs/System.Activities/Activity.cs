@@ -83,7 +83,7 @@ namespace System.Activities
 
     public abstract class Activity<TResult> : ActivityWithResult
     {
-        public new OutArgument<TResult> Result { get; set; }
+        public OutArgument<TResult> Result { get; set; }
 
         internal override OutArgument ResultArgument { get { return Result; } }
 

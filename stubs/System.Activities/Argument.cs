@@ -212,7 +212,6 @@ namespace System.Activities
         public T Value { get; set; }
     }
 
-    [TypeConverter(typeof(ArgumentValueConverter))]
     public abstract class Variable
     {
         internal Variable() { }
@@ -222,6 +221,7 @@ namespace System.Activities
         public abstract Type Type { get; }
 
         [DefaultValue(null)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ActivityWithResult Default { get; set; }
 
         public VariableModifiers Modifiers { get; set; }

@@ -71,7 +71,7 @@ namespace System.Activities.Presentation
 
         public void Load()
         {
-            object root = XamlServices.Load(new StringReader(Text));
+            object root = System.Activities.XamlIntegration.ActivityXamlServices.LoadObject(new StringReader(Text));
             Context.Services.GetService<ModelService>().Root = new ModelItem(root);
             Context.Items.Items.Add(new System.Activities.Presentation.View.Selection(Context.Services.GetService<ModelService>().Root));
         }
@@ -88,7 +88,9 @@ namespace System.Activities.Presentation
             ModelItem root = Context.Services.GetService<ModelService>().Root;
             if (root != null)
             {
-                Text = XamlServices.Save(root.GetCurrentValue());
+                var text = new StringWriter();
+                XamlServices.Save(System.Activities.XamlIntegration.ActivityXamlServices.CreateBuilderWriter(new XamlXmlWriter(text, new XamlSchemaContext())), root.GetCurrentValue());
+                Text = text.ToString();
             }
         }
     }

@@ -233,7 +233,6 @@ namespace System.Activities
         }
     }
 
-    [ContentProperty("Implementation")]
     public sealed class ActivityBuilder
     {
         public string Name { get; set; }

@@ -1,19 +1,128 @@
 // Stand-in for Windows Workflow Foundation 4: loading flows from XAML on Mono's System.Xaml.
+// Mono hands a type converter no context, so a schema context gives each argument and expression type a converter that
+// knows its own type: "[name]" becomes a VB identifier expression, any other text a literal.
+using System.Activities.Expressions;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Xaml;
+using System.Xaml.Schema;
 using Microsoft.VisualBasic.Activities;
-using System.Activities.Expressions;
 
 namespace System.Activities
 {
-    // Converts an attribute value: "[name]" becomes a VB identifier expression, anything else a literal.
     public class ArgumentValueConverter : TypeConverter
     {
+        private readonly Type targetType;
+
+        public ArgumentValueConverter() { }
+
+        internal ArgumentValueConverter(Type targetType)
+        {
+            this.targetType = targetType;
+        }
+
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
-            return sourceType == typeof(string);
+            return sourceType == typeof(string) && targetType != null;
+        }
+
+        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+        {
+            return destinationType == typeof(string);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            string text = (string)value;
+            bool isExpression = text.StartsWith("[") && text.EndsWith("]");
+            string expression = isExpression ? text.Substring(1, text.Length - 2) : null;
+            Type definition = targetType.GetGenericTypeDefinition();
+            Type valueType = targetType.GetGenericArguments()[0];
+            if (definition == typeof(OutArgument<>) || definition == typeof(InOutArgument<>))
+            {
+                var argument = (Argument)Activator.CreateInstance(targetType);
+                argument.Expression = (ActivityWithResult)Activator.CreateInstance(typeof(VisualBasicReference<>).MakeGenericType(valueType), expression ?? text);
+                return argument;
+            }
+            ActivityWithResult result = isExpression
+                ? (ActivityWithResult)Activator.CreateInstance(typeof(VisualBasicValue<>).MakeGenericType(valueType), expression)
+                : (ActivityWithResult)Activator.CreateInstance(typeof(Literal<>).MakeGenericType(valueType), ParseLiteral(text, valueType));
+            if (definition == typeof(InArgument<>))
+            {
+                var argument = (Argument)Activator.CreateInstance(targetType);
+                argument.Expression = result;
+                return argument;
+            }
+            return result;
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            object expression = value is Argument argument ? argument.Expression : value;
+            if (expression == null)
+            {
+                return string.Empty;
+            }
+            var literal = expression.GetType().GetProperty("Value");
+            if (expression.GetType().IsGenericType && expression.GetType().GetGenericTypeDefinition() == typeof(Literal<>))
+            {
+                object literalValue = literal.GetValue(expression);
+                return literalValue == null ? string.Empty : TypeDescriptor.GetConverter(literalValue.GetType()).ConvertToInvariantString(literalValue);
+            }
+            var text = expression.GetType().GetProperty("ExpressionText");
+            if (text != null)
+            {
+                return "[" + text.GetValue(expression) + "]";
+            }
+            var variable = expression.GetType().GetProperty("Variable");
+            if (variable != null)
+            {
+                return "[" + ((Variable)variable.GetValue(expression)).Name + "]";
+            }
+            throw new NotSupportedException("Cannot write " + expression.GetType().Name + " as text.");
+        }
+
+        private static object ParseLiteral(string text, Type type)
+        {
+            return type == typeof(string) || type == typeof(object) ? text : TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text);
+        }
+    }
+
+    internal class ActivityXamlSchemaContext : XamlSchemaContext
+    {
+        public override XamlType GetXamlType(Type type)
+        {
+            if (type.IsGenericType && !type.IsGenericTypeDefinition && (typeof(Argument).IsAssignableFrom(type) || type.GetGenericTypeDefinition() == typeof(Activity<>)))
+            {
+                return new ExpressionXamlType(type, this);
+            }
+            return base.GetXamlType(type);
+        }
+
+        private class ExpressionXamlType : XamlType
+        {
+            public ExpressionXamlType(Type type, XamlSchemaContext context) : base(type, context) { }
+
+            protected override XamlValueConverter<TypeConverter> LookupTypeConverter()
+            {
+                return new ExpressionConverter(UnderlyingType, this);
+            }
+        }
+
+        private class ExpressionConverter : XamlValueConverter<TypeConverter>
+        {
+            private readonly Type type;
+
+            public ExpressionConverter(Type type, XamlType targetType) : base(typeof(ArgumentValueConverter), targetType)
+            {
+                this.type = type;
+            }
+
+            protected override TypeConverter CreateInstance()
+            {
+                return new ArgumentValueConverter(type);
+            }
         }
     }
 }
@@ -22,9 +131,11 @@ namespace System.Activities.XamlIntegration
 {
     public static class ActivityXamlServices
     {
+        internal static readonly XamlSchemaContext SchemaContext = new ActivityXamlSchemaContext();
+
         public static Activity Load(TextReader textReader)
         {
-            return ToActivity(XamlServices.Load(textReader));
+            return ToActivity(LoadObject(textReader));
         }
 
         public static Activity Load(string fileName)
@@ -32,6 +143,14 @@ namespace System.Activities.XamlIntegration
             using (var reader = File.OpenText(fileName))
             {
                 return Load(reader);
+            }
+        }
+
+        internal static object LoadObject(TextReader textReader)
+        {
+            using (var reader = new XamlXmlReader(textReader, SchemaContext))
+            {
+                return XamlServices.Load(reader);
             }
         }
 
@@ -53,7 +172,7 @@ namespace System.Activities.XamlIntegration
 
         public static XamlWriter CreateBuilderWriter(XamlWriter innerWriter)
         {
-            return innerWriter;
+            return new XamlBuilderWriter(innerWriter);
         }
 
         public static XamlReader CreateBuilderReader(XamlReader innerReader)

@@ -311,7 +311,7 @@ namespace Tasks.Automation.Common
             {
                 foreach (var variable in variables)
                 {
-                    if ((activity as DynamicActivity).Properties[variable.VariableName] != null)
+                    if ((activity as DynamicActivity).Properties.Contains(variable.VariableName))
                     {
                         if ((activity as DynamicActivity).Properties[variable.VariableName].Type.Name == "InArgument`1")
                         {

@@ -266,16 +266,16 @@ namespace Tasks.Automation.Common
                 if (!string.IsNullOrEmpty(this.VariablesCsvFilePath) && System.IO.File.Exists(this.VariablesCsvFilePath))
                 {
                     List<AppVariable> lst = VariablesHelper.ReadVariables(this.VariablesCsvFilePath);
-                    VariablesHelper.SetVariables(workflow, lst);
+                    VariablesHelper.SetVariables(currentFlow, lst);
                 }
                 else if (this.OverrideVariables.Count > 0)
                 {
-                    VariablesHelper.SetVariables(workflow, this.OverrideVariables);
+                    VariablesHelper.SetVariables(currentFlow, this.OverrideVariables);
                 }
 
 
 
-                VariablesHelper.SetVariablesFromEnvironment(workflow);
+                VariablesHelper.SetVariablesFromEnvironment(currentFlow);
                 fc = VariablesHelper.UpdateFlowEncryptedVariablesForRun(currentFlow);
                 wfBuilder.Implementation = fc;
 
