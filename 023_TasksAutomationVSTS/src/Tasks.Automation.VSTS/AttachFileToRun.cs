@@ -45,7 +45,7 @@ namespace Tasks.Automation.VSTS
         public InArgument<string> AttachmentType { get; set; }
 
         [Category("Output Properties")]
-        public InArgument<TestAttachmentReference> OutTestAttachmentReference { get; set; }
+        public OutArgument<TestAttachmentReference> OutTestAttachmentReference { get; set; }
 
         /// <summary>
         /// Execute function for the activity

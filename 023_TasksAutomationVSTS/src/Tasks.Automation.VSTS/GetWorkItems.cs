@@ -84,7 +84,7 @@ namespace Tasks.Automation.VSTS
                     List<string> fields = HelperFunctions.GetList(FieldsToLoad.Get(context), ",", true);
                     fields = fields.Select(s => s.Trim()).ToList(); //trim spaces off array
                     //get work items loaded with Fields
-                    List<WorkItem> workItems = connection.GetWorkItemsAsync(workItemIds.ToArray(), fields, workItemQueryResult.AsOf).Result;
+                    List<WorkItem> workItems = workItemIds.Count == 0 ? new List<WorkItem>() : connection.GetWorkItemsAsync(workItemIds.ToArray(), fields, workItemQueryResult.AsOf).Result;
 
 
                     OutWorkItems.Set(context, workItems);

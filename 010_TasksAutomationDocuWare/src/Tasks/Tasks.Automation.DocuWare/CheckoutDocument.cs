@@ -1,5 +1,6 @@
 using System.Activities;
 using System.ComponentModel;
+using System.IO;
 using DocuWare.Platform.ServerClient;
 using DocuWare.Services.Http;
 using Tasks.Automation.Common;
@@ -20,6 +21,10 @@ namespace Tasks.Automation.DocuWare
         [Category("Input Properties")]
         public InArgument<int> DocId { get; set; }
 
+        [RequiredArgument]
+        [Category("Input Properties")]
+        public InArgument<string> DirectoryToSaveDocument { get; set; }
+
         [Category("Output Properties")]
         public OutArgument<bool> IsSuccessStatusCode { get; set; }
 
@@ -33,6 +38,10 @@ namespace Tasks.Automation.DocuWare
 
             response.Wait();
             var result = response.Result;
+            IsSuccessStatusCode.Set(context, result.Response.IsSuccessStatusCode);
+            using (var fileStream = File.Create(Path.Combine(DirectoryToSaveDocument.Get(context), result.EncodedFileName)))
+                using (var fromStream = result.Response.Content)
+                    fromStream.CopyTo(fileStream);
             CheckoutResult.Set(context, result);
         }
 

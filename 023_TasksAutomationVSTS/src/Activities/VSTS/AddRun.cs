@@ -84,7 +84,7 @@ namespace Tasks.Automation.VSTS
             TimeSpan? runTimeout = this.RunTimeout.Get(context);
             var testConfigurationMapping = this.TestConfigurationMapping.Get(context);
 
-            RunCreateModel = new RunCreateModel(
+            RunCreateModel = this.RunCreateModel.Get(context) ?? new RunCreateModel(
                 Name, iteration, pointIds, plan, null, buildId, state, isAutomated, errorMessage,
                 dueDate, type, controller, buildDropLocation, comment, testEnvironmentId, startedDate,
                 completedDate, configIds, null, null, null, null, buildPlatform, buildFlavor, releaseUri, releaseEnvironmentUri, runTimeout, testConfigurationMapping, null);

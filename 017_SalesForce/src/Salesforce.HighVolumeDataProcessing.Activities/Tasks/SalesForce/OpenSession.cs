@@ -67,7 +67,7 @@ namespace Tasks.Automation.SalesForce
                 this.ConsumerKey.Get(context),
                 this.ConsumerSecret.Get(context),
                 this.Username.Get(context),
-                this.Password.Get(context),
+                this.Password.Get(context) + this.SecurityToken.Get(context),
                 this.SFAPIUrl.Get(context));
 
             authenticationCall.Wait();

@@ -46,6 +46,8 @@ namespace Tasks.Automation.SalesForce
                 {
                     throw new Exception(string.Format("Record cannot be updated: {0}", this.RecordToInsert.Get(context).Id));
                 }
+
+                this.InsertedID.Set(context, this.RecordToInsert.Get(context).Id);
         }
 
         /// <summary>
