@@ -27,17 +27,14 @@ namespace DocuWare.Platform.ServerClient
     {
         internal readonly List<FileCabinet> Cabinets;
 
-        internal Organization(string name)
+        internal Organization()
         {
-            Name = name;
             Cabinets = new List<FileCabinet>
             {
                 new FileCabinet { Id = Guid.NewGuid().ToString(), Name = "Documents" },
                 new FileCabinet { Id = Guid.NewGuid().ToString(), Name = "Web Basket", IsBasket = true }
             };
         }
-
-        public string Name { get; }
 
         public FileCabinets GetFileCabinetsFromFilecabinetsRelation()
         {

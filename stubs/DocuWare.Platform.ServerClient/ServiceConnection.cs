@@ -30,7 +30,7 @@ namespace DocuWare.Platform.ServerClient
                 string name = organization ?? "Default";
                 if (!organizations.TryGetValue(name, out Organization found))
                 {
-                    organizations[name] = found = new Organization(name);
+                    organizations[name] = found = new Organization();
                 }
                 Organizations = new[] { found };
             }

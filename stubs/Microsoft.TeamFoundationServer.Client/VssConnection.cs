@@ -14,12 +14,7 @@ namespace Microsoft.VisualStudio.Services.Common
     {
         public VssBasicCredential(string userName, string password)
         {
-            UserName = userName;
-            Password = password;
         }
-
-        public string UserName { get; }
-        public string Password { get; }
     }
 }
 
@@ -35,7 +30,6 @@ namespace Microsoft.VisualStudio.Services.WebApi
 {
     public class IdentityRef
     {
-        public string DisplayName { get; set; }
     }
 
     public abstract class VssHttpClientBase : IDisposable
@@ -55,11 +49,8 @@ namespace Microsoft.VisualStudio.Services.WebApi
 
         public VssConnection(Uri baseUrl, Common.VssCredentials credentials)
         {
-            Uri = baseUrl;
             collection = Collection.For(baseUrl);
         }
-
-        public Uri Uri { get; }
 
         public T GetClient<T>() where T : VssHttpClientBase, new()
         {

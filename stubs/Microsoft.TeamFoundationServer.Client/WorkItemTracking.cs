@@ -22,7 +22,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.WebApi.Models
     public class WorkItem
     {
         public int? Id { get; set; }
-        public int? Rev { get; set; }
         public IDictionary<string, object> Fields { get; set; }
         public string Url { get; set; }
     }
@@ -79,7 +78,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.WebApi
                         fields[field] = operation.Value;
                     }
                 }
-                var workItem = new WorkItem { Id = id, Rev = 1, Fields = fields, Url = $"{Collection.Url}/_apis/wit/workItems/{id}" };
+                var workItem = new WorkItem { Id = id, Fields = fields, Url = $"{Collection.Url}/_apis/wit/workItems/{id}" };
                 Collection.WorkItems[id] = workItem;
                 return Task.FromResult(workItem);
             }
@@ -164,7 +163,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.WebApi
             {
                 return Task.FromResult(ids.Select(id => Collection.Find(Collection.WorkItems, id, "Work item")).Select(w => new WorkItem
                 {
-                    Id = w.Id, Rev = w.Rev, Url = w.Url,
+                    Id = w.Id, Url = w.Url,
                     Fields = w.Fields.Where(f => fields == null || fields.Contains(f.Key, StringComparer.OrdinalIgnoreCase)).ToDictionary(f => f.Key, f => f.Value)
                 }).ToList());
             }

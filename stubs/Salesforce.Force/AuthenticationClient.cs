@@ -11,10 +11,7 @@ namespace Salesforce.Common
         public ForceException(string errorCode, string message)
             : base(errorCode + ": " + message)
         {
-            ErrorCode = errorCode;
         }
-
-        public string ErrorCode { get; }
     }
 
     public class AuthenticationClient
@@ -41,8 +38,6 @@ namespace Salesforce.Common.Models
 {
     public class QueryResult<T>
     {
-        public int TotalSize { get; set; }
-        public bool Done { get; set; }
         public List<T> Records { get; set; }
         public string NextRecordsUrl { get; set; }
     }

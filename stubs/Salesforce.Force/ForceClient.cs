@@ -75,8 +75,6 @@ namespace Salesforce.Force
             }
             return new QueryResult<T>
             {
-                TotalSize = rows.Count,
-                Done = done,
                 Records = rows.Skip(offset).Take(BatchSize).Select(r => r.ToObject<T>()).ToList(),
                 NextRecordsUrl = done ? null : $"/services/data/{apiVersion}/query/{cursor}-{offset + BatchSize}"
             };
