@@ -3,7 +3,7 @@ using System.Activities;
 using System.ComponentModel;
 using System.IO;
 using SharpCompress.Common;
-using SharpCompress.Writer;
+using SharpCompress.Writers;
 using Tasks.Automation.Common;
 
 namespace Tasks.Automation.FileSystem
@@ -79,7 +79,7 @@ namespace Tasks.Automation.FileSystem
             }
 
             // creation
-            using (Stream destFileStream = File.OpenWrite(DestinationFilePath.Get(context)))
+            using (Stream destFileStream = File.Create(DestinationFilePath.Get(context)))
             using (var writer = WriterFactory.Open(destFileStream, archiveType, CompressionType.None))
             {
                 writer.WriteAll(SourceDirectory.Get(context), SearchPattern.Get(context), SearchOption.AllDirectories);

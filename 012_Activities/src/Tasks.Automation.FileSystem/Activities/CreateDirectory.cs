@@ -3,7 +3,7 @@ using System.Activities;
 using System.ComponentModel;
 using System.IO;
 using SharpCompress.Common;
-using SharpCompress.Writer;
+using SharpCompress.Writers;
 using Tasks.Automation.Common;
 
 namespace Tasks.Automation.FileSystem

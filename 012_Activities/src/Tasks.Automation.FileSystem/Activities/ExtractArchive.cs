@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Security.Policy;
 using SharpCompress.Common;
-using SharpCompress.Reader;
+using SharpCompress.Readers;
 using Tasks.Automation.Common;
 
 namespace Tasks.Automation.FileSystem
@@ -30,9 +30,10 @@ namespace Tasks.Automation.FileSystem
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
+            Directory.CreateDirectory(DestinationDirectory.Get(context));
             using (Stream stream = File.OpenRead(FilePath.Get(context)))
             {
-                IReader reader = ReaderFactory.Open(stream, Options.KeepStreamsOpen);
+                IReader reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
                 while (reader.MoveToNextEntry())
                 {
                     if (!reader.Entry.IsDirectory)
@@ -43,7 +44,7 @@ namespace Tasks.Automation.FileSystem
                         }
 
                         reader.WriteEntryToDirectory(DestinationDirectory.Get(context),
-                          ExtractOptions.ExtractFullPath | ExtractOptions.Overwrite);
+                          new ExtractionOptions { ExtractFullPath = true, Overwrite = true });
                     }
                 }
             }

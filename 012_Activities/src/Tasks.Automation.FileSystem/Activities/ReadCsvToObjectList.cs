@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using CsvHelper;
 using CsvHelper.Configuration;
 using Tasks.Automation.Common;
@@ -18,7 +19,7 @@ namespace Tasks.Automation.FileSystem
     [Designer(typeof(LoadCsvDesign))]
     public class ReadCsvToObjectList<T, TMap>
         : VIPNativeActivity
-        where TMap : CsvClassMap
+        where TMap : ClassMap
     {
         #region children
 
@@ -85,7 +86,7 @@ namespace Tasks.Automation.FileSystem
 
             csv.Configuration.RegisterClassMap<TMap>();
 
-            IEnumerable<T> records = csv.GetRecords<T>();
+            IEnumerable<T> records = csv.GetRecords<T>().ToList();
 
             OutItems.Set(context, records);
 

@@ -113,7 +113,7 @@ namespace Tasks.Automation.Math
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            Entropy.Set(context, Sample1.Get(context).Entropy());
+            Entropy.Set(context, Statistics.Entropy(Sample1.Get(context)));
         }
 
         public override void PreExecute(NativeActivityContext context)
@@ -253,6 +253,22 @@ namespace Tasks.Automation.Math
         }
     }
 
+    // MathNet throws NotSupportedException for a property a distribution has no closed form for (e.g. the median of Gamma)
+    internal static class DistributionProperty
+    {
+        public static double OrNaN(Func<double> property)
+        {
+            try
+            {
+                return property();
+            }
+            catch (NotSupportedException)
+            {
+                return double.NaN;
+            }
+        }
+    }
+
     public class DiscreteDistribution : VIPNativeActivity
     {
         public InArgument<int> First { get; set; }
@@ -263,7 +279,7 @@ namespace Tasks.Automation.Math
         public InArgument<int> Fourth { get; set; }
         public InArgument<int> X { get; set; }
         public InArgument<string> DistributionType { get; set; }
-        public InArgument<double> CumulativeDistributionAtX { get; set; }
+        public OutArgument<double> CumulativeDistributionAtX { get; set; }
 
         public OutArgument<double> Probability { get; set; }
         public OutArgument<double> MeanOfGammaDistribution { get; set; }
@@ -315,13 +331,13 @@ namespace Tasks.Automation.Math
                 discreteUnivariateDistribution = new Zipf(FirstDouble.Get(context), First.Get(context));
             }
 
-            MeanOfGammaDistribution.Set(context, discreteUnivariateDistribution.Mean);
-            MedianOfGammaDistribution.Set(context, discreteUnivariateDistribution.Median);
-            ModeOfGammaDistribution.Set(context, discreteUnivariateDistribution.Mode);
+            MeanOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Mean));
+            MedianOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Median));
+            ModeOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Mode));
             MinOfGammaDistribution.Set(context, discreteUnivariateDistribution.Minimum);
-            MaxOfGammaDistribution.Set(context, discreteUnivariateDistribution.Maximum);
-            VarianceOfGammaDistribution.Set(context, discreteUnivariateDistribution.Variance);
-            StdDevOfGammaDistribution.Set(context, discreteUnivariateDistribution.StdDev);
+            MaxOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Maximum));
+            VarianceOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Variance));
+            StdDevOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.StdDev));
 
             Probability.Set(context, discreteUnivariateDistribution.Probability(X.Get(context)));
             CumulativeDistributionAtX.Set(context, discreteUnivariateDistribution.CumulativeDistribution(X.Get(context)));
@@ -357,7 +373,7 @@ namespace Tasks.Automation.Math
             }
             else
             {
-                Logger.LogMessage("{0} has invalid values. Comma separated values should only have real no.", LoggingMode.WriteToEvent);
+                Logger.LogMessage(string.Format("{0} has invalid values. Comma separated values should only have real no.", CommaSeparatedDoubleVectorItems.Get(context)), LoggingMode.WriteToEvent);
             }
         }
 
@@ -434,7 +450,7 @@ namespace Tasks.Automation.Math
         [System.ComponentModel.Category("Input Properties")]
         public InArgument<string> DistributionType { get; set; }
         [System.ComponentModel.Category("Input Properties")]
-        public InArgument<double> CumulativeDistributionAtX { get; set; }
+        public OutArgument<double> CumulativeDistributionAtX { get; set; }
 
         [System.ComponentModel.Category("Output Properties")]
         public OutArgument<double> DensityDistributionAtX { get; set; }
@@ -534,13 +550,13 @@ namespace Tasks.Automation.Math
                 continuousUnivariateDistribution = new Triangular(First.Get(context), Second.Get(context), Third.Get(context));
             }
 
-            MeanOfGammaDistribution.Set(context, continuousUnivariateDistribution.Mean);
-            MedianOfGammaDistribution.Set(context, continuousUnivariateDistribution.Median);
-            ModeOfGammaDistribution.Set(context, continuousUnivariateDistribution.Mode);
+            MeanOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.Mean));
+            MedianOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.Median));
+            ModeOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.Mode));
             MinOfGammaDistribution.Set(context, continuousUnivariateDistribution.Minimum);
-            MaxOfGammaDistribution.Set(context, continuousUnivariateDistribution.Maximum);
-            VarianceOfGammaDistribution.Set(context, continuousUnivariateDistribution.Variance);
-            StdDevOfGammaDistribution.Set(context, continuousUnivariateDistribution.StdDev);
+            MaxOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.Maximum));
+            VarianceOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.Variance));
+            StdDevOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.StdDev));
 
             DensityDistributionAtX.Set(context, continuousUnivariateDistribution.Density(X.Get(context)));
             CumulativeDistributionAtX.Set(context, continuousUnivariateDistribution.CumulativeDistribution(X.Get(context)));
