@@ -4,6 +4,7 @@ using System.Activities.Statements;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -68,6 +69,15 @@ namespace Tasks.Automation.Tests.FileSystem
             var people = JsonConvert.DeserializeObject<List<Person>>(File.ReadAllText(outPath));
             Assert.Equal(new[] { "Ann", "Bo" }, people.ConvertAll(p => p.Name));
             Assert.Equal(new[] { 30, 41 }, people.ConvertAll(p => p.Age));
+        }
+
+        [Fact]
+        public void ReadCsvToObjectListWithoutChildrenReturnsTheRecords()
+        {
+            string csvPath = Path.Combine(folder, "people.csv");
+            File.WriteAllText(csvPath, "name,age\nAnn,30\nBo,41\n");
+            var outputs = WorkflowRunner.Run(new ReadCsvToObjectList<Person, PersonMap>(), new Dictionary<string, object> { ["CsvFilePath"] = csvPath });
+            Assert.Equal(new[] { "Ann", "Bo" }, ((IEnumerable<Person>)outputs["OutItems"]).Select(p => p.Name));
         }
 
         [Fact]

@@ -49,7 +49,8 @@ namespace Tasks.Automation.Tests.FileSystem
             // relative paths resolve against the folder of the running flow
             FlowExecutor.FlowDirectory = folder;
             Run(new AppendTextToFile(), "FilePath", "c.txt", "FileContent", "two\n");
-            Assert.Equal("one\ntwo\n", Run(new ReadFileContent(), "FilePath", "c.txt")["OutFileContent"]);
+            // OutFileContent is bound to nothing here, so the content comes line by line
+            Assert.Equal(new List<string> { "one", "two" }, Run(new ReadFileContent(), "FilePath", "c.txt")["OutFileContentPerLine"]);
 
             Run(new DeleteFile(), "FilePath", InFolder("a.txt"));
             Assert.Equal(new[] { InFolder("c.txt") }, Directory.GetFiles(folder));
@@ -103,6 +104,7 @@ namespace Tasks.Automation.Tests.FileSystem
             File.WriteAllText(InFolder("out.arc"), new string('x', 100000));
 
             Run(new CreateArchive(), "SourceDirectory", InFolder("src"), "TypeOfArchive", type, "DestinationFilePath", InFolder("out.arc"));
+            Assert.True(new FileInfo(InFolder("out.arc")).Length < 100000);
             Run(new ExtractArchive(), "FilePath", InFolder("out.arc"), "DestinationDirectory", InFolder("new", "dir"));
 
             Assert.Equal("alpha", File.ReadAllText(InFolder("new", "dir", "a.txt")));

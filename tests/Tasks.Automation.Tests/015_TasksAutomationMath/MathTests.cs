@@ -6,6 +6,7 @@ using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.Statistics;
 using Tasks.Automation.Math;
+using CreateVector = Tasks.Automation.Math.CreateVector;
 using Xunit;
 
 namespace Tasks.Automation.Tests.MathActivities
