@@ -44,7 +44,6 @@ namespace Tasks.Automation.Common.HttpServer
 
             //Trigger signal here to indivate RespondRequest has been triggered
             ((RequestModule.Get(context) as ActionModule).mRE).Set();
-            (RequestModule.Get(context) as ActionModule).mRE.Reset();
         }
 
         public override void PostExecute(NativeActivityContext context)
@@ -71,6 +70,9 @@ namespace Tasks.Automation.Common.HttpServer
         [RequiredArgument, Category("Input Properties")]
         public InArgument<NancyContext> RequestContext { get; set; }
 
+        [Category("Input Properties")]
+        public InArgument<NancyModule> RequestModule { get; set; }
+
         public override void ExecuteActivity(NativeActivityContext context)
         {
             //check if the previous Response is still null or reset after first registering
@@ -88,6 +90,9 @@ namespace Tasks.Automation.Common.HttpServer
 
             RequestContext.Get(context).Response.WithContentType(ContentType.Get(context))
                  .WithStatusCode(HttpStatusCode.Get(context));
+
+            //Trigger signal here to indivate RespondRequest has been triggered
+            ((RequestModule.Get(context) as ActionModule).mRE).Set();
         }
 
         public override void PostExecute(NativeActivityContext context)

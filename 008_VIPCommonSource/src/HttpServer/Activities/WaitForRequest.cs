@@ -81,9 +81,10 @@ namespace Tasks.Automation.Common.HttpServer
                 }
 
                 _receivedPath = param.Context.Request.Path.ToLower();
+                queryParams = new Dictionary<string, string>();
+                foreach (string key in EventContext.Request.Query.Keys) queryParams[key] = EventContext.Request.Query[key];
                 _processRequest = true;
                 manualResetEvent.Set();
-                manualResetEvent.Reset();
             }
         }
 
@@ -101,11 +102,12 @@ namespace Tasks.Automation.Common.HttpServer
 
         protected sealed override IAsyncResult BeginExecute(AsyncCodeActivityContext context, AsyncCallback callback, object state)
         {
+           manualResetEvent.Reset();
            EventContext = null;
-           _processRequest = false;
            _receivedPath = "/";
            _requestJson = string.Empty;
            queryParams = null;
+           _processRequest = false;
 
             // call the task returning method and get the task back
             var task = ExecuteAsync(context);
