@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Nancy;
+using Nancy.Hosting.Self;
+using Tasks.Automation.Common.HttpServer;
+using Xunit;
+
+namespace Tasks.Automation.Tests.HttpServer
+{
+    public class Tag
+    {
+        public string Comment { get; set; }
+
+        public int Id { get; set; }
+    }
+
+    public class HttpServerTests
+    {
+        private static string FreeUrl()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return "http://127.0.0.1:" + port + "/";
+        }
+
+        //sends on a worker thread: the answer comes only once the flow responds
+        private static Task<Tuple<int, string, string>> Send(string method, string url, string body = null, string contentType = null)
+        {
+            return Task.Run(() =>
+            {
+                var request = (HttpWebRequest)WebRequest.Create(url);
+                request.Method = method;
+                request.Proxy = null;
+                request.Timeout = 60000;
+                if (body != null)
+                {
+                    request.ContentType = contentType;
+                    using (var writer = new StreamWriter(request.GetRequestStream()))
+                    {
+                        writer.Write(body);
+                    }
+                }
+                HttpWebResponse response;
+                try
+                {
+                    response = (HttpWebResponse)request.GetResponse();
+                }
+                catch (WebException ex) when (ex.Response != null)
+                {
+                    response = (HttpWebResponse)ex.Response;
+                }
+                using (response)
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    return Tuple.Create((int)response.StatusCode, response.ContentType, reader.ReadToEnd());
+                }
+            });
+        }
+
+        [Fact]
+        public async Task FlowAnswersAGetWithQueryAndBindsAPostedJsonBody()
+        {
+            string url = FreeUrl();
+            var host = new NancyHost(new Uri(url));
+            WorkflowRunner.Run(new StartHost(), new Dictionary<string, object> { { "HostInstance", host } });
+            try
+            {
+                var get = Send("GET", url + "Status/Check?name=build%201&mode=full");
+                var got = WorkflowRunner.Run(new WaitForRequest());
+                Assert.Equal("GET", got["OutRequestMethod"]);
+                Assert.Equal("/status/check", got["OutRequestPath"]);
+                Assert.Equal(new Dictionary<string, string> { { "name", "build 1" }, { "mode", "full" } }, got["OutRequestQueryString"]);
+                WorkflowRunner.Run(new RespondRequest(), new Dictionary<string, object>
+                {
+                    { "HttpStatusCode", 202 }, { "ContentType", "text/plain" }, { "Content", "accepted" },
+                    { "RequestContext", got["Result"] }, { "RequestModule", got["OutNancyModule"] }
+                });
+                Assert.Equal(Tuple.Create(202, "text/plain", "accepted"), await get);
+
+                var post = Send("POST", url + "tags?id=7", "{\"Comment\":\"first\",\"Id\":1}", "application/json");
+                var posted = WorkflowRunner.Run(new WaitForRequest());
+                Assert.Equal("{\"Comment\":\"first\",\"Id\":1}", posted["OutRequestJson"]);
+                var tag = (Tag)WorkflowRunner.Run(new BindFromRequest<Tag>(), new Dictionary<string, object> { { "NancyModule", posted["OutNancyModule"] } })["OutObject"];
+                Assert.Equal("first", tag.Comment);
+                Assert.Equal(7, tag.Id);
+                WorkflowRunner.Run(new RespondRequest<Tag>(), new Dictionary<string, object>
+                {
+                    { "HttpStatusCode", 201 }, { "ContentType", "application/json" }, { "Content", tag },
+                    { "RequestContext", posted["Result"] }, { "RequestModule", posted["OutNancyModule"] }
+                });
+                Assert.Equal(Tuple.Create(201, "application/json", "{\"Comment\":\"first\",\"Id\":7}"), await post);
+            }
+            finally
+            {
+                WorkflowRunner.Run(new StopHost(), new Dictionary<string, object> { { "HostInstance", host } });
+            }
+            Assert.ThrowsAny<WebException>(() => WebRequest.Create(url).GetResponse());
+        }
+
+        [Fact]
+        public async Task OnlyPostBodiesAreReadAndAnEmptyContentAnswersWithTheStatusAlone()
+        {
+            string url = FreeUrl();
+            var host = new NancyHost(new Uri(url));
+            WorkflowRunner.Run(new StartHost(), new Dictionary<string, object> { { "HostInstance", host } });
+            try
+            {
+                var put = Send("PUT", url + "tags/3?id=seven", "{\"Comment\":\"second\",\"Id\":3}", "application/json");
+                var got = WorkflowRunner.Run(new WaitForRequest());
+                Assert.Equal("PUT", got["OutRequestMethod"]);
+                Assert.Null(got["OutRequestJson"]);
+
+                //by default a value that does not convert is skipped; with UseDefaultSettings it fails the binding
+                var tag = (Tag)WorkflowRunner.Run(new BindFromRequest<Tag>(), new Dictionary<string, object> { { "NancyModule", got["OutNancyModule"] } })["OutObject"];
+                Assert.Equal(3, tag.Id);
+                Assert.ThrowsAny<Exception>(() => WorkflowRunner.Run(new BindFromRequest<Tag>(), new Dictionary<string, object>
+                {
+                    { "NancyModule", got["OutNancyModule"] }, { "UseDefaultSettings", true }
+                }));
+
+                WorkflowRunner.Run(new RespondRequest(), new Dictionary<string, object>
+                {
+                    { "HttpStatusCode", 404 }, { "ContentType", "text/plain" }, { "Content", "" },
+                    { "RequestContext", got["Result"] }, { "RequestModule", got["OutNancyModule"] }
+                });
+                Assert.Equal(Tuple.Create(404, "text/plain", ""), await put);
+            }
+            finally
+            {
+                WorkflowRunner.Run(new StopHost(), new Dictionary<string, object> { { "HostInstance", host } });
+            }
+        }
+    }
+}
