@@ -20,13 +20,21 @@ namespace Tasks.Automation.Tests.HttpServer
 
     public class HttpServerTests
     {
-        private static string FreeUrl()
+        //a host on a free loopback port, started through StartHost
+        private static NancyHost StartedHost(out string url)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
-            return "http://127.0.0.1:" + port + "/";
+            var host = new NancyHost(new Uri(url));
+            Run(new StartHost(), host);
+            return host;
+        }
+
+        private static void Run(System.Activities.Activity hostActivity, NancyHost host)
+        {
+            WorkflowRunner.Run(hostActivity, new Dictionary<string, object> { { "HostInstance", host } });
         }
 
         //sends on a worker thread: the answer comes only once the flow responds
@@ -66,9 +74,8 @@ namespace Tasks.Automation.Tests.HttpServer
         [Fact]
         public async Task FlowAnswersAGetWithQueryAndBindsAPostedJsonBody()
         {
-            string url = FreeUrl();
-            var host = new NancyHost(new Uri(url));
-            WorkflowRunner.Run(new StartHost(), new Dictionary<string, object> { { "HostInstance", host } });
+            string url;
+            NancyHost host = StartedHost(out url);
             try
             {
                 var get = Send("GET", url + "Status/Check?name=build%201&mode=full");
@@ -98,7 +105,7 @@ namespace Tasks.Automation.Tests.HttpServer
             }
             finally
             {
-                WorkflowRunner.Run(new StopHost(), new Dictionary<string, object> { { "HostInstance", host } });
+                Run(new StopHost(), host);
             }
             Assert.ThrowsAny<WebException>(() => WebRequest.Create(url).GetResponse());
         }
@@ -106,9 +113,8 @@ namespace Tasks.Automation.Tests.HttpServer
         [Fact]
         public async Task OnlyPostBodiesAreReadAndAnEmptyContentAnswersWithTheStatusAlone()
         {
-            string url = FreeUrl();
-            var host = new NancyHost(new Uri(url));
-            WorkflowRunner.Run(new StartHost(), new Dictionary<string, object> { { "HostInstance", host } });
+            string url;
+            NancyHost host = StartedHost(out url);
             try
             {
                 var put = Send("PUT", url + "tags/3?id=seven", "{\"Comment\":\"second\",\"Id\":3}", "application/json");
@@ -133,7 +139,7 @@ namespace Tasks.Automation.Tests.HttpServer
             }
             finally
             {
-                WorkflowRunner.Run(new StopHost(), new Dictionary<string, object> { { "HostInstance", host } });
+                Run(new StopHost(), host);
             }
         }
     }
