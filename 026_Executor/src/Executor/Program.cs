@@ -6,10 +6,7 @@ using Tasks.Automation.Common;
 using System.Reflection;
 using System.IO;
 using NDesk.Options;
-using Tasks.Automation.Common.Models;
 using slack = Tasks.Automation.Slack;
-using Tasks.Automation.Common.Utilities;
-using Tasks.Automation.Common.Models.EntityModels;
 using Tasks.Automation.Common.Licensing;
 
 namespace Tasks.Automation.Executor
@@ -171,7 +168,7 @@ namespace Tasks.Automation.Executor
                     }
                     else
                     {
-                        f.ExecuteFlow();
+                        f.ExecuteFlow(true);
                     }
 
                 }
