@@ -69,8 +69,9 @@ namespace Tasks.Automation.Database
 
             if (entitySet != null)
             {                
-                OutEntitySetIEnumerable.Set(context, entitySet.ToList().AsEnumerable());
-                OutEntitySet.Set(context, entitySet.ToList());
+                List<U> entities = entitySet.ToList();
+                OutEntitySetIEnumerable.Set(context, entities.AsEnumerable());
+                OutEntitySet.Set(context, entities);
             }
         }
 

@@ -64,6 +64,9 @@ namespace Tasks.Automation.Database
                 StringBuilder sb = null;
                 bool ext_record = false;
                 int extIndex = -1;
+                for (int index = 0; index < dataReader.FieldCount; index++)
+                    if (String.Equals(dataReader.GetName(index), "extensiondata", StringComparison.OrdinalIgnoreCase))
+                        extIndex = index;
                 if (includeHeaderAsFirstRow)
                 {
                     sb = new StringBuilder();

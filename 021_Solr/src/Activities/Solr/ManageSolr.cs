@@ -300,7 +300,7 @@ namespace Tasks.Automation.Solr
 
         [Category("Output Properties")]
         [RequiredArgument]
-        public OutArgument<string> Operator { get; set; }
+        public InArgument<string> Operator { get; set; }
 
         [RequiredArgument]
         public OutArgument<AbstractSolrQuery> ResultQuery { get; set; }
@@ -523,6 +523,10 @@ namespace Tasks.Automation.Solr
             if(IsQuoted.Get(context))
             {
                 result.Quoted = true;
+            }
+            else
+            {
+                result.Quoted = false;
             }
 
             OutQuery.Set(context, result);
