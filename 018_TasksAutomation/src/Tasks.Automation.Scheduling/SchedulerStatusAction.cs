@@ -22,7 +22,7 @@ namespace Tasks.Automation.Scheduling
                 var groupName = Console.ReadLine();
 
                 var scheduler = CreateScheduler.JobsScheduler;
-                var jobKeys = scheduler.GetJobKeys(GroupMatcher<JobKey>.GroupStartsWith(groupName)).ToList();
+                var jobKeys = scheduler.GetJobKeys(GroupMatcher<JobKey>.GroupStartsWith(groupName)).GetAwaiter().GetResult().ToList();
                 int i = 0;
                 foreach (var jobKey in jobKeys)
                 {
@@ -37,7 +37,7 @@ namespace Tasks.Automation.Scheduling
                     
                     scheduler.GetJobDetail(key);
                     
-                    var triggers = scheduler.GetTriggersOfJob(key);
+                    var triggers = scheduler.GetTriggersOfJob(key).GetAwaiter().GetResult();
                     foreach (var trigger in triggers)
                     {
                         Console.WriteLine("------------------------------------");
@@ -56,7 +56,7 @@ namespace Tasks.Automation.Scheduling
                 Console.WriteLine("Please enter group name:");
                 var groupName = Console.ReadLine();
 
-                var jobKeys = CreateScheduler.JobsScheduler.GetJobKeys(GroupMatcher<JobKey>.GroupStartsWith(groupName)).ToList();
+                var jobKeys = CreateScheduler.JobsScheduler.GetJobKeys(GroupMatcher<JobKey>.GroupStartsWith(groupName)).GetAwaiter().GetResult().ToList();
                 Console.WriteLine("Jobs in group: {0}", groupName);
                 foreach (var jobKey in jobKeys)
                 {
@@ -68,7 +68,7 @@ namespace Tasks.Automation.Scheduling
         {
             if (CreateScheduler.JobsScheduler != null)
             {
-                foreach (var group in CreateScheduler.JobsScheduler.GetJobGroupNames())
+                foreach (var group in CreateScheduler.JobsScheduler.GetJobGroupNames().GetAwaiter().GetResult())
 
                 {
                     Console.WriteLine(group);

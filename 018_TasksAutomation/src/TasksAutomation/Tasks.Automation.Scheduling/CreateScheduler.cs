@@ -27,14 +27,15 @@ namespace Tasks.Automation.Scheduling
             if (JobsScheduler == null || JobsScheduler.IsShutdown)
             {
                 ISchedulerFactory sf = new StdSchedulerFactory();
-                JobsScheduler = sf.GetScheduler();
+                JobsScheduler = sf.GetScheduler().GetAwaiter().GetResult();
                 var listener = new SchedulingListener();
                 JobsScheduler.ListenerManager.AddJobListener(listener, GroupMatcher<JobKey>.AnyGroup());
-                JobsScheduler.Start();
+                JobsScheduler.ListenerManager.AddTriggerListener(listener, GroupMatcher<TriggerKey>.AnyGroup());
+                JobsScheduler.Start().GetAwaiter().GetResult();
             }
             else if (!JobsScheduler.IsStarted)
             {
-                JobsScheduler.Start();
+                JobsScheduler.Start().GetAwaiter().GetResult();
             }
 
             Scheduler.Set(context, JobsScheduler);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Quartz;
@@ -78,7 +79,7 @@ namespace Tasks.Automation.Scheduling
             return new ActivityHelper().GetActivity(flowPath);
         }
 
-        public void Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
             var flph = context.JobDetail.JobDataMap["FlowPath"].ToString();
             var logDir = context.JobDetail.JobDataMap["LogDirectory"].ToString();
@@ -133,12 +134,12 @@ namespace Tasks.Automation.Scheduling
                     foreach (var job in childJobs)
                     {
 
-                        context.Scheduler.DeleteJob(job.Key);
+                        context.Scheduler.DeleteJob(job.Key).GetAwaiter().GetResult();
                         ITrigger trigger = null;
                         if (context.Scheduler.CheckExists(
-                            new TriggerKey("VIPTrigger_" + job.Key.Name, job.Key.Group)))
+                            new TriggerKey("VIPTrigger_" + job.Key.Name, job.Key.Group)).GetAwaiter().GetResult())
                         {
-                            trigger = context.Scheduler.GetTrigger(new TriggerKey("VIPTrigger_" + job.Key.Name, job.Key.Group));
+                            trigger = context.Scheduler.GetTrigger(new TriggerKey("VIPTrigger_" + job.Key.Name, job.Key.Group)).GetAwaiter().GetResult();
                         }
                         else
                         {
@@ -200,7 +201,7 @@ namespace Tasks.Automation.Scheduling
                             job.JobDataMap.Add("FlowArguments", childJobArguments);
                         }
 
-                        context.Scheduler.ScheduleJob(job, trigger);
+                        context.Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
                     }
 
                 }
@@ -257,7 +258,7 @@ namespace Tasks.Automation.Scheduling
             Job.JobDataMap.Add("NextJobs", ChildJobs.Get(context));
             Job.JobDataMap.Add("PassInputArguments", PassInputArguments.Get(context));
             Job.JobDataMap.Add("PassOutputArguments", PassOutputArguments.Get(context));
-            Job.JobDataMap.Add("Dispatcher", System.Windows.Application.Current.Dispatcher);
+            Job.JobDataMap.Add("Dispatcher", Dispatcher.CurrentDispatcher);
 
             ITrigger trigger = null;
             if (!String.IsNullOrEmpty(CronExpression.Get(context)))
@@ -277,11 +278,11 @@ namespace Tasks.Automation.Scheduling
 
             if (trigger != null)
             {
-                Scheduler.Get(context).ScheduleJob(Job, trigger);
+                Scheduler.Get(context).ScheduleJob(Job, trigger).GetAwaiter().GetResult();
             }
             else
             {
-                Scheduler.Get(context).AddJob(Job, true, true);
+                Scheduler.Get(context).AddJob(Job, true, true).GetAwaiter().GetResult();
             }
 
            

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using Quartz;
 using Quartz.Impl.Matchers;
 using Tasks.Automation.Common;
@@ -17,33 +19,33 @@ namespace Tasks.Automation.Scheduling
                 return "VIP Job Scheduling Listener";
             }
         }
-        public void JobExecutionVetoed(IJobExecutionContext context)
+        public async Task JobExecutionVetoed(IJobExecutionContext context, CancellationToken cancellationToken)
         {
         }
 
-        public void JobToBeExecuted(IJobExecutionContext context)
+        public async Task JobToBeExecuted(IJobExecutionContext context, CancellationToken cancellationToken)
         {
         }
 
-        public void JobWasExecuted(IJobExecutionContext context, JobExecutionException jobException)
+        public async Task JobWasExecuted(IJobExecutionContext context, JobExecutionException jobException, CancellationToken cancellationToken)
         {
             Logger.LogMessageToMainLog("Job executed - " + context.JobDetail.Key.Name + context.JobDetail.Key.Group, LoggingMode.Independent);
         }
 
-        public void TriggerComplete(ITrigger trigger, IJobExecutionContext context, SchedulerInstruction triggerInstructionCode)
+        public async Task TriggerComplete(ITrigger trigger, IJobExecutionContext context, SchedulerInstruction triggerInstructionCode, CancellationToken cancellationToken)
         {
         }
 
-        public void TriggerFired(ITrigger trigger, IJobExecutionContext context)
+        public async Task TriggerFired(ITrigger trigger, IJobExecutionContext context, CancellationToken cancellationToken)
         {
         }
 
-        public void TriggerMisfired(ITrigger trigger)
+        public async Task TriggerMisfired(ITrigger trigger, CancellationToken cancellationToken)
         {
             Logger.LogMessageToMainLog("Trigger misfired - " + trigger.Key.Name + trigger.Key.Group, LoggingMode.Independent);
         }
 
-        public bool VetoJobExecution(ITrigger trigger, IJobExecutionContext context)
+        public async Task<bool> VetoJobExecution(ITrigger trigger, IJobExecutionContext context, CancellationToken cancellationToken)
         {
             return false;
         }
