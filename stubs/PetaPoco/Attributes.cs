@@ -26,29 +26,18 @@ namespace PetaPoco
     [AttributeUsage(AttributeTargets.Property)]
     public class ColumnAttribute : Attribute
     {
-        public ColumnAttribute() { }
-        public ColumnAttribute(string name) { Name = name; }
-        public string Name { get; set; }
     }
 
     public class TableInfo
     {
-        public string TableName { get; set; }
-        public string PrimaryKey { get; set; }
-        public bool AutoIncrement { get; set; }
     }
 
     public class ColumnInfo
     {
-        public string ColumnName { get; set; }
     }
 
     public struct SQLParts
     {
-        public string Sql;
-        public string SqlCount;
-        public string SqlSelectRemoved;
-        public string SqlOrderBy;
     }
 
     public class Sql

@@ -82,9 +82,8 @@ namespace PetaPoco
                 bool explicitColumns = type.GetCustomAttribute<ExplicitColumnsAttribute>() != null;
                 foreach (var prop in type.GetProperties())
                 {
-                    var column = prop.GetCustomAttribute<ColumnAttribute>();
-                    if (column != null || !explicitColumns)
-                        pd.Columns[column != null && column.Name != null ? column.Name : prop.Name] = prop;
+                    if (!explicitColumns || prop.GetCustomAttribute<ColumnAttribute>() != null)
+                        pd.Columns[prop.Name] = prop;
                 }
                 for (var t = type; t != null && pd.OnLoaded == null; t = t.BaseType)
                     pd.OnLoaded = t.GetMethod("OnLoaded", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);

@@ -13,7 +13,6 @@ namespace SolrNet.Attributes
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class SolrFieldAttribute : Attribute
     {
-        public SolrFieldAttribute() { }
         public SolrFieldAttribute(string fieldName) { FieldName = fieldName; }
         public string FieldName { get; set; }
     }
@@ -21,7 +20,6 @@ namespace SolrNet.Attributes
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class SolrUniqueKeyAttribute : SolrFieldAttribute
     {
-        public SolrUniqueKeyAttribute() { }
         public SolrUniqueKeyAttribute(string fieldName) : base(fieldName) { }
     }
 }
@@ -33,7 +31,7 @@ namespace SolrNet
         static string Name(PropertyInfo p)
         {
             var attribute = p.GetCustomAttribute<SolrFieldAttribute>();
-            return attribute == null ? null : attribute.FieldName ?? p.Name;
+            return attribute == null ? null : attribute.FieldName;
         }
 
         static PropertyInfo Property(Type type, string field)

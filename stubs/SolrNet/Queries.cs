@@ -23,7 +23,6 @@ namespace SolrNet
         public static AbstractSolrQuery operator |(AbstractSolrQuery a, AbstractSolrQuery b) { return new SolrMultipleCriteriaQuery(new[] { a, b }, "OR"); }
         public static AbstractSolrQuery operator +(AbstractSolrQuery a, AbstractSolrQuery b) { return new SolrMultipleCriteriaQuery(new[] { a, b }, "OR"); }
         public static AbstractSolrQuery operator -(AbstractSolrQuery a, AbstractSolrQuery b) { return new SolrMultipleCriteriaQuery(new[] { a, b.Not() }, "AND"); }
-        public static AbstractSolrQuery operator !(AbstractSolrQuery a) { return a.Not(); }
         public static bool operator false(AbstractSolrQuery a) { return false; }
         public static bool operator true(AbstractSolrQuery a) { return false; }
     }
@@ -127,8 +126,6 @@ namespace SolrNet
         readonly string query;
 
         public SolrQuery(string query) { this.query = query; }
-
-        public string Query { get { return query; } }
 
         internal override bool Matches(object doc)
         {

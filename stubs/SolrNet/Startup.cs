@@ -23,7 +23,6 @@ namespace SolrNet
 
     public class SolrQueryResults<T> : List<T>
     {
-        public int NumFound { get; set; }
     }
 
     public enum Order { ASC, DESC }
@@ -143,7 +142,7 @@ namespace SolrNet
                 var sorted = sort.Order == Order.ASC ? found.OrderBy(key, Comparer<object>.Create(compare)) : found.OrderByDescending(key, Comparer<object>.Create(compare));
                 found = sorted.ToList();
             }
-            var results = new SolrQueryResults<T> { NumFound = found.Count };
+            var results = new SolrQueryResults<T>();
             results.AddRange(options.Fields == null || options.Fields.Count == 0 || options.Fields.Contains("*") ? found : found.Select(d => Fields.Project(d, options.Fields)));
             return results;
         }
