@@ -36,7 +36,7 @@ namespace Tasks.Automation.ImageProcessor
             {
                 OutImageFactory.Set(context, ImageFactory.Get(context).Flip(true, false));
             }
-            else
+            else if (FlipHorizontal)
             {
                 OutImageFactory.Set(context, ImageFactory.Get(context).Flip(false, false));
             }

@@ -44,7 +44,7 @@ namespace Tasks.Automation.ImageProcessor
         {
             ImageLayer Layer = new ImageLayer();
             Layer.Image = new Bitmap(OverlayImagePath.Get(context));
-            Layer.Opacity = Opacity.Get(context);
+            Layer.Opacity = Opacity.Get(context) > 0 ? Opacity.Get(context) : Layer.Opacity;
             if ((OverlayWidth.Get(context) != null) && (OverlayHeight.Get(context) != null))
             {
                 Layer.Size = new Size(OverlayWidth.Get(context).GetValueOrDefault(), OverlayHeight.Get(context).GetValueOrDefault());

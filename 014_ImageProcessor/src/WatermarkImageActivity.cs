@@ -67,7 +67,7 @@ namespace Tasks.Automation.ImageProcessor
             {
                 Layer.FontSize = FontSize.Get(context);
             }
-            Layer.Opacity = WatermarkOpacity.Get(context);
+            Layer.Opacity = WatermarkOpacity.Get(context) > 0 ? WatermarkOpacity.Get(context) : Layer.Opacity;
             Layer.Text = WatermarkText.Get(context);
 
             OutImageFactory.Set(context, ImageFactory.Get(context).Watermark(Layer));

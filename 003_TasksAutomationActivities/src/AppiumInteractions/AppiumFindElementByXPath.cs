@@ -68,7 +68,7 @@ namespace Tasks.Automation.Activities
 
             if (driver != null)
             {
-                var element = ((RemoteWebDriver)(driver as AppiumDriver)).FindElementByXPath(xpath);
+                var element = ((RemoteWebDriver)driver).FindElementByXPath(xpath);
                 OutElement.Set(context, element);
             }
             else

@@ -68,7 +68,7 @@ namespace Tasks.Automation.Activities
 
             if (driver != null)
             {
-                var element = ((RemoteWebDriver)(driver as AppiumDriver)).FindElementById(elementId);
+                var element = ((RemoteWebDriver)driver).FindElementById(elementId);
 
                 if (element != null)
                 {

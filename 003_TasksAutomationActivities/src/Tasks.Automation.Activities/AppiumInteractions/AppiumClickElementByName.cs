@@ -62,7 +62,7 @@ namespace Tasks.Automation.Activities
 
             if (driver != null)
             {
-                ((RemoteWebDriver)(driver as AppiumDriver)).FindElementByName(elementName).Click();
+                ((RemoteWebDriver)driver).FindElementByName(elementName).Click();
             }
             else
             {

@@ -68,7 +68,7 @@ namespace Tasks.Automation.Activities
 
             if (driver != null)
             {
-                var element = ((RemoteWebDriver)(driver as AppiumDriver)).FindElementByName(elementName);
+                var element = ((RemoteWebDriver)driver).FindElementByName(elementName);
                 OutElement.Set(context, element);
             }
             else

@@ -134,7 +134,7 @@ namespace Tasks.Automation.Activities
             }
             if (implicitTimeoutSecs > 0)
             {
-                driver.Manage().Timeouts().ImplicitlyWait(new TimeSpan(0, 0, implicitTimeoutSecs));
+                driver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 0, implicitTimeoutSecs);
             }
             
             OutTestDriver.Set(context, driver);

@@ -43,6 +43,7 @@ namespace Tasks.Automation.Activities
         {
             var driver = Driver.Get(context);
             var filePath = FilePath.Get(context);
+            ((ITakesScreenshot)driver).GetScreenshot().SaveAsFile(filePath);
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace Tasks.Automation.Activities
         public override void ExecuteActivity(NativeActivityContext context)
         {
             // Inputs
-            var driver = Driver.Get(context) as AppiumDriver;
+            var driver = CurrentDriver as AppiumDriver;
             var element = Element.Get(context);
 
             var action = new TouchAction(driver);
