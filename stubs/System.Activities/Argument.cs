@@ -70,7 +70,12 @@ namespace System.Activities
 
         public object Get(ActivityContext context)
         {
-            return context.Instance.Values.TryGetValue(this, out object value) ? value : DefaultValue;
+            if (context.Instance.Values.TryGetValue(this, out object value))
+            {
+                return value;
+            }
+            // an out argument bound to a location reads that location, as WF aliases it
+            return Direction != ArgumentDirection.In && Expression is ILocationReference reference ? reference.GetLocation(context.Instance.Environment).Value : DefaultValue;
         }
 
         public T Get<T>(ActivityContext context)
