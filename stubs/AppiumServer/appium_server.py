@@ -7,7 +7,6 @@ the UI tree, found elements, typed text, the counter that taps and clicks change
 Usage: python3 appium_server.py [PORT]   (0 = a free port; the bound port is printed on the first line)
 """
 import base64
-import copy
 import json
 import re
 import struct
@@ -29,8 +28,8 @@ sessions = {}
 
 
 class Session:
-    def __init__(self, caps):
-        self.caps, self.tree, self.elements, self.gestures, self.pressed = caps, ET.fromstring(APP), {}, [], None
+    def __init__(self):
+        self.tree, self.elements, self.gestures, self.pressed = ET.fromstring(APP), {}, [], None
 
     def find(self, using, value):
         if using == "xpath":
@@ -113,7 +112,7 @@ def route(method, path, body):
     if parts == ["session"] and method == "POST":
         caps = body.get("desiredCapabilities") or {}
         sid = str(uuid.uuid4())
-        sessions[sid] = Session(caps)
+        sessions[sid] = Session()
         return sid, caps
     if len(parts) < 2 or parts[1] not in sessions:
         raise WireError(6, "A session is either terminated or not started")
@@ -147,8 +146,6 @@ def route(method, path, body):
             element.set("text", element.get("text") + text_of(body.get("value", body.get("text", ""))))
         elif command == "text":
             return sid, element.get("text")
-        elif command == "name":
-            return sid, element.tag
         else:
             raise WireError(9, "Unknown command " + path)
         return sid, None
