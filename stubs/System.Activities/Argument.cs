@@ -217,7 +217,6 @@ namespace System.Activities
         public T Value { get; set; }
     }
 
-    [TypeConverter(typeof(ArgumentValueConverter))]
     public abstract class Variable
     {
         internal Variable() { }
@@ -227,6 +226,7 @@ namespace System.Activities
         public abstract Type Type { get; }
 
         [DefaultValue(null)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ActivityWithResult Default { get; set; }
 
         public VariableModifiers Modifiers { get; set; }
