@@ -71,8 +71,8 @@ namespace Tasks.Automation.Tests.Images
 
         private static void Near(Color expected, Color actual, int tolerance = 8)
         {
-            Assert.True(Math.Abs(expected.R - actual.R) <= tolerance && Math.Abs(expected.G - actual.G) <= tolerance
-                && Math.Abs(expected.B - actual.B) <= tolerance && Math.Abs(expected.A - actual.A) <= tolerance, "expected " + expected + ", got " + actual);
+            Assert.True(System.Math.Abs(expected.R - actual.R) <= tolerance && System.Math.Abs(expected.G - actual.G) <= tolerance
+                && System.Math.Abs(expected.B - actual.B) <= tolerance && System.Math.Abs(expected.A - actual.A) <= tolerance, "expected " + expected + ", got " + actual);
         }
 
         [Fact]
@@ -204,7 +204,7 @@ namespace Tasks.Automation.Tests.Images
                 var brightest = 0;
                 for (int x = 0; x < 120; x++)
                 {
-                    brightest = Math.Max(brightest, marked.GetPixel(x, 20).R);
+                    brightest = System.Math.Max(brightest, marked.GetPixel(x, 20).R);
                 }
                 Assert.True(brightest > 200, font);
             }
