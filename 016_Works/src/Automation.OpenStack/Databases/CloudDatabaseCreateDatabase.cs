@@ -20,6 +20,9 @@ namespace Tasks.Automation.OpenStack
         public InArgument<string> DatabaseInstanceId { get; set; }
 
         [RequiredArgument]
+        public InArgument<string> DatabaseName { get; set; }
+
+        [RequiredArgument]
         public InArgument<string> CharacterSet { get; set; }
 
         [RequiredArgument]
@@ -41,11 +44,11 @@ namespace Tasks.Automation.OpenStack
 
             if (!String.IsNullOrEmpty(CharacterSet.Get(context)) && !String.IsNullOrEmpty(Collation.Get(context)))
             {
-                databaseConfiguration = new DatabaseConfiguration(new DatabaseName(DatabaseInstanceId.Get(context)), CharacterSet.Get(context), Collation.Get(context));
+                databaseConfiguration = new DatabaseConfiguration(new DatabaseName(DatabaseName.Get(context)), CharacterSet.Get(context), Collation.Get(context));
             }
             else
             {
-                databaseConfiguration = new DatabaseConfiguration(new DatabaseName(DatabaseInstanceId.Get(context)));
+                databaseConfiguration = new DatabaseConfiguration(new DatabaseName(DatabaseName.Get(context)));
             }
 
             Task task = provider.CreateDatabaseAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), 

@@ -78,7 +78,7 @@ namespace Tasks.Automation.OpenStack
                 Personalities.Get(context),
                 AttachToServiceNetwork.Get(context),
                 AttachToPublicNetwork.Get(context),
-                HelperFunctions.GetList(CommaSeparatedNetworks.Get(context),",",true),
+                string.IsNullOrEmpty(CommaSeparatedNetworks.Get(context)) ? null : HelperFunctions.GetList(CommaSeparatedNetworks.Get(context),",",true),
                 Region.Get(context),
                 CloudIdentityToUse.Get(context));
 

@@ -20,7 +20,7 @@ namespace Tasks.Automation.OpenStack
         public InArgument<string> Region { get; set; }
         public InArgument<CloudIdentity> CloudIdentityToUse { get; set; }
 
-        public OutArgument<NewServer> OutVirtualInterface { get; set; }
+        public OutArgument<VirtualInterface> OutVirtualInterface { get; set; }
 
         public override void ExecuteActivity(NativeActivityContext context)
         {

@@ -9,6 +9,7 @@ using net.openstack.Providers.Rackspace;
 
 
 using System.Collections.Generic;
+using System.Linq;
 
 using net.openstack.Core.Domain.Mapping;
 using net.openstack.Core.Providers;
@@ -40,7 +41,7 @@ namespace Tasks.Automation.OpenStack
             string itemKeyValues = CommaSeparatedItemKeyValues.Get(context);
             string headerKeyValues = CommaSeparatedHeaderKeyValues.Get(context);
 
-            Dictionary<string, string> itemValues = Tasks.Automation.Common.HelperFunctions.GetDictionary(itemKeyValues, ",", "=");
+            var itemValues = HelperFunctions.GetList(itemKeyValues, ",", true).Select(x => x.Split('=')).Select(x => new KeyValuePair<string, string>(x[0], x[1]));
             Dictionary<string, string> headerValues = null;
 
             if (!string.IsNullOrEmpty(headerKeyValues))
