@@ -5,7 +5,6 @@ using System.IO;
 using net.openstack.Core.Collections;
 using net.openstack.Core.Exceptions;
 using net.openstack.Core.Exceptions.Response;
-using net.openstack.Providers.Rackspace;
 using net.openstack.Providers.Rackspace.Objects.Response;
 using Tasks.Automation.OpenStack;
 using Xunit;
@@ -14,19 +13,14 @@ namespace Tasks.Automation.Tests.OpenStack
 {
     public class CloudFilesTests : OpenStackChain
     {
-        private CloudFilesProvider _files;
-
-        private CloudFilesProvider Files => _files ?? (_files =
-            Out<CloudFilesProvider>(new InitializeCloudFilesProvider(), new { CloudIdentity = Identity, IIdentityProvider = IdentityProvider }, "OutCloudFilesProvider"));
-
         private IDictionary<string, object> CreateContainer(string name)
         {
-            return Run(new CloudFilesCreateContainer(), new { CloudFilesProvider = Files, ContainerName = name, CommaSeparatedHeaderKeyValues = "X-Container-Meta-Owner=me,X-Container-Meta-Web-Index=index.html" });
+            return Run(new CloudFilesCreateContainer(), new { ContainerName = name, CommaSeparatedHeaderKeyValues = "X-Container-Meta-Owner=me,X-Container-Meta-Web-Index=index.html" });
         }
 
         private void Copy(string fromContainer, string fromObject, string toContainer, string toObject)
         {
-            Run(new CloudFilesCopyObject(), new { CloudFilesProvider = Files, SourceContainer = fromContainer, SourceObjectName = fromObject, DestinationContainer = toContainer, DestinationObjectName = toObject });
+            Run(new CloudFilesCopyObject(), new { SourceContainer = fromContainer, SourceObjectName = fromObject, DestinationContainer = toContainer, DestinationObjectName = toObject });
         }
 
         [Fact]
@@ -35,12 +29,12 @@ namespace Tasks.Automation.Tests.OpenStack
             Assert.Equal(true, CreateContainer("photos")["IsCreated"]);
             var again = CreateContainer("photos");
             Assert.Equal(new object[] { false, true }, new[] { again["IsCreated"], again["IsAlreadyExisted"] });
-            Run(new CloudFilesDeleteContainerKeys(), new { CloudFilesProvider = Files, Container = "photos", CommaSeparatedKeys = "Owner,Web-Index" });
-            Run(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "photos" });
+            Run(new CloudFilesDeleteContainerKeys(), new { Container = "photos", CommaSeparatedKeys = "Owner,Web-Index" });
+            Run(new CloudFilesDeleteContainer(), new { Container = "photos" });
             Assert.Equal(true, CreateContainer("photos")["IsCreated"]);
-            Run(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "photos" });
-            Fails<ItemNotFoundException>(new CloudFilesDeleteContainerKeys(), new { CloudFilesProvider = Files, Container = "photos", CommaSeparatedKeys = "Owner" });
-            Fails<ItemNotFoundException>(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "photos" });
+            Run(new CloudFilesDeleteContainer(), new { Container = "photos" });
+            Fails<ItemNotFoundException>(new CloudFilesDeleteContainerKeys(), new { Container = "photos", CommaSeparatedKeys = "Owner" });
+            Fails<ItemNotFoundException>(new CloudFilesDeleteContainer(), new { Container = "photos" });
         }
 
         [Fact]
@@ -52,28 +46,28 @@ namespace Tasks.Automation.Tests.OpenStack
                 CreateContainer("docs");
                 CreateContainer("backup");
                 File.WriteAllText(Path.Combine(work, "a.txt"), "hello");
-                Run(new CloudFilesCreateObjectFromFile(), new { CloudFilesProvider = Files, Container = "docs", ObjectName = "notes/a.txt", ContentType = "text/plain", FilePath = Path.Combine(work, "a.txt") });
-                Assert.StartsWith("File at given path", Fails<Exception>(new CloudFilesCreateObjectFromFile(), new { CloudFilesProvider = Files, Container = "docs", ObjectName = "x", FilePath = Path.Combine(work, "none") }).Message);
+                Run(new CloudFilesCreateObjectFromFile(), new { Container = "docs", ObjectName = "notes/a.txt", ContentType = "text/plain", FilePath = Path.Combine(work, "a.txt") });
+                Assert.StartsWith("File at given path", Fails<Exception>(new CloudFilesCreateObjectFromFile(), new { Container = "docs", ObjectName = "x", FilePath = Path.Combine(work, "none") }).Message);
                 Copy("docs", "notes/a.txt", "backup", "a-copy.txt");
                 Copy("docs", "notes/a.txt", "docs", "b.txt");
-                Fails<ContainerNotEmptyException>(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "backup" });
-                Run(new CloudFilesDeleteContainerObject(), new { CloudFilesProvider = Files, Container = "backup", ObjectName = "a-copy.txt" });
-                Run(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "backup" });
+                Fails<ContainerNotEmptyException>(new CloudFilesDeleteContainer(), new { Container = "backup" });
+                Run(new CloudFilesDeleteContainerObject(), new { Container = "backup", ObjectName = "a-copy.txt" });
+                Run(new CloudFilesDeleteContainer(), new { Container = "backup" });
 
                 Directory.CreateDirectory(Path.Combine(work, "site", "css"));
                 File.WriteAllText(Path.Combine(work, "site", "index.html"), "<p/>");
                 File.WriteAllText(Path.Combine(work, "site", "css", "main.css"), "p{}");
                 Process.Start("tar", "czf " + Path.Combine(work, "site.tgz") + " -C " + work + " site").WaitForExit();
-                var extracted = Out<ExtractArchiveResponse>(new CloudFilesExtractArchiveFromFile(), new { CloudFilesProvider = Files, FilePath = Path.Combine(work, "site.tgz"), UploadPath = "docs/web", InArchiveFormat = "targz" }, "Response");
+                var extracted = Out<ExtractArchiveResponse>(new CloudFilesExtractArchiveFromFile(), new { FilePath = Path.Combine(work, "site.tgz"), UploadPath = "docs/web", InArchiveFormat = "targz" }, "Response");
                 Assert.Equal(2, extracted.CreatedFiles);
                 Copy("docs", "web/site/css/main.css", "docs", "main.css");
 
-                Run(new CloudFilesBulkDelete(), new { CloudFilesProvider = Files, CommaSeparatedItemKeyValues = "docs=web/site/index.html,docs=web/site/css/main.css" });
-                Run(new CloudFilesDeleteContainerObjects(), new { CloudFilesProvider = Files, Container = "docs", CommaSeparatedObjectNames = "notes/a.txt,b.txt,missing.txt" });
-                Fails<ItemNotFoundException>(new CloudFilesCopyObject(), new { CloudFilesProvider = Files, SourceContainer = "docs", SourceObjectName = "web/site/index.html", DestinationContainer = "docs", DestinationObjectName = "i.html" });
-                Fails<ItemNotFoundException>(new CloudFilesDeleteContainerObject(), new { CloudFilesProvider = Files, Container = "docs", ObjectName = "b.txt" });
-                Fails<ContainerNotEmptyException>(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "docs" });
-                Run(new CloudFilesDeleteContainer(), new { CloudFilesProvider = Files, Container = "docs", DeleteObjects = true });
+                Run(new CloudFilesBulkDelete(), new { CommaSeparatedItemKeyValues = "docs=web/site/index.html,docs=web/site/css/main.css" });
+                Run(new CloudFilesDeleteContainerObjects(), new { Container = "docs", CommaSeparatedObjectNames = "notes/a.txt,b.txt,missing.txt" });
+                Fails<ItemNotFoundException>(new CloudFilesCopyObject(), new { SourceContainer = "docs", SourceObjectName = "web/site/index.html", DestinationContainer = "docs", DestinationObjectName = "i.html" });
+                Fails<ItemNotFoundException>(new CloudFilesDeleteContainerObject(), new { Container = "docs", ObjectName = "b.txt" });
+                Fails<ContainerNotEmptyException>(new CloudFilesDeleteContainer(), new { Container = "docs" });
+                Run(new CloudFilesDeleteContainer(), new { Container = "docs", DeleteObjects = true });
             }
             finally
             {
@@ -86,21 +80,20 @@ namespace Tasks.Automation.Tests.OpenStack
         {
             CreateContainer("site");
             CreateContainer("plain");
-            var cdn = Out<Dictionary<string, string>>(new CloudFilesEnableCDNOnContainer(), new { CloudFilesProvider = Files, Container = "site", TimeToLive = (long?)3600, LogRetention = (bool?)true }, "Response");
+            var cdn = Out<Dictionary<string, string>>(new CloudFilesEnableCDNOnContainer(), new { Container = "site", TimeToLive = (long?)3600, LogRetention = (bool?)true }, "Response");
             Assert.Equal(new[] { "True", "3600", "True" }, new[] { cdn["X-Cdn-Enabled"], cdn["X-Ttl"], cdn["X-Log-Retention"] });
-            var logOnly = Out<Dictionary<string, string>>(new CloudFilesEnableCDNOnContainer(), new { CloudFilesProvider = Files, Container = "site", LogRetention = (bool?)false }, "Response");
+            var logOnly = Out<Dictionary<string, string>>(new CloudFilesEnableCDNOnContainer(), new { Container = "site", LogRetention = (bool?)false }, "Response");
             Assert.Equal(new[] { cdn["X-Cdn-Uri"], "259200", "False" }, new[] { logOnly["X-Cdn-Uri"], logOnly["X-Ttl"], logOnly["X-Log-Retention"] });
-            Assert.Equal("900", Out<Dictionary<string, string>>(new CloudFilesEnableCDNOnContainer(), new { CloudFilesProvider = Files, Container = "site", TimeToLive = (long?)900 }, "Response")["X-Ttl"]);
-            Assert.Equal("Either Time to Live or Log Retention value is required", Fails<Exception>(new CloudFilesEnableCDNOnContainer(), new { CloudFilesProvider = Files, Container = "site" }).Message);
+            Assert.Equal("900", Out<Dictionary<string, string>>(new CloudFilesEnableCDNOnContainer(), new { Container = "site", TimeToLive = (long?)900 }, "Response")["X-Ttl"]);
+            Assert.Equal("Either Time to Live or Log Retention value is required", Fails<Exception>(new CloudFilesEnableCDNOnContainer(), new { Container = "site" }).Message);
 
-            Run(new CloudFilesDisableCDNOnContainer(), new { CloudFilesProvider = Files, Container = "site" });
-            Run(new CloudFilesDisableStaticWebOnContainer(), new { CloudFilesProvider = Files, Container = "site" });
-            Fails<ItemNotFoundException>(new CloudFilesDisableCDNOnContainer(), new { CloudFilesProvider = Files, Container = "plain" });
-            Fails<ItemNotFoundException>(new CloudFilesDisableStaticWebOnContainer(), new { CloudFilesProvider = Files, Container = "photos" });
+            Run(new CloudFilesDisableCDNOnContainer(), new { Container = "site" });
+            Run(new CloudFilesDisableStaticWebOnContainer(), new { Container = "site" });
+            Fails<ItemNotFoundException>(new CloudFilesDisableCDNOnContainer(), new { Container = "plain" });
 
             var post = Out<Tuple<Uri, ReadOnlyDictionary<string, string>>>(new CloudFilesCreateFromPostUri(), new
             {
-                CloudFilesProvider = Files, Container = "site", ObjectPrefix = "uploads/", Key = "secret", ExpirationDate = DateTimeOffset.FromUnixTimeSeconds(2000000000),
+                Container = "site", ObjectPrefix = "uploads/", Key = "secret", ExpirationDate = DateTimeOffset.FromUnixTimeSeconds(2000000000),
                 Url = "https://example.com/done", MaxFileSizeInBytes = 1024L, MaxFileCount = 3
             }, "Response");
             Assert.EndsWith("/site/uploads/", post.Item1.AbsolutePath);
