@@ -50,11 +50,12 @@ namespace net.openstack.Providers.Rackspace
         internal static T State<T>(CloudIdentity identity, string region, Func<string, T> create) where T : class
         {
             var key = SignIn(identity) + "/" + (string.IsNullOrEmpty(region) ? DefaultRegion : region.ToUpperInvariant());
+            var service = typeof(T).FullName + ":" + key;
             lock (States)
             {
                 object state;
-                if (!States.TryGetValue(typeof(T).Name + ":" + key, out state))
-                    States.Add(typeof(T).Name + ":" + key, state = create(key));
+                if (!States.TryGetValue(service, out state))
+                    States.Add(service, state = create(key));
                 return (T)state;
             }
         }

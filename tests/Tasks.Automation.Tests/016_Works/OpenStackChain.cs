@@ -58,7 +58,7 @@ namespace Tasks.Automation.Tests.OpenStack
             Out<CloudFilesProvider>(new InitializeCloudFilesProvider(), new { CloudIdentity = Identity, IIdentityProvider = IdentityProvider }, "OutCloudFilesProvider"));
 
         protected CloudDatabasesProvider Databases => _databases ?? (_databases =
-            Out<CloudDatabasesProvider>(new InitializeCloudDatabaseProvider(), new { CloudIdentity = Identity, IIdentityProvider = IdentityProvider, DefaultRegion = "ORD" }, "OutCloudDatabasesProvider"));
+            Out<CloudDatabasesProvider>(new InitializeCloudDatabaseProvider(), new { CloudIdentity = Identity, IIdentityProvider = IdentityProvider, DefaultRegion = "DFW" }, "OutCloudDatabasesProvider"));
 
         protected string ImageId(string name, string imageType = "base")
         {
