@@ -27,7 +27,7 @@ namespace Tasks.Automation.Tests.OpenStack
 
         private static IEnumerable<string> Names(IDictionary<string, object> page)
         {
-            return ((List<Database>)page["Databases"]).Select(d => d.Name.Value);
+            return ((List<net.openstack.Providers.Rackspace.Objects.Databases.Database>)page["Databases"]).Select(d => d.Name.Value);
         }
 
         [Fact]
