@@ -2,7 +2,11 @@
 // Mono hands a type converter no context, so a schema context gives each argument and expression type a converter that
 // knows its own type: "[name]" becomes a VB identifier expression, any other text a literal.
 using System.Activities.Expressions;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Globalization;
 using System.IO;
 using System.Xaml;
@@ -89,8 +93,33 @@ namespace System.Activities
         }
     }
 
+    // Mono's XamlSchemaContext fails on WindowsBase's namespace definitions, also when WindowsBase loads after the context
+    // has listed its namespaces, so each load gets a context over the assemblies loaded then, WindowsBase left out.
     internal class ActivityXamlSchemaContext : XamlSchemaContext
     {
+        private ActivityXamlSchemaContext(IEnumerable<Assembly> referenceAssemblies) : base(referenceAssemblies) { }
+
+        public static XamlSchemaContext Create()
+        {
+            return new ActivityXamlSchemaContext(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetName().Name != "WindowsBase").ToList());
+        }
+
+        // A clr-namespace type is resolved here, so that assemblies loaded after the context was made are found too.
+        protected override XamlType GetXamlType(string xamlNamespace, string name, params XamlType[] typeArguments)
+        {
+            Match clr = Regex.Match(xamlNamespace, @"^clr-namespace:([^;]*);assembly=(.+)$");
+            if (clr.Success)
+            {
+                int arity = typeArguments == null ? 0 : typeArguments.Length;
+                Type type = Assembly.Load(clr.Groups[2].Value).GetType(clr.Groups[1].Value + "." + name + (arity > 0 ? "`" + arity : ""));
+                if (type != null)
+                {
+                    return GetXamlType(arity > 0 ? type.MakeGenericType(typeArguments.Select(t => t.UnderlyingType).ToArray()) : type);
+                }
+            }
+            return base.GetXamlType(xamlNamespace, name, typeArguments);
+        }
+
         public override XamlType GetXamlType(Type type)
         {
             if (type.IsGenericType && !type.IsGenericTypeDefinition && (typeof(Argument).IsAssignableFrom(type) || type.GetGenericTypeDefinition() == typeof(Activity<>)))
@@ -131,7 +160,6 @@ namespace System.Activities.XamlIntegration
 {
     public static class ActivityXamlServices
     {
-        internal static readonly XamlSchemaContext SchemaContext = new ActivityXamlSchemaContext();
 
         public static Activity Load(TextReader textReader)
         {
@@ -148,7 +176,7 @@ namespace System.Activities.XamlIntegration
 
         internal static object LoadObject(TextReader textReader)
         {
-            using (var reader = new XamlXmlReader(textReader, SchemaContext))
+            using (var reader = new XamlXmlReader(textReader, ActivityXamlSchemaContext.Create()))
             {
                 return XamlServices.Load(reader);
             }

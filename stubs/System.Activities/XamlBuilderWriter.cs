@@ -32,7 +32,9 @@ namespace System.Activities.XamlIntegration
             this.inner = inner;
         }
 
-        public override XamlSchemaContext SchemaContext { get { return ActivityXamlServices.SchemaContext; } }
+        private readonly XamlSchemaContext schemaContext = ActivityXamlSchemaContext.Create();
+
+        public override XamlSchemaContext SchemaContext { get { return schemaContext; } }
 
         public override void WriteNamespace(NamespaceDeclaration namespaceDeclaration)
         {
