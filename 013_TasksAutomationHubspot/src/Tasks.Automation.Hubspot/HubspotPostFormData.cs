@@ -1,6 +1,7 @@
 using System;
 using System.Activities;
 using System.ComponentModel;
+using System.Configuration;
 using System.Diagnostics;
 using Tasks.Automation.Common;
 using Newtonsoft.Json;
@@ -106,7 +107,7 @@ namespace Tasks.Automation.Hubspot
 
         public bool Post_To_HubSpot_FormsAPI(int intPortalID, string strFormGUID, Dictionary<string, string> dictFormValues, string strHubSpotUTK, string strIpAddress, string strPageTitle, string strPageURL, ref string strMessage)
         {
-            string strURL = string.Format("https://forms.hubspot.com/uploads/form/v2/{0}/{1}", intPortalID, strFormGUID);
+            string strURL = string.Format((ConfigurationManager.AppSettings["HubSpotFormsURL"] ?? "https://forms.hubspot.com") + "/uploads/form/v2/{0}/{1}", intPortalID, strFormGUID);
 
             Dictionary<string, string> objHubSpotContext = new Dictionary<string, string>()
             {
@@ -144,6 +145,21 @@ namespace Tasks.Automation.Hubspot
                     strMessage = e.Message;
                     return false;
                 }
+            }
+
+            // Read HubSpot's answer; an error status comes as a WebException.
+            try
+            {
+                using (var objWebResponse = objWebRequest.GetResponse())
+                using (var streamReader = new StreamReader(objWebResponse.GetResponseStream()))
+                {
+                    strMessage = streamReader.ReadToEnd();
+                }
+            }
+            catch (WebException e)
+            {
+                strMessage = e.Response == null ? e.Message : new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
+                return false;
             }
 
             return true;

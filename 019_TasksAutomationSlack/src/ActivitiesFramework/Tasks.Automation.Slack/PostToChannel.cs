@@ -20,7 +20,7 @@ namespace Tasks.Automation.Slack
         private bool DiscardBotMessage;
         private bool DiscardSelfPostedMessage;
         private string sentMessage = string.Empty;
-        private ManualResetEvent messageEvent = new ManualResetEvent(false);
+        private AutoResetEvent messageEvent = new AutoResetEvent(false);
         private string event_ts = string.Empty;
 
         [RequiredArgument]
@@ -101,6 +101,7 @@ namespace Tasks.Automation.Slack
             }
             response.text = sentMessage;
             response.thread_ts = this.ParentThreadTS.Get(context);
+            event_ts = response.ts;
             this.OutPostedMessage.Set(context, response);
 
             if (WaitForResponse.Get(context))
@@ -135,7 +136,7 @@ namespace Tasks.Automation.Slack
 
             if (string.IsNullOrEmpty(response.bot_id) || (!this.DiscardBotMessage))
             {
-                if (!this.DiscardSelfPostedMessage || response.user_id != this.botId)
+                if (!this.DiscardSelfPostedMessage || (response.user ?? response.user_id) != this.botId)
                 {
                     if (response != null && (response.type == "message" || response.type == "file_shared"))
                     {
@@ -151,7 +152,6 @@ namespace Tasks.Automation.Slack
                                 responseFromSlack = response;
                                 IsMessageReceived = true;
                                 messageEvent.Set();
-                                messageEvent.Reset();
                             }
                             var botConnections = currentBot;
                             if (response != null && !string.IsNullOrEmpty(response.user) && botConnections != null)

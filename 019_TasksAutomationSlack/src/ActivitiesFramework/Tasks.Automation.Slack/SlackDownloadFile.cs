@@ -1,6 +1,7 @@
 using System.Activities;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -93,7 +94,7 @@ namespace Tasks.Automation.Slack
         public SlackFileObject DownloadFile(string slackKey, string fileId, string destinationDirectory)
         {
             HttpClient client = new HttpClient();            
-            string result = client.GetStringAsync(string.Format("https://slack.com/api/files.info?token={0}&file={1}", slackKey, fileId)).Result;
+            string result = client.GetStringAsync(string.Format((ConfigurationManager.AppSettings["SlackApiURL"] ?? "https://slack.com/api/") + "files.info?token={0}&file={1}", slackKey, fileId)).Result;
 
             SlackFileObject fileObject = null;
             if (!string.IsNullOrEmpty(result))

@@ -2,6 +2,7 @@ using MargieBot;
 using Newtonsoft.Json;
 using System;
 using System.Activities;
+using System.Web;
 using Tasks.Automation.Common;
 
 namespace Tasks.Automation.Slack
@@ -18,7 +19,7 @@ namespace Tasks.Automation.Slack
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var unescapedString = Uri.UnescapeDataString(this.EscapedString.Get(context));
+            var unescapedString = HttpUtility.UrlDecode(this.EscapedString.Get(context));
             if (unescapedString.StartsWith("payload="))
             {
                 unescapedString = unescapedString.Substring(8);

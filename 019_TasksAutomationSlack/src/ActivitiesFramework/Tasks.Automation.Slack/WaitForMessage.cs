@@ -12,7 +12,7 @@ namespace Tasks.Automation.Slack
     public class WaitForMessage : VIPNativeActivity
     {
         private Bot currentBot;
-        private ManualResetEvent messageEvent = new ManualResetEvent(false);
+        private AutoResetEvent messageEvent = new AutoResetEvent(false);
         private string ThreadTSToLookFor = string.Empty;
         private string MessageFromSlack = string.Empty;
         private string Identifier = string.Empty;
@@ -139,7 +139,6 @@ namespace Tasks.Automation.Slack
                                 _queueMessageResponse.Enqueue(responseFromSlack);
                             }
                             messageEvent.Set();
-                            messageEvent.Reset();
                         }
                     }
                 }

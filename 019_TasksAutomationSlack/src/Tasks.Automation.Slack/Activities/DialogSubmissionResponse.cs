@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace Tasks.Automation.Slack
 {
@@ -17,7 +18,9 @@ namespace Tasks.Automation.Slack
     /// </summary>
     public class User
     {
+        [JsonProperty("id")]
         public string user_id { get; set; }
+        [JsonProperty("name")]
         public string user_name { get; set; }
     }
 

@@ -23,7 +23,7 @@ namespace Tasks.Automation.Slack
         bool DiscardBotMessage;
         bool DiscardSelfPostedMessage;
         string sentMessage = string.Empty;
-        ManualResetEvent messageEvent = new ManualResetEvent(false);
+        AutoResetEvent messageEvent = new AutoResetEvent(false);
         string event_ts = string.Empty;
 
         MessageResponse responseFromSlack;
@@ -139,6 +139,12 @@ namespace Tasks.Automation.Slack
             DiscardBotMessage = DiscardBotMessages.Get(context);
             DiscardSelfPostedMessage = DiscardSelfPostedMessages.Get(context);
 
+            // Receive messages if WaitforResponse is true
+            if (WaitForResponse.Get(context))
+            {
+                currentBot.MessageReceived += Bot_MessageReceived;
+            }
+
             // Create Message to Post on Slack channel
             sentMessage = Message.Get(context);
             string responseFromSlackPostMessage = currentBot.Say(new BotMessage
@@ -167,12 +173,7 @@ namespace Tasks.Automation.Slack
             }           
             response.text = sentMessage;
             response.thread_ts = ParentThreadTS.Get(context);
-
-            // Receive messages if WaitforResponse is true
-            if (WaitForResponse.Get(context))
-            {
-                currentBot.MessageReceived += Bot_MessageReceived;
-            }
+            event_ts = response.ts;
 
             OutPostedMessage.Set(context, response);
 
@@ -220,7 +221,7 @@ namespace Tasks.Automation.Slack
             if(string.IsNullOrEmpty(response.bot_id) || DiscardBotMessage == false)
             {
                 // Discard self posted messages
-                if(DiscardSelfPostedMessage == false || (response.user_id != botId))
+                if(DiscardSelfPostedMessage == false || ((response.user ?? response.user_id) != botId))
                 {
                     if (response != null)
                     {
@@ -241,7 +242,6 @@ namespace Tasks.Automation.Slack
                                     MessageFromSlack = response.text;
                                     responseFromSlack = response;
                                     messageEvent.Set();
-                                    messageEvent.Reset();
                                 }
 
                                 if (response != null && !string.IsNullOrEmpty(response.user))

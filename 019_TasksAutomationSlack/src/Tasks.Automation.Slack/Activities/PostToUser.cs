@@ -24,7 +24,7 @@ namespace Tasks.Automation.Slack
         bool DiscardBotMessage;
         bool DiscardSelfPostedMessage;
         string sentMessage = string.Empty;
-        ManualResetEvent messageEvent = new ManualResetEvent(false);
+        AutoResetEvent messageEvent = new AutoResetEvent(false);
         string event_ts = string.Empty;
 
         /// <summary>
@@ -170,6 +170,7 @@ namespace Tasks.Automation.Slack
             }            
             response.text = sentMessage;
             response.thread_ts = ParentThreadTS.Get(context);
+            event_ts = response.ts;
 
             OutPostedMessage.Set(context, response);
 
@@ -216,7 +217,7 @@ namespace Tasks.Automation.Slack
             if(string.IsNullOrEmpty(response.bot_id) || DiscardBotMessage == false)
             {
                 // Discard self posted messages
-                if(DiscardSelfPostedMessage == false || (response.user_id != botId))
+                if(DiscardSelfPostedMessage == false || ((response.user ?? response.user_id) != botId))
                 {
                     if (response != null)
                     {
@@ -237,7 +238,6 @@ namespace Tasks.Automation.Slack
                                     MessageFromSlack = response.text;
                                     responseFromSlack = response;
                                     messageEvent.Set();
-                                    messageEvent.Reset();
                                 }
 
                                 if (response != null && !string.IsNullOrEmpty(response.user))

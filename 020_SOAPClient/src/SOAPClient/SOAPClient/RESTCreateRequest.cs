@@ -27,7 +27,7 @@ namespace Tasks.Automation.SOAPClient
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            string methodStr = Method.Get(context);
+            string methodStr = Method.Get(context)?.ToUpperInvariant();
 
             if ((
                     methodStr == "DELETE" ||

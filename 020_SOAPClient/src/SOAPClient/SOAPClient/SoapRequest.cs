@@ -80,7 +80,8 @@ namespace Tasks.Automation.SOAPClient
 
             foreach (var header in headers)
             {
-                http.Headers.Add(header);
+                // a bare action URL is the SOAPAction header's value
+                http.Headers.Add(header.TrimStart('"').StartsWith("http", System.StringComparison.OrdinalIgnoreCase) ? "SOAPAction: " + header : header);
             }
 
             http.Timeout = int.MaxValue;
