@@ -19,6 +19,7 @@ namespace MargieBot
         private readonly Dictionary<string, string> users = new Dictionary<string, string>();
         private readonly Dictionary<string, string> botIds = new Dictionary<string, string>();
         private readonly Dictionary<string, string> directMessages = new Dictionary<string, string>();
+        private readonly Dictionary<string, string[]> directMessageMembers = new Dictionary<string, string[]>();
         private readonly List<string> messages = new List<string>();
         private readonly List<Bot> bots = new List<Bot>();
         private int lastId;
@@ -75,7 +76,7 @@ namespace MargieBot
         }
 
         /// <summary>
-        /// Posts a message as the user into a channel, or into the direct messages with another user (by user ID).
+        /// Posts a message as the user into a channel or direct-message conversation, or to another user by user ID.
         /// Returns its ts.
         /// </summary>
         public string Post(string userId, string channelOrUserId, string text, string threadTs = null)
@@ -159,8 +160,14 @@ namespace MargieBot
                     if (!directMessages.TryGetValue(pair, out channel))
                     {
                         channel = directMessages[pair] = NewId("D");
+                        directMessageMembers[channel] = new[] { userId, channelOrUserId };
                     }
-                    audience = bots.Where(b => b.UserID == userId || b.UserID == channelOrUserId);
+                    audience = bots.Where(b => directMessageMembers[channel].Contains(b.UserID));
+                }
+                else if (directMessageMembers.ContainsKey(channelOrUserId))
+                {
+                    channel = channelOrUserId;
+                    audience = bots.Where(b => directMessageMembers[channel].Contains(b.UserID));
                 }
                 else
                 {
