@@ -40,9 +40,9 @@ namespace Tasks.Automation.Tests.Slack
                 {
                     Task.Run(() =>
                     {
-                        Thread.Sleep(300);
                         foreach (var reply in replies)
                         {
+                            Thread.Sleep(300);
                             workspace.Post(reply.Item1, message.channel, reply.Item2, message.ts);
                         }
                     });
@@ -67,7 +67,7 @@ namespace Tasks.Automation.Tests.Slack
             var slackBot = (Bot)WorkflowRunner.Run(new BotConnect(), new Dictionary<string, object> { { "Token", token } })["OutSlackBot"];
 
             var asked = WorkflowRunner.Run(new PostToChannel(), Inputs(slackBot, "ChannelName", "#General", "Message", "Deploy to production?",
-                "WaitForResponse", true, "SecsToWaitForMessage", 20));
+                "WaitForResponse", true, "SecsToWaitForMessage", -1));
             Assert.True((bool)asked["OutIsMessageReceivedFromSlack"]);
             Assert.Equal("yes, go", asked["OutMessageFromSlack"]);
             Assert.Equal(general, ((MessageResponse)asked["OutPostedMessage"]).channel);
@@ -79,8 +79,7 @@ namespace Tasks.Automation.Tests.Slack
             MessageResponse heard;
             using (new Timer(_ => workspace.Post(alice, bot, "thanks!"), null, 100, 100))
             {
-                heard = (MessageResponse)WorkflowRunner.Run(new WaitForMessage(), Inputs(slackBot, "ChannelName", "@alice", "DiscardBotMessages", true,
-                    "SecsToWaitForMessage", 20))["OutMessageWithDetails"];
+                heard = (MessageResponse)WorkflowRunner.Run(new WaitForMessage(), Inputs(slackBot, "ChannelName", "@alice", "DiscardBotMessages", true))["OutMessageWithDetails"];
             }
             Assert.Equal("thanks!", heard.text);
             Assert.Equal("@alice", heard.user_name);
@@ -103,7 +102,7 @@ namespace Tasks.Automation.Tests.Slack
             ReplyInThread("Approve build 42?", Tuple.Create(alice, "approved"));
             var asked = WorkflowRunner.Run(new PostMessageToUser(), new Dictionary<string, object>
             {
-                { "Token", token }, { "Username", "@ALICE" }, { "Message", "Approve build 42?" }, { "WaitForResponse", true }, { "SecsToWaitForMessage", 20 }
+                { "Token", token }, { "Username", "@ALICE" }, { "Message", "Approve build 42?" }, { "WaitForResponse", true }, { "SecsToWaitForMessage", 0 }
             });
             Assert.Equal("approved", asked["OutMessageFromSlack"]);
             Assert.Equal("@alice", ((MessageResponse)asked["OutMessageWithDetails"]).user_name);
