@@ -70,7 +70,12 @@ namespace System.Activities
 
         public object Get(ActivityContext context)
         {
-            return context.Instance.Values.TryGetValue(this, out object value) ? value : DefaultValue;
+            if (context.Instance.Values.TryGetValue(this, out object value))
+            {
+                return value;
+            }
+            // an out argument bound to a location reads that location, as WF aliases it
+            return Direction != ArgumentDirection.In && Expression is ILocationReference reference ? reference.GetLocation(context.Instance.Environment).Value : DefaultValue;
         }
 
         public T Get<T>(ActivityContext context)
@@ -212,7 +217,6 @@ namespace System.Activities
         public T Value { get; set; }
     }
 
-    [TypeConverter(typeof(ArgumentValueConverter))]
     public abstract class Variable
     {
         internal Variable() { }
@@ -222,6 +226,7 @@ namespace System.Activities
         public abstract Type Type { get; }
 
         [DefaultValue(null)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ActivityWithResult Default { get; set; }
 
         public VariableModifiers Modifiers { get; set; }
