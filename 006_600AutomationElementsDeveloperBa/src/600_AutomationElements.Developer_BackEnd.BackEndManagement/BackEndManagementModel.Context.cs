@@ -10,6 +10,11 @@ namespace Tasks.Automation.BackendManagement
             : base("name=Entities")
         {
         }
+
+        public Entities(string nameOrConnectionString)
+            : base(nameOrConnectionString)
+        {
+        }
     
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
