@@ -18,15 +18,16 @@ namespace Tasks.Automation.BackendManagement
     {
         public EntitiesConfiguration()
         {
+            var services = new SQLiteCoreProviderServices();
             SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
-            SetProviderServices("System.Data.SQLite.EF6", new SQLiteCoreProviderServices());
+            SetProviderServices("System.Data.SQLite.EF6", services);
             SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
-            SetProviderServices("System.Data.SQLite", new SQLiteCoreProviderServices());
-            AddInterceptor(new SQLiteCoreProviderServices());
+            SetProviderServices("System.Data.SQLite", services);
+            AddInterceptor(services);
         }
     }
 
-    // System.Data.SQLite 2.0.4 (plain e_sqlite3, runs on any platform) lacks the ParseConnectionString overload that
+    // System.Data.SQLite 2.0.4 (over a plain SQLite library, here the system libsqlite3) lacks the ParseConnectionString overload that
     // System.Data.SQLite.EF6 1.0.115.5 calls to build its provider manifest, and the interop SQL function
     // last_rows_affected() its inserts read back with: build that manifest here, send changes() instead, hand all else on
     internal class SQLiteCoreProviderServices : DbProviderServices, IDbCommandInterceptor
