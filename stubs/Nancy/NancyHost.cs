@@ -30,7 +30,7 @@ namespace Nancy.Hosting.Self
 
         public void Start()
         {
-            moduleTypes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
+            moduleTypes = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == "Nancy")).SelectMany(LoadableTypes)
                 .Where(t => typeof(NancyModule).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
