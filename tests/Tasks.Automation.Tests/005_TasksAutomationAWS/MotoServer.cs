@@ -17,7 +17,9 @@ namespace Tasks.Automation.Tests.AWS
         {
             Port = LocalServer.FreePort();
             string pythonPath = Path.Combine(LocalServer.RepositoryRoot(), "stubs", "flask_cors");
-            process = LocalServer.Start("moto_server", "-H 127.0.0.1 -p " + Port,
+            // moto is in the machine's (pyenv) python, whose shims a bare PATH may lack
+            string shim = Path.Combine(Environment.GetEnvironmentVariable("PYENV_ROOT") ?? "/root/.pyenv", "shims", "moto_server");
+            process = LocalServer.Start(File.Exists(shim) ? shim : "moto_server", "-H 127.0.0.1 -p " + Port,
                 info => info.EnvironmentVariables["PYTHONPATH"] = pythonPath);
             LocalServer.WaitForPort(Port, 90);
         }
