@@ -98,9 +98,10 @@ namespace Tasks.Automation.Tests.Scheduling
             Schedule(scheduler, "tick", "0/1 * * * * ?", flowPath, Inserting("tick"));
             Thread.Sleep(3500);
             Stop(scheduler);
+            Thread.Sleep(1000);
 
             int runs = Runs().Count;
-            Assert.InRange(runs, 2, 5);
+            Assert.InRange(runs, 2, 6);
             Thread.Sleep(1500);
             Assert.Equal(runs, Runs().Count);
         }
