@@ -31,15 +31,20 @@ namespace Tasks.Automation.Common
 
         protected sealed override void Execute(NativeActivityContext context)
         {
+            Run(this, context, PreExecute, ExecuteActivity, PostExecute);
+        }
+
+        internal static void Run(Activity activity, NativeActivityContext context, Action<NativeActivityContext> preExecute, Action<NativeActivityContext> executeActivity, Action<NativeActivityContext> postExecute)
+        {
             try
             {
-                PreExecute(context);
-                ExecuteActivity(context);
-                PostExecute(context);
+                preExecute(context);
+                executeActivity(context);
+                postExecute(context);
             }
             catch (Exception ex)
             {
-                Logger.LogMessage(String.Format("{0} failed: {1}", DisplayName, ex.Message), LoggingMode.Debug);
+                Logger.LogMessage(String.Format("{0} failed: {1}", activity.DisplayName, ex.Message), LoggingMode.Debug);
                 throw;
             }
         }
@@ -62,17 +67,7 @@ namespace Tasks.Automation.Common
 
         protected sealed override void Execute(NativeActivityContext context)
         {
-            try
-            {
-                PreExecute(context);
-                ExecuteActivity(context);
-                PostExecute(context);
-            }
-            catch (Exception ex)
-            {
-                Logger.LogMessage(String.Format("{0} failed: {1}", DisplayName, ex.Message), LoggingMode.Debug);
-                throw;
-            }
+            VIPNativeActivity.Run(this, context, PreExecute, ExecuteActivity, PostExecute);
         }
 
         public abstract void PreExecute(NativeActivityContext context);
