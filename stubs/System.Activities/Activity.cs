@@ -107,8 +107,6 @@ namespace System.Activities
 
         protected virtual void CacheMetadata(NativeActivityMetadata metadata) { }
 
-        protected virtual void Cancel(NativeActivityContext context) { }
-
         internal Collection<Activity> Children { get; set; }
 
         internal override void CacheMetadataCore()
@@ -128,8 +126,6 @@ namespace System.Activities
 
         protected virtual void CacheMetadata(NativeActivityMetadata metadata) { }
 
-        protected virtual void Cancel(NativeActivityContext context) { }
-
         internal override void CacheMetadataCore()
         {
             CacheMetadata(new NativeActivityMetadata(this));
@@ -141,23 +137,11 @@ namespace System.Activities
         }
     }
 
-    public abstract class CodeActivity : Activity
-    {
-        protected abstract void Execute(CodeActivityContext context);
-
-        internal override void Run(ActivityInstance instance)
-        {
-            Execute(new CodeActivityContext(instance));
-        }
-    }
-
     public abstract class AsyncCodeActivity<TResult> : Activity<TResult>
     {
         protected abstract IAsyncResult BeginExecute(AsyncCodeActivityContext context, AsyncCallback callback, object state);
 
         protected abstract TResult EndExecute(AsyncCodeActivityContext context, IAsyncResult result);
-
-        protected virtual void Cancel(AsyncCodeActivityContext context) { }
 
         internal override void Run(ActivityInstance instance)
         {
@@ -189,10 +173,6 @@ namespace System.Activities
                 native.Children = children;
             }
         }
-
-        public void AddChild(Activity child) { }
-
-        public void AddImplementationChild(Activity child) { }
     }
 
     public class ActivityInstance
@@ -213,8 +193,6 @@ namespace System.Activities
         public string Id { get; private set; }
 
         public ActivityInstanceState State { get; internal set; }
-
-        public bool IsCompleted { get { return State != ActivityInstanceState.Executing; } }
 
         internal ActivityInstance Parent { get; private set; }
 
@@ -245,29 +223,6 @@ namespace System.Activities
         }
 
         internal ActivityInstance Instance { get; private set; }
-
-        public string ActivityInstanceId { get { return Instance.Id; } }
-
-        public Guid WorkflowInstanceId { get { return Instance.Executor.InstanceId; } }
-
-        public T GetExtension<T>() where T : class
-        {
-            return Instance.Executor.Extensions.OfType<T>().FirstOrDefault();
-        }
-
-        public T GetValue<T>(InArgument<T> argument) { return argument.Get(this); }
-
-        public T GetValue<T>(OutArgument<T> argument) { return argument.Get(this); }
-
-        public object GetValue(Argument argument) { return argument.Get(this); }
-
-        public T GetValue<T>(Variable<T> variable) { return variable.Get(this); }
-
-        public void SetValue<T>(InArgument<T> argument, T value) { argument.Set(this, value); }
-
-        public void SetValue<T>(OutArgument<T> argument, T value) { argument.Set(this, value); }
-
-        public void SetValue<T>(Variable<T> variable, T value) { variable.Set(this, value); }
     }
 
     public class CodeActivityContext : ActivityContext
@@ -278,8 +233,6 @@ namespace System.Activities
     public sealed class AsyncCodeActivityContext : CodeActivityContext
     {
         internal AsyncCodeActivityContext(ActivityInstance instance) : base(instance) { }
-
-        public object UserState { get; set; }
     }
 
     public class NativeActivityContext : ActivityContext
@@ -315,10 +268,6 @@ namespace System.Activities
             }
             return ScheduleActivity(activity, callback, onFaulted);
         }
-
-        public void CancelChildren() { }
-
-        public void MarkCanceled() { }
     }
 
     public sealed class NativeActivityFaultContext : NativeActivityContext

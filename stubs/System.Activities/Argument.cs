@@ -53,8 +53,6 @@ namespace System.Activities
     [TypeConverter(typeof(ArgumentValueConverter))]
     public abstract class Argument
     {
-        public const string ResultValue = "Result";
-
         internal Argument() { }
 
         public abstract ArgumentDirection Direction { get; }
@@ -65,8 +63,6 @@ namespace System.Activities
 
         [DefaultValue(null)]
         public ActivityWithResult Expression { get; set; }
-
-        public int EvaluationOrder { get; set; }
 
         public object Get(ActivityContext context)
         {
@@ -112,12 +108,6 @@ namespace System.Activities
                 return value;
             }
             throw new NotSupportedException("Expression " + Expression.GetType().Name + " cannot be evaluated here.");
-        }
-
-        public static Argument Create(Type type, ArgumentDirection direction)
-        {
-            Type open = direction == ArgumentDirection.In ? typeof(InArgument<>) : direction == ArgumentDirection.Out ? typeof(OutArgument<>) : typeof(InOutArgument<>);
-            return (Argument)Activator.CreateInstance(open.MakeGenericType(type));
         }
     }
 
@@ -229,8 +219,6 @@ namespace System.Activities
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ActivityWithResult Default { get; set; }
 
-        public VariableModifiers Modifiers { get; set; }
-
         internal object InitialValue(LocationEnvironment environment)
         {
             if (Default is ILocationReference reference)
@@ -253,18 +241,7 @@ namespace System.Activities
         {
             context.Instance.ChildEnvironment.Find(this).Value = value;
         }
-
-        public static Variable Create(string name, Type type, VariableModifiers modifiers)
-        {
-            var variable = (Variable)Activator.CreateInstance(typeof(Variable<>).MakeGenericType(type));
-            variable.Name = name;
-            variable.Modifiers = modifiers;
-            return variable;
-        }
     }
-
-    [Flags]
-    public enum VariableModifiers { None = 0, ReadOnly = 1, Mapped = 2 }
 
     public sealed class Variable<T> : Variable
     {

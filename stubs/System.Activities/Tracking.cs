@@ -7,8 +7,6 @@ namespace System.Activities.Tracking
     public abstract class TrackingRecord
     {
         public Guid InstanceId { get; internal set; }
-
-        public DateTime EventTime { get; } = DateTime.UtcNow;
     }
 
     public sealed class ActivityInfo
@@ -18,7 +16,6 @@ namespace System.Activities.Tracking
             Name = instance.Activity.DisplayName;
             Id = instance.Activity.Id;
             InstanceId = instance.Id;
-            TypeName = instance.Activity.GetType().FullName;
         }
 
         public string Name { get; private set; }
@@ -26,8 +23,6 @@ namespace System.Activities.Tracking
         public string Id { get; private set; }
 
         public string InstanceId { get; private set; }
-
-        public string TypeName { get; private set; }
 
         public override string ToString() { return Name; }
     }

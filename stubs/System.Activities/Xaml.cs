@@ -68,10 +68,9 @@ namespace System.Activities
             {
                 return string.Empty;
             }
-            var literal = expression.GetType().GetProperty("Value");
             if (expression.GetType().IsGenericType && expression.GetType().GetGenericTypeDefinition() == typeof(Literal<>))
             {
-                object literalValue = literal.GetValue(expression);
+                object literalValue = expression.GetType().GetProperty("Value").GetValue(expression);
                 return literalValue == null ? string.Empty : TypeDescriptor.GetConverter(literalValue.GetType()).ConvertToInvariantString(literalValue);
             }
             var text = expression.GetType().GetProperty("ExpressionText");
@@ -201,11 +200,6 @@ namespace System.Activities.XamlIntegration
         public static XamlWriter CreateBuilderWriter(XamlWriter innerWriter)
         {
             return new XamlBuilderWriter(innerWriter);
-        }
-
-        public static XamlReader CreateBuilderReader(XamlReader innerReader)
-        {
-            return innerReader;
         }
     }
 }
