@@ -26,7 +26,7 @@ namespace Tasks.Automation.Scheduling
         public override void ExecuteActivity(NativeActivityContext context)
         {
             var scheduler = Scheduler.Get(context);
-            scheduler.Shutdown(WaitForJobsToComplete.Get(context));
+            scheduler.Shutdown(WaitForJobsToComplete.Get(context)).GetAwaiter().GetResult();
 
         }
 
