@@ -16,8 +16,8 @@ namespace MathNet.Numerics.Data.Text
     {
         /// <summary>
         /// Reads a matrix from a delimited text file: one row per non-empty line, the delimiter is a regular expression
-        /// (default white space), an optional header line is skipped, quotes around values are dropped, empty values
-        /// take <paramref name="missingValue"/> and cells past the end of a shorter row stay zero.
+        /// (default white space), an optional header line is skipped, quotes around values are dropped, empty values and
+        /// cells past the end of a shorter row take <paramref name="missingValue"/> (if none is given, NaN, or zero when sparse).
         /// </summary>
         public static Matrix<T> Read<T>(string filePath, bool sparse = false, string delimiter = @"\s", bool hasHeaders = false,
             IFormatProvider formatProvider = null, T? missingValue = null)
@@ -37,15 +37,16 @@ namespace MathNet.Numerics.Data.Text
             var rows = lines.Where(l => l.Length > 0).Select(l => Regex.Split(l, delimiter)).ToList();
             var columns = rows.Count == 0 ? 0 : rows.Max(r => r.Length);
             var matrix = sparse ? Matrix<T>.Build.Sparse(rows.Count, columns) : Matrix<T>.Build.Dense(rows.Count, columns);
+            var missing = missingValue ?? (sparse ? default(T) : (T)Convert.ChangeType(double.NaN, typeof(T)));
 
             for (var i = 0; i < rows.Count; i++)
             {
-                for (var j = 0; j < rows[i].Length; j++)
+                for (var j = 0; j < columns; j++)
                 {
-                    var value = rows[i][j].Trim().Trim('"', '\'');
+                    var value = j < rows[i].Length ? rows[i][j].Trim().Trim('"', '\'') : "";
                     if (value.Length == 0)
                     {
-                        matrix[i, j] = missingValue.GetValueOrDefault();
+                        matrix[i, j] = missing;
                     }
                     else
                     {

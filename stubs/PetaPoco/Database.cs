@@ -69,6 +69,7 @@ namespace PetaPoco
         class PocoData
         {
             public string TableName, PrimaryKey;
+            public bool AutoIncrement;
             public Dictionary<string, PropertyInfo> Columns = new Dictionary<string, PropertyInfo>(StringComparer.OrdinalIgnoreCase);
             public MethodInfo OnLoaded;
 
@@ -79,6 +80,7 @@ namespace PetaPoco
                 var pk = type.GetCustomAttribute<PrimaryKeyAttribute>();
                 pd.TableName = table != null ? table.Value : type.Name;
                 pd.PrimaryKey = pk != null ? pk.Value : "ID";
+                pd.AutoIncrement = pk == null || pk.AutoIncrement;
                 bool explicitColumns = type.GetCustomAttribute<ExplicitColumnsAttribute>() != null;
                 foreach (var prop in type.GetProperties())
                 {
@@ -175,10 +177,13 @@ namespace PetaPoco
             return Convert.ToInt64(ExecuteScalar("SELECT COUNT(*) FROM " + PocoData.For(typeof(T)).TableName + " WHERE " + sqlCondition, args)) > 0;
         }
 
-        // True while the primary key holds its type's default value (PetaPoco's rule).
+        // True while the primary key holds its type's default value (PetaPoco's rule); refused unless the key is auto-increment.
         public bool IsNew(object poco)
         {
-            var pk = PocoData.For(poco.GetType()).PrimaryKeyValue(poco);
+            var pd = PocoData.For(poco.GetType());
+            if (!pd.AutoIncrement)
+                throw new InvalidOperationException("IsNew() and Save() need an auto-increment primary key; " + pd.TableName + "." + pd.PrimaryKey + " is not one.");
+            var pk = pd.PrimaryKeyValue(poco);
             return pk == null || (pk.GetType().IsValueType && pk.Equals(Activator.CreateInstance(pk.GetType())));
         }
 

@@ -180,12 +180,19 @@ namespace System.Activities
 
         public static WorkflowApplicationInstance GetInstance(Guid instanceId, InstanceStore instanceStore)
         {
-            throw new InstanceNotReadyException("The instance store holds no workflow instance " + instanceId + ".");
+            throw NotLoadable(instanceId, instanceStore);
         }
 
         public void Load(Guid instanceId)
         {
-            throw new InvalidOperationException(InstanceStore == null ? "No instance store is configured to load instance " + instanceId + " from." : "The instance store holds no workflow instance " + instanceId + ".");
+            throw NotLoadable(instanceId, InstanceStore);
+        }
+
+        // The only instance store the flow runner sets is SQL Server's, which cannot be had here: no store is asked.
+        private static Exception NotLoadable(Guid instanceId, InstanceStore store)
+        {
+            return store == null ? new InvalidOperationException("No instance store is configured to load instance " + instanceId + " from.")
+                : (Exception)new NotSupportedException("Workflow instance " + instanceId + " cannot be loaded: SQL Server persistence cannot be had here.");
         }
 
         public void Load(WorkflowApplicationInstance instance)

@@ -103,14 +103,15 @@ namespace System.Activities
             return new ActivityXamlSchemaContext(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetName().Name != "WindowsBase").ToList());
         }
 
-        // A clr-namespace type is resolved here, so that assemblies loaded after the context was made are found too.
+        // A clr-namespace type is resolved here, so that assemblies loaded after the context was made are found too;
+        // a framework assembly named by its short name, as the designer writes it, is found in the GAC.
         protected override XamlType GetXamlType(string xamlNamespace, string name, params XamlType[] typeArguments)
         {
             Match clr = Regex.Match(xamlNamespace, @"^clr-namespace:([^;]*);assembly=(.+)$");
             if (clr.Success)
             {
                 int arity = typeArguments == null ? 0 : typeArguments.Length;
-                Type type = Assembly.Load(clr.Groups[2].Value).GetType(clr.Groups[1].Value + "." + name + (arity > 0 ? "`" + arity : ""));
+                Type type = (Assembly.LoadWithPartialName(clr.Groups[2].Value) ?? Assembly.Load(clr.Groups[2].Value)).GetType(clr.Groups[1].Value + "." + name + (arity > 0 ? "`" + arity : ""));
                 if (type != null)
                 {
                     return GetXamlType(arity > 0 ? type.MakeGenericType(typeArguments.Select(t => t.UnderlyingType).ToArray()) : type);

@@ -38,12 +38,12 @@ namespace Tasks.Automation.Tests.Common
             return string.Format("-c \"echo {0} > {1}\"", text, Path.Combine(folder, file));
         }
 
-        private static string Run(string flowPath, List<AppVariable> variables)
+        private static string Run(string flowPath, List<AppVariable> variables, Guid instance = default(Guid))
         {
             using (var executor = new FlowExecutor(flowPath))
             {
                 executor.OvderrideVariables(variables);
-                executor.ExecuteFlow(true);
+                executor.ExecuteFlow(true, instance);
             }
             return File.ReadAllText(Path.Combine(Path.GetDirectoryName(flowPath), "output", "log.log"));
         }
@@ -118,7 +118,10 @@ namespace Tasks.Automation.Tests.Common
     <DynamicActivityProperty Name=""Times"" Type=""{x:Type InArgument(sys:Int32)}"" />
   </ActivityBuilder.Properties>
   <ActivityBuilder.Implementation>
-    <s:Flowchart>
+    <s:Flowchart xmlns:rc=""clr-namespace:System.Runtime.Caching;assembly=System.Runtime.Caching"">
+      <s:Flowchart.Variables>
+        <Variable x:TypeArguments=""rc:MemoryCache"" Name=""Cache"" />
+      </s:Flowchart.Variables>
       <s:Flowchart.StartNode>
         <s:FlowDecision Condition=""[Loud]"">
           <s:FlowDecision.True>
@@ -155,6 +158,18 @@ namespace Tasks.Automation.Tests.Common
             Assert.Contains("Faulted - RegexReplaceActivity", log);
             Assert.Contains("Execution Faulted!", log);
             Assert.Contains("unclosed", log);
+
+            // the Executor's -pid= path with the PersistenceDBDetails setting: no SQL Server here, and it says so
+            ExecutionProperty.PersistenceDBDetails = "Server=.;Initial Catalog=PStore";
+            try
+            {
+                log = Run(flow, new List<AppVariable>(), Guid.NewGuid());
+            }
+            finally
+            {
+                ExecutionProperty.PersistenceDBDetails = null;
+            }
+            Assert.Contains("SQL Server persistence cannot be had here", log);
         }
     }
 }

@@ -149,7 +149,8 @@ namespace Tasks.Automation.Tests.Database
 
                     var loaded = TEST_RUN.SingleOrDefault(7);
                     loaded.RUN_STATUS = "Passed";
-                    loaded.Save();
+                    loaded.Update();
+                    Assert.Throws<InvalidOperationException>(() => new TEST_RUN { RUN_ID = 8 }.Save());
 
                     var reread = TEST_RUN.Single("WHERE RUN_ID=@0", 7);
                     Assert.Equal("Passed", reread.RUN_STATUS);

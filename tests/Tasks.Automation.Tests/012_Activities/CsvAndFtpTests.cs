@@ -110,6 +110,7 @@ namespace Tasks.Automation.Tests.FileSystem
                 {
                     Assert.True(client.IsConnected);
                     WorkflowRunner.Run(new FtpCreateDirectory(), new Dictionary<string, object> { ["Client"] = client, ["Path"] = "/reports/2024/q1", ["Force"] = true });
+                    Assert.Throws<FluentFTP.FtpCommandException>(() => WorkflowRunner.Run(new FtpCreateDirectory(), new Dictionary<string, object> { ["Client"] = client, ["Path"] = "/new/a/b" }));
                 }
                 Assert.True(Directory.Exists(Path.Combine(root, "reports", "2024", "q1")));
             }

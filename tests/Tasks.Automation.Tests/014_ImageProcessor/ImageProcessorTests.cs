@@ -100,6 +100,8 @@ namespace Tasks.Automation.Tests.Images
         {
             Assert.InRange(Process(f => new AlphaImageActivity { ImageFactory = f, OutImageFactory = f, Percentage = 50 }).GetPixel(5, 10).A, 120, 135);
             Near(Color.FromArgb(255, 127, 127), Process(f => new BrightnessImageActivity { ImageFactory = f, OutImageFactory = f, Brightness = 50 }).GetPixel(5, 10));
+            Near(Color.FromArgb(204, 0, 0), Process(f => new BrightnessImageActivity { ImageFactory = f, OutImageFactory = f, Brightness = -20 }).GetPixel(5, 10), 1);
+            Near(Red, Process(f => new SaturationImageActivity { ImageFactory = f, OutImageFactory = f, Saturation = 50 }).GetPixel(5, 10), 1);
             var grey = Process(f => new SaturationImageActivity { ImageFactory = f, OutImageFactory = f, Saturation = -100 }).GetPixel(5, 10);
             Assert.True(grey.R == grey.G && grey.G == grey.B, grey.ToString());
             Near(Color.FromArgb(0, 255, 0), Process(f => new HueImageActivity { ImageFactory = f, OutImageFactory = f, Degrees = 120 }).GetPixel(5, 10));
@@ -179,9 +181,11 @@ namespace Tasks.Automation.Tests.Images
             Near(Red, pixelated.GetPixel(15, 3));
             Near(Blue, pixelated.GetPixel(24, 3));
 
-            var vignette = Process(f => new VignetteImageActivity { ImageFactory = f, OutImageFactory = f, VignetteHtmlColor = "#000000" });
-            Assert.True(vignette.GetPixel(0, 0).R < 60, vignette.GetPixel(0, 0).ToString());
-            Near(Red, vignette.GetPixel(18, 10), 30);
+            var wide = Draw("wide.png", 200, 60, g => g.Clear(Color.White));
+            var vignette = Process(wide, f => new VignetteImageActivity { ImageFactory = f, OutImageFactory = f, VignetteHtmlColor = "#000000" });
+            Near(Color.White, vignette.GetPixel(100, 30));
+            Assert.True(vignette.GetPixel(50, 30).R > 200 && vignette.GetPixel(150, 30).R > 200, vignette.GetPixel(50, 30).ToString());
+            Assert.True(vignette.GetPixel(0, 0).R < 60 && vignette.GetPixel(0, 30).R < vignette.GetPixel(50, 30).R, vignette.GetPixel(0, 0).ToString());
         }
 
         [Fact]

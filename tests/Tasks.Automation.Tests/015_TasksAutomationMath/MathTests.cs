@@ -194,6 +194,12 @@ namespace Tasks.Automation.Tests.MathActivities
                 var b = Run(new CreateVector(), "CommaSeparatedDoubleVectorItems", "0,6,39")["OutVector"];
                 var x = (Vector<double>)Run(new SolveLUDecomposition(), "AMatrix", matrix, "BVector", b)["OutxVector"];
                 Assert.Equal(new double[] { 1, 1, 1 }, x.Select(v => System.Math.Round(v, 8)));
+
+                // an empty field and a cell missing from a short row take the missing value; NaN when none is given
+                File.WriteAllText(path, "1,,3\n4,5\n6,7,8\n");
+                var gaps = (Matrix<double>)Run(new ExcelMatrixDataReader(), "FilePath", path, "Delimiter", ",", "MissingValue", (double?)-1)["OutMatrix"];
+                Assert.Equal(new double[,] { { 1, -1, 3 }, { 4, 5, -1 }, { 6, 7, 8 } }, gaps.ToArray());
+                Assert.True(double.IsNaN(((Matrix<double>)Run(new ExcelMatrixDataReader(), "FilePath", path)["OutMatrix"])[0, 1]));
             }
             finally
             {
