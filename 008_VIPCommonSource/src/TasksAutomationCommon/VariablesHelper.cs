@@ -268,11 +268,11 @@ namespace Tasks.Automation.Common
             return list;
         }
 
-        public static void SetVariable<T>(T value, Literal<T> literal)
+        public static void SetVariable<T>(T value, Variable variable)
         {
-            if (literal == null)
-                literal = new Literal<T>(value);
-            else
+            if (variable.Default == null)
+                variable.Default = new Literal<T>(value);
+            else if (variable.Default is Literal<T> literal)
                 literal.Value = value;
         }
 
@@ -487,7 +487,7 @@ namespace Tasks.Automation.Common
                 if (item.Default == null)
                     item.Default = new Literal<string>();
 
-                SetVariable(newValue, item.Default as Literal<string>);
+                SetVariable(newValue, item);
             }
             else if (item.Type == typeof(DateTime))
             {
@@ -495,42 +495,42 @@ namespace Tasks.Automation.Common
                 DateTime.TryParseExact(appVar.VariableValue, "yyyy-MM-dd", null,
                     DateTimeStyles.None, out newValue);
 
-                SetVariable(newValue, item.Default as Literal<DateTime>);
+                SetVariable(newValue, item);
             }
             else if (item.Type == typeof(int))
             {
                 int newValue = -1;
                 int.TryParse(appVar.VariableValue?.ToString(), out newValue);
 
-                SetVariable(newValue, item.Default as Literal<int>);
+                SetVariable(newValue, item);
             }
             else if (item.Type == typeof(bool))
             {
                 bool newValue = false;
                 bool.TryParse(appVar.VariableValue?.ToString(), out newValue);
 
-                SetVariable(newValue, item.Default as Literal<bool>);
+                SetVariable(newValue, item);
             }
             else if (item.Type == typeof(long))
             {
                 long newValue = -1L;
                 long.TryParse(appVar.VariableValue?.ToString(), out newValue);
 
-                SetVariable(newValue, item.Default as Literal<long>);
+                SetVariable(newValue, item);
             }
             else if (item.Type == typeof(decimal))
             {
                 decimal newValue = decimal.MinusOne;
                 decimal.TryParse(appVar.VariableValue?.ToString(), out newValue);
 
-                SetVariable(newValue, item.Default as Literal<decimal>);
+                SetVariable(newValue, item);
             }
             else if (item.Type == typeof(float))
             {
                 float newValue = -1;
                 float.TryParse(appVar.VariableValue?.ToString(), out newValue);
 
-                SetVariable(newValue, item.Default as Literal<float>);
+                SetVariable(newValue, item);
             }
         }
 

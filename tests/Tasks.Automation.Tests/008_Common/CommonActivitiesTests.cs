@@ -24,7 +24,7 @@ namespace Tasks.Automation.Tests.Common
             Assert.Equal(new[] { "abc", "abd", "acd", "bcd" }, combinations.Select(c => string.Concat(c)));
 
             var ordered = Run(new Permutation<string>(), items, 2);
-            Assert.Equal(new[] { "ab", "ac", "ad", "bc", "bd", "cd" }, ordered.Select(c => string.Concat(c)));
+            Assert.Equal(new[] { "ab", "ac", "ad", "ba", "bc", "bd", "ca", "cb", "cd", "da", "db", "dc" }, ordered.Select(c => string.Concat(c)));
 
             var permutations = Run(new GetPermutationSet<string>(), items.Take(3).ToList(), 3);
             Assert.Equal(new[] { "abc", "acb", "bac", "bca", "cab", "cba" }, permutations.Select(c => string.Concat(c)));

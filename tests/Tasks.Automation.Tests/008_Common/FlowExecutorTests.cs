@@ -110,6 +110,53 @@ namespace Tasks.Automation.Tests.Common
         }
 
         [Fact]
+        public void ALoopRunsTheProcessAgainWithAnOverriddenVariableWithoutDefault()
+        {
+            // echo [Rooms] within a timeout, append its StdOut to rooms.txt, then once more through the loop
+            string flow = WriteFlow(@"
+  <ActivityBuilder.Implementation>
+    <s:Flowchart>
+      <s:Flowchart.Variables>
+        <Variable x:TypeArguments=""sys:Int32"" Name=""Rooms"" />
+        <Variable x:TypeArguments=""sys:String"" Name=""Out"" />
+        <Variable x:TypeArguments=""sys:String"" Name=""Append"" />
+        <Variable x:TypeArguments=""sys:String"" Name=""Again"" Default=""True"" />
+      </s:Flowchart.Variables>
+      <s:Flowchart.StartNode>
+        <s:FlowStep x:Name=""Echo"">
+          <c:InvokeProcessActivity ExecutablePath=""/bin/echo"" Arguments=""[Rooms]"" Timeout=""5000"" StdOut=""[Out]"" />
+          <s:FlowStep.Next>
+            <s:FlowStep>
+              <c:RegexReplaceActivity Input=""[Out]"" RegExFindWhat=""^.*$"" ReplaceWith=""" + Script("rooms $0", "rooms.txt").Replace(">", ">>").Replace("\"", "&quot;") + @""" RegExReplaceOutput=""[Append]"" />
+              <s:FlowStep.Next>
+                <s:FlowStep>
+                  <c:InvokeProcessActivity ExecutablePath=""/bin/sh"" Arguments=""[Append]"" />
+                  <s:FlowStep.Next>
+                    <s:FlowDecision Condition=""[Again]"">
+                      <s:FlowDecision.True>
+                        <s:FlowStep>
+                          <c:RegexReplaceActivity Input=""False"" RegExFindWhat=""x"" ReplaceWith=""x"" RegExReplaceOutput=""[Again]"" />
+                          <s:FlowStep.Next><x:Reference>Echo</x:Reference></s:FlowStep.Next>
+                        </s:FlowStep>
+                      </s:FlowDecision.True>
+                    </s:FlowDecision>
+                  </s:FlowStep.Next>
+                </s:FlowStep>
+              </s:FlowStep.Next>
+            </s:FlowStep>
+          </s:FlowStep.Next>
+        </s:FlowStep>
+      </s:Flowchart.StartNode>
+    </s:Flowchart>
+  </ActivityBuilder.Implementation>");
+
+            string log = Run(flow, new List<AppVariable> { new AppVariable { VariableName = "Rooms", VariableValue = "9" } });
+
+            Assert.Contains("Execution Complete!", log);
+            Assert.Equal("rooms 9\nrooms 9\n", File.ReadAllText(Path.Combine(folder, "rooms.txt")));
+        }
+
+        [Fact]
         public void AFalseDecisionAndABadArgumentValue()
         {
             string flow = WriteFlow(@"

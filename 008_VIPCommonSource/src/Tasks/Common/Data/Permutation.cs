@@ -17,7 +17,7 @@ namespace Tasks.Automation.Common
                     yield return new T[] { item };
                 else
                 {
-                    foreach (var result in GetPermutations(items.Skip(i + 1), count - 1))
+                    foreach (var result in GetPermutations(items.Where((other, position) => position != i), count - 1))
                         yield return new T[] { item }.Concat(result);
                 }
 

@@ -30,6 +30,7 @@ namespace Tasks.Automation.Common
         /// <param name="context">The workflow context</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
+            sb.Clear();
             Process p = new Process();
 
             if (string.IsNullOrEmpty(Arguments.Get(context)))
@@ -54,7 +55,11 @@ namespace Tasks.Automation.Common
             // timeout is specified.
             if (Timeout.Get(context).GetValueOrDefault() > 0)
             {
-                p.WaitForExit(Timeout.Get(context).GetValueOrDefault());
+                // once the process has ended, the wait without a limit is what waits for the redirected output to be read
+                if (p.WaitForExit(Timeout.Get(context).GetValueOrDefault()))
+                {
+                    p.WaitForExit();
+                }
             }
             else
             {
