@@ -66,22 +66,27 @@ namespace Tasks.Automation.Tests.Slack
             ReplyInThread("Deploy to production?", Tuple.Create(alice, "yes, go"));
             var slackBot = (Bot)WorkflowRunner.Run(new BotConnect(), new Dictionary<string, object> { { "Token", token } })["OutSlackBot"];
 
-            var asked = WorkflowRunner.Run(new PostToChannel(), Inputs(slackBot, "ChannelName", "#General", "Message", "Deploy to production?",
+            var post = new PostToChannel();
+            var asked = WorkflowRunner.Run(post, Inputs(slackBot, "ChannelName", "#General", "Message", "Deploy to production?",
                 "WaitForResponse", true, "SecsToWaitForMessage", -1));
             Assert.True((bool)asked["OutIsMessageReceivedFromSlack"]);
             Assert.Equal("yes, go", asked["OutMessageFromSlack"]);
             Assert.Equal(general, ((MessageResponse)asked["OutPostedMessage"]).channel);
+            // the same activity again (a flowchart looping back to it), and nobody answers
+            var unanswered = WorkflowRunner.Run(post, Inputs(slackBot, "ChannelName", "#general", "Message", "Anyone?", "WaitForResponse", true, "SecsToWaitForMessage", 1));
+            Assert.Equal(new object[] { false, "" }, new[] { unanswered["OutIsMessageReceivedFromSlack"], unanswered["OutMessageFromSlack"] });
 
             var told = WorkflowRunner.Run(new PostToUser(), Inputs(slackBot, "UserName", "@alice", "Message", "Deployed.", "WaitForResponse", false));
             var dm = ((MessageResponse)told["OutPostedMessage"]).channel;
             Assert.Contains(workspace.Messages.Select(JsonConvert.DeserializeObject<MessageResponse>), m => m.channel == dm && m.text == "Deployed.");
 
             MessageResponse heard;
-            using (new Timer(_ => workspace.Post(alice, bot, "thanks!"), null, 100, 100))
+            var ops = workspace.AddChannel("ops");
+            using (new Timer(_ => { workspace.Post(alice, ops, "wrong room"); workspace.Post(alice, general, "thanks!"); }, null, 100, 100))
             {
-                heard = (MessageResponse)WorkflowRunner.Run(new WaitForMessage(), Inputs(slackBot, "ChannelName", "@alice", "DiscardBotMessages", true))["OutMessageWithDetails"];
+                heard = (MessageResponse)WorkflowRunner.Run(new WaitForMessage(), Inputs(slackBot, "ChannelName", "#GENERAL", "DiscardBotMessages", true))["OutMessageWithDetails"];
             }
-            Assert.Equal("thanks!", heard.text);
+            Assert.Equal(new[] { general, "thanks!" }, new[] { heard.channel, heard.text });
             Assert.Equal("@alice", heard.user_name);
 
             WorkflowRunner.Run(new BotDisconnect(), Inputs(slackBot));
@@ -100,12 +105,18 @@ namespace Tasks.Automation.Tests.Slack
             Assert.Equal(stored.ts, posted.ts);
 
             ReplyInThread("Approve build 42?", Tuple.Create(alice, "approved"));
-            var asked = WorkflowRunner.Run(new PostMessageToUser(), new Dictionary<string, object>
+            var post = new PostMessageToUser();
+            var asked = WorkflowRunner.Run(post, new Dictionary<string, object>
             {
                 { "Token", token }, { "Username", "@ALICE" }, { "Message", "Approve build 42?" }, { "WaitForResponse", true }, { "SecsToWaitForMessage", 0 }
             });
             Assert.Equal("approved", asked["OutMessageFromSlack"]);
             Assert.Equal("@alice", ((MessageResponse)asked["OutMessageWithDetails"]).user_name);
+            var unanswered = WorkflowRunner.Run(post, new Dictionary<string, object>
+            {
+                { "Token", token }, { "Username", "@alice" }, { "Message", "Anyone?" }, { "WaitForResponse", true }, { "SecsToWaitForMessage", 1 }
+            });
+            Assert.Equal(new object[] { false, "" }, new[] { unanswered["OutIsMessageReceivedFromSlack"], unanswered["OutMessageFromSlack"] });
         }
 
         [Fact]

@@ -77,6 +77,10 @@ namespace Tasks.Automation.Slack
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
+            // each run starts with nothing received
+            IsMessageReceived = false;
+            MessageFromSlack = string.Empty;
+            responseFromSlack = null;
             var CurrbotId = this.SlackBot.Get(context);
             this.currentBot = CurrbotId;
             this.botId = CurrbotId.UserID;

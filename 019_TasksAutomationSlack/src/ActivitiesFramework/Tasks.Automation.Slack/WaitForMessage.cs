@@ -1,5 +1,6 @@
 using MargieBot;
 using Newtonsoft.Json;
+using System;
 using System.Activities;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,6 +24,7 @@ namespace Tasks.Automation.Slack
         private bool DiscardBotMessage;
         private bool IsMessageReceived;
         private MessageResponse responseFromSlack;
+        private SlackChatHub channel;
 
         [RequiredArgument]
         [Category("Input Properties")]
@@ -81,6 +83,7 @@ namespace Tasks.Automation.Slack
             else
             {
                 this.currentBot = SlackBot.Get(context);
+                this.channel = currentBot.ConnectedChannels.Where(hub => hub.Name.Equals(this.ChannelName.Get(context), StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault();
                 this.DiscardBotMessage = DiscardBotMessages.Get(context);
                 ThreadTSToLookFor = ParentThreadTS.Get(context);
                 this.SlackBot.Get(context).MessageReceived += WaitForMessage_MessageReceived;
@@ -127,7 +130,7 @@ namespace Tasks.Automation.Slack
             {
                 if (string.IsNullOrEmpty(ThreadTSToLookFor) || (!string.IsNullOrEmpty(ThreadTSToLookFor) && ThreadTSToLookFor == response.thread_ts))
                 {
-                    if (response != null && (response.type == "message" || response.type == "file_shared"))
+                    if (response != null && (response.type == "message" || response.type == "file_shared") && channel != null && response.channel == channel.ID)
                     {
                         if ((response.type == "message" && !string.IsNullOrEmpty(response.text)) || response.type == "file_shared")
                         {

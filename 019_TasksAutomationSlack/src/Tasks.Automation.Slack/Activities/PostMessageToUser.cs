@@ -129,6 +129,10 @@ namespace Tasks.Automation.Slack
         /// <param name="context">context for exceution.</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
+            // each run starts with nothing received
+            IsMessageReceived = false;
+            MessageFromSlack = string.Empty;
+            responseFromSlack = null;
             // Creates a Host and connect to Bot
             Bot currentBot = new Bot();
             this.currentBot = currentBot;

@@ -128,6 +128,10 @@ namespace Tasks.Automation.Slack
         /// <param name="context">context for exceution.</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
+            // each run starts with nothing received
+            IsMessageReceived = false;
+            MessageFromSlack = string.Empty;
+            responseFromSlack = null;
             // Get bot connection from host
             Bot currentBot = SlackBot.Get(context);
             this.currentBot = currentBot;
