@@ -134,7 +134,7 @@ namespace Tasks.Automation.Common
                             properties.Collection[properties.Collection.Count - 2].Properties["True"].SetValue(mi);
                         else if (properties.Collection[properties.Collection.Count - 2].Properties
                              .FirstOrDefault(x => x.Name == "False") != null &&
-                             properties.Collection[properties.Collection.Count - 2].Properties["False"].Value != null)
+                             properties.Collection[properties.Collection.Count - 2].Properties["False"].Value == null)
                             properties.Collection[properties.Collection.Count - 2].Properties["False"].SetValue(mi);
                     }
                 }

@@ -111,7 +111,7 @@ namespace Tasks.Automation.Executor
                                     debug = true;
                                 } }
                                };
-                options.Parse(args);
+                List<string> variableArgs = options.Parse(args);
 
                 if (flowPath.StartsWith("\"") && flowPath.EndsWith("\""))
                 {
@@ -126,13 +126,13 @@ namespace Tasks.Automation.Executor
 
                 Dictionary<string, object> variablesToUseDictionary = new Dictionary<string, object>();
 
-                foreach (string arg in args.Skip(2))
+                foreach (string arg in variableArgs)
                 {
-                    if (arg.Split("=".ToCharArray()).Count() == 2)
+                    if (arg.Split("=".ToCharArray(), 2).Count() == 2)
                     {
                         string variableName = arg.Split("=".ToCharArray())[0];
                         variableName = variableName.Substring(1);
-                        string variableValue = arg.Split("=".ToCharArray())[1];
+                        string variableValue = arg.Split("=".ToCharArray(), 2)[1];
 
                         if (variableName != "logDir")
                         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using PrimeNumberCheck;
 using Tasks.Automation.Common;
@@ -54,6 +55,12 @@ namespace Tasks.Automation.Tests.Common
                 { "ExecutablePath", "/bin/echo" }, { "Arguments", "hello from echo" }
             });
             Assert.Equal("hello from echo", echoed["StdOut"]);
+
+            var lines = WorkflowRunner.Run(new InvokeProcessActivity(), new Dictionary<string, object>
+            {
+                { "ExecutablePath", "/bin/sh" }, { "Arguments", "-c \"echo one; echo two\"" }
+            });
+            Assert.Equal("one" + Environment.NewLine + "two", lines["StdOut"]);
         }
 
         [Fact]
@@ -79,10 +86,30 @@ namespace Tasks.Automation.Tests.Common
             Assert.Equal("api.example.com", dictionary["host"]);
             Assert.Equal("80:81", dictionary["port"]);
             Assert.Empty(HelperFunctions.GetDictionary("", ",", "="));
+            Assert.Equal("12:30", HelperFunctions.GetDictionary("start:12&colon;30", ",", ":")["start"]);
 
             Assert.Equal(new[] { "a", "b", "c" }, HelperFunctions.GetList("a,,b,c", ",", true));
             Assert.Equal(new[] { "a", "", "b" }, HelperFunctions.GetList("a,,b", ",", false));
             Assert.Equal("Raw string is not valid", Assert.Throws<Exception>(() => HelperFunctions.GetList("", ",", true)).Message);
+        }
+
+        [Fact]
+        public void VisualBasicSettingsWithoutAnAddonsLibFolderKeepTheImports()
+        {
+            string imports = Path.GetFullPath("Imports.txt");
+            string addonsLib = HelperFunctions.AddonsLibDirectory;
+            File.WriteAllText(imports, "System.Data;System.Data\n");
+            try
+            {
+                HelperFunctions.AddonsLibDirectory = Path.Combine(Path.GetTempPath(), "no-addons-" + Guid.NewGuid().ToString("N"));
+                var settings = HelperFunctions.GetVisualBasicSettings(Path.GetTempPath());
+                Assert.Contains(settings.ImportReferences, r => r.Import == "System.Data" && r.Assembly == "System.Data");
+            }
+            finally
+            {
+                HelperFunctions.AddonsLibDirectory = addonsLib;
+                File.Delete(imports);
+            }
         }
 
         [Fact]

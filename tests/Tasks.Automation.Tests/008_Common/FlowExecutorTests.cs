@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Activities.Presentation;
+using System.Activities.Presentation.Services;
+using System.Activities.Statements;
 using System.IO;
 using Tasks.Automation.Common;
 using Xunit;
@@ -217,6 +220,28 @@ namespace Tasks.Automation.Tests.Common
                 ExecutionProperty.PersistenceDBDetails = null;
             }
             Assert.Contains("SQL Server persistence cannot be had here", log);
+        }
+
+        [Fact]
+        public void AMissingFlowFileReachesTheCallerOfGetActivity()
+        {
+            Assert.Throws<FileNotFoundException>(() => new ActivityHelper().GetActivity(Path.Combine(folder, "missing.xaml")));
+        }
+
+        [Fact]
+        public void ANodeAddedAfterADecisionWithItsTrueBranchSetBecomesItsFalseBranch()
+        {
+            var designer = new WorkflowDesigner { Text = @"<s:Flowchart xmlns:s=""clr-namespace:System.Activities.Statements;assembly=System.Activities"">
+  <s:FlowDecision><s:FlowDecision.True><s:FlowStep /></s:FlowDecision.True></s:FlowDecision>
+</s:Flowchart>" };
+            designer.Load();
+            var decision = (FlowDecision)((Flowchart)designer.Context.Services.GetService<ModelService>().Root.GetCurrentValue()).Nodes[0];
+            var step = new FlowStep();
+
+            VariablesHelper.AddNodeToChart(designer, step);
+
+            Assert.Same(step, decision.False);
+            Assert.NotSame(step, decision.True);
         }
     }
 }

@@ -193,7 +193,7 @@ namespace Tasks.Automation.Common
             string textAreaContent = localWD.Text;
             using (MemoryStream stream = new MemoryStream(encoding.GetBytes(textAreaContent)))
             {
-                Flowchart flow = localWD.Context.Services.GetService<ModelService>().Root.GetCurrentValue() as Flowchart;
+                Activity flow = ActivityXamlServices.Load(new StringReader(textAreaContent));
 
                 if (String.IsNullOrEmpty(URL))
                 {
@@ -220,7 +220,7 @@ namespace Tasks.Automation.Common
             string textAreaContent = localWD.Text;
             using (MemoryStream stream = new MemoryStream(encoding.GetBytes(textAreaContent)))
             {
-                return localWD.Context.Services.GetService<ModelService>().Root.GetCurrentValue() as Flowchart;
+                return ActivityXamlServices.Load(new StringReader(textAreaContent));
             }
         }
 
@@ -566,7 +566,7 @@ namespace Tasks.Automation.Common
         {
             try
             {
-                SqlWorkflowInstanceStore store = new SqlWorkflowInstanceStore("Server=.;Initial Catalog=PStore;User ID=sa;Password=<password>;");
+                SqlWorkflowInstanceStore store = new SqlWorkflowInstanceStore(ExecutionProperty.PersistenceDBDetails);
                 System.Activities.WorkflowApplicationInstance inst = System.Activities.WorkflowApplication.GetInstance(workflowInstanceId, store);
                 var workflow = GetActivityFromFilePath(filePath);
                 WorkflowApplication wf = new WorkflowApplication(workflow, inst.DefinitionIdentity);
@@ -587,7 +587,7 @@ namespace Tasks.Automation.Common
         /// <param name="root"></param>
         private void ExecuteWorkflowWithPersistenceSupport(System.Activities.Activity root, Dictionary<string, object> inputs = null)
         {
-            SqlWorkflowInstanceStore store = new SqlWorkflowInstanceStore("Server=.;Initial Catalog=PStore;User ID=sa;Password=<password>;");
+            SqlWorkflowInstanceStore store = new SqlWorkflowInstanceStore(ExecutionProperty.PersistenceDBDetails);
 
 
             AutoResetEvent syncEvent = new AutoResetEvent(false);

@@ -26,6 +26,7 @@ namespace Tasks.Automation.Common
                 if (logWriter != null)
                 {
                     logWriter.Dispose();
+                    logWriter = null;
                 }
                 logWriter = new StreamWriter(logFilePath, true) { AutoFlush = true };
             }

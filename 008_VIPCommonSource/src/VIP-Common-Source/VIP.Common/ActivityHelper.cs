@@ -49,10 +49,15 @@ namespace Tasks.Automation.Common
         public Activity GetActivity(string flowPath)
         {
             Activity result = null;
-            Thread t1 = new Thread(() => result = getAct(flowPath));
+            Exception error = null;
+            Thread t1 = new Thread(() => { try { result = getAct(flowPath); } catch (Exception ex) { error = ex; } });
             t1.SetApartmentState(ApartmentState.STA);
             t1.Start();
             t1.Join();
+            if (error != null)
+            {
+                throw error;
+            }
             return result;
         }
     }

@@ -69,13 +69,13 @@ namespace Tasks.Automation.Common
             if (!string.IsNullOrEmpty(rawString))
             {
                 List<string> dicts = rawString.Split(globalSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList<string>();
-                dicts = dicts.Select(x => x.Replace("&comma;", ",")).ToList();
-                dicts = dicts.Select(x => x.Replace("&colon;", ":")).ToList();
-                dicts = dicts.Select(x => x.Replace("&dot;", ".")).ToList();
                 Dictionary<string, string> retDictionary = new Dictionary<string, string>();
                 foreach (string d in dicts)
                 {
                     string[] dictKeyValue = d.Split(localSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    dictKeyValue = dictKeyValue.Select(x => x.Replace("&comma;", ",")).ToArray();
+                    dictKeyValue = dictKeyValue.Select(x => x.Replace("&colon;", ":")).ToArray();
+                    dictKeyValue = dictKeyValue.Select(x => x.Replace("&dot;", ".")).ToArray();
                     if (dictKeyValue.Length == 2)
                     {
                         retDictionary.Add(dictKeyValue[0], dictKeyValue[1]);
@@ -299,7 +299,7 @@ namespace Tasks.Automation.Common
                     }
                 }
 
-                foreach(var dllFile in Directory.GetFiles(AddonsLibDirectory))
+                foreach(var dllFile in Directory.Exists(AddonsLibDirectory) ? Directory.GetFiles(AddonsLibDirectory) : new string[0])
                 {
                     FileInfo fileInfo = new FileInfo(dllFile);
                     if (fileInfo.Extension.ToLower() == ".dll" && !fileInfo.Name.ToLower().StartsWith("tasks.automation"))

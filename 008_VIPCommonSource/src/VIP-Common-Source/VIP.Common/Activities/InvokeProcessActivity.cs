@@ -1,3 +1,4 @@
+using System;
 using System.Activities;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -75,7 +76,7 @@ namespace Tasks.Automation.Common
 
         private void process_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            sb.Append(e.Data);
+            sb.Append(sb.Length > 0 && e.Data != null ? Environment.NewLine + e.Data : e.Data);
             Logger.LogMessage(e.Data, LoggingMode.Debug);
         }
 
