@@ -1,7 +1,7 @@
 using System;
+using System.Activities;
 using System.Collections.Generic;
 using System.Linq;
-using net.openstack.Core.Exceptions.Response;
 using net.openstack.Providers.Rackspace.Objects.Databases;
 using Tasks.Automation.OpenStack;
 using Xunit;
@@ -13,6 +13,12 @@ namespace Tasks.Automation.Tests.OpenStack
         private string Instance(string name, bool wait = true, string backup = null, string flavor = "1")
         {
             return Out<DatabaseInstance>(new CloudDatabaseCreateDatabaseInstance(), new { FlavorUriReference = flavor, DatabaseInstanceName = name, SizeInGB = 5, WaitForCompletion = (bool?)wait, BackupIdentifier = backup }, "OutDatabaseInstance").Id.Value;
+        }
+
+        /// <summary>Runs the activity and tells whether it reported the request as faulted.</summary>
+        private bool Faulted(Activity activity, object inputs)
+        {
+            return (bool)Run(activity, inputs)["IsRequestFaulted"];
         }
 
         private void CreateDatabase(string instance, string name)
@@ -46,7 +52,7 @@ namespace Tasks.Automation.Tests.OpenStack
             Assert.Equal(false, next["CanHaveNextPage"]);
 
             Assert.Equal(true, Run(new CloudDatabaseRestartDatabase(), new { DatabaseInstanceId = c, WaitForCompletion = (bool?)false })["IsRequestCompleted"]);
-            Fails<ServiceConflictException>(new CloudDatabaseEnableRoorUserInDatabaseInstance(), new { DatabaseInstanceId = c });
+            Assert.True(Faulted(new CloudDatabaseEnableRoorUserInDatabaseInstance(), new { DatabaseInstanceId = c }));
             Assert.Equal(new[] { "REBOOT", "ACTIVE" }, new[] { status(c), status(c) });
 
             Assert.Equal(false, Run(new CloudDatabaseCheckRootEnabledStatus(), new { DatabaseInstanceId = b })["IsRootEnabled"]);
@@ -56,7 +62,8 @@ namespace Tasks.Automation.Tests.OpenStack
             Assert.Equal(true, Run(new CloudDatabaseCheckRootEnabledStatus(), new { DatabaseInstanceId = b })["IsRootEnabled"]);
 
             Assert.Equal(true, Run(new CloudDatabaseRemoveDatabaseInstance(), new { DatabaseInstanceId = a, WaitForCompletion = (bool?)true })["IsRequestCompleted"]);
-            Fails<ItemNotFoundException>(new CloudDatabaseGetDatabaseInstance(), new { DatabaseInstanceId = a });
+            foreach (var gone in new Activity[] { new CloudDatabaseGetDatabaseInstance(), new CloudDatabaseRemoveDatabaseInstance(), new CloudDatabaseRestartDatabase() })
+                Assert.True(Faulted(gone, new { DatabaseInstanceId = a }));
         }
 
         [Fact]
@@ -74,8 +81,8 @@ namespace Tasks.Automation.Tests.OpenStack
 
             Assert.Equal(true, Run(new CloudDatabaseRemoveDatabase(), new { DatabaseInstanceId = id, DatabaseName = "catalog" })["IsRequestCompleted"]);
             Assert.Equal(new[] { "logs", "orders" }, Names(ListDatabases(id)));
-            Fails<ItemNotFoundException>(new CloudDatabaseRemoveDatabase(), new { DatabaseInstanceId = id, DatabaseName = "catalog" });
-            Fails<ServiceConflictException>(new CloudDatabaseCreateDatabase(), new { DatabaseInstanceId = Instance("new", false), DatabaseName = "x" });
+            Assert.True(Faulted(new CloudDatabaseRemoveDatabase(), new { DatabaseInstanceId = id, DatabaseName = "catalog" }));
+            Assert.True(Faulted(new CloudDatabaseCreateDatabase(), new { DatabaseInstanceId = Instance("new", false), DatabaseName = "x" }));
         }
 
         [Fact]
@@ -84,9 +91,9 @@ namespace Tasks.Automation.Tests.OpenStack
             var id = Instance("app");
             CreateDatabase(id, "a");
             CreateDatabase(id, "b");
-            Func<string, string, object> createUser = (user, dbs) => Run(new CloudDatabaseCreateUserInDatabaseInstance(), new { DatabaseInstanceId = id, Username = user, Password = "pw", CommaSeparatedDatabaseNames = dbs })["IsRequestCompelted"];
+            Func<string, string, IDictionary<string, object>> createUser = (user, dbs) => Run(new CloudDatabaseCreateUserInDatabaseInstance(), new { DatabaseInstanceId = id, Username = user, Password = "pw", CommaSeparatedDatabaseNames = dbs });
             Func<string[]> access = () => Out<List<string>>(new CloudDatabaseListDatabaseUserAccess(), new { DatabaseInstanceId = id, DatabaseUsername = "joe" }, "Databases").ToArray();
-            Assert.Equal(true, createUser("joe", "a"));
+            Assert.Equal(true, createUser("joe", "a")["IsRequestCompelted"]);
             createUser("ann", "b");
             Assert.Equal("a", Assert.Single(Out<DatabaseUser>(new CloudDatabaseGetUser(), new { DatabaseInstanceId = id, UserId = "joe" }, "DatabaseUser").Databases).Value);
 
@@ -99,13 +106,15 @@ namespace Tasks.Automation.Tests.OpenStack
             Assert.Equal(new[] { "a", "b" }, access());
             Run(new CloudDatabaseRevokeUserAccess(), new { DatabaseInstanceId = id, Username = "joe", DatabaseName = "a" });
             Assert.Equal(new[] { "b" }, access());
-            Fails<ItemNotFoundException>(new CloudDatabaseRevokeUserAccess(), new { DatabaseInstanceId = id, Username = "joe", DatabaseName = "a" });
+            Assert.True(Faulted(new CloudDatabaseRevokeUserAccess(), new { DatabaseInstanceId = id, Username = "joe", DatabaseName = "a" }));
             Assert.Equal(true, Run(new CloudDatabaseSetUserPassword(), new { DatabaseInstanceId = id, DatabaseName = "b", Username = "joe", Password = "pw2" })["IsRequestCompleted"]);
 
             Run(new CloudDatabaseRemoveUser(), new { DatabaseInstanceId = id, Username = "ann" });
-            Fails<ItemNotFoundException>(new CloudDatabaseGetUser(), new { DatabaseInstanceId = id, UserId = "ann" });
-            Assert.IsType<ItemNotFoundException>(Record.Exception(() => createUser("bob", "missing")).InnerException);
-            Assert.IsType<BadServiceRequestException>(Record.Exception(() => createUser("joe", "b")).InnerException);
+            Assert.True(Faulted(new CloudDatabaseRemoveUser(), new { DatabaseInstanceId = id, Username = "ann" }));
+            var missing = Run(new CloudDatabaseGetUser(), new { DatabaseInstanceId = id, UserId = "ann" });
+            Assert.Equal(new object[] { true, null }, new[] { missing["IsRequestFaulted"], missing["DatabaseUser"] });
+            Assert.Equal(true, createUser("bob", "missing")["IsRequestFaulted"]);
+            Assert.Equal(true, createUser("joe", "b")["IsRequestFaulted"]);
         }
 
         [Fact]
@@ -114,9 +123,9 @@ namespace Tasks.Automation.Tests.OpenStack
             var flavors = Out<List<DatabaseFlavor>>(new CloudDatabaseListFlavors(), new { }, "DatabaseFlavors");
             Assert.Equal(new[] { 512, 1024, 2048, 4096, 8192, 16384 }, flavors.Select(f => f.Memory));
             Assert.Equal("1GB Instance", Out<DatabaseFlavor>(new CloudDatabaseGetFlavor(), new { FlavorId = "2" }, "DatabaseFlavor").Name);
-            Fails<ItemNotFoundException>(new CloudDatabaseGetFlavor(), new { FlavorId = "9" });
+            Assert.True(Faulted(new CloudDatabaseGetFlavor(), new { FlavorId = "9" }));
             Instance("by-href", flavor: "https://dfw.databases.api.rackspacecloud.com/v1.0/1234/flavors/2");
-            Assert.IsType<BadServiceRequestException>(Record.Exception(() => Instance("unknown", flavor: "9")).InnerException);
+            Assert.True(Faulted(new CloudDatabaseCreateDatabaseInstance(), new { FlavorUriReference = "9", DatabaseInstanceName = "unknown", SizeInGB = 5 }));
         }
 
         [Fact]
@@ -127,7 +136,7 @@ namespace Tasks.Automation.Tests.OpenStack
             CreateDatabase(id, "sales");
             var backupInput = new { DatabaseInstanceId = id, BackupName = "nightly", BackupDescription = "all", WaitForCompletion = (bool?)false };
             var backup = Out<Backup>(new CloudDatabaseCreateBackup(), backupInput, "Backup").Id.Value;
-            Assert.IsType<BadServiceRequestException>(Record.Exception(() => Instance("restored", backup: backup)).InnerException);
+            Assert.True(Faulted(new CloudDatabaseCreateDatabaseInstance(), new { FlavorUriReference = "1", DatabaseInstanceName = "restored", SizeInGB = 5, BackupIdentifier = backup }));
             Func<string> status = () => Out<Backup>(new CloudDatabaseGetBackup(), new { BackupId = backup }, "Backup").Status.Name;
             Assert.Equal(new[] { "NEW", "COMPLETED" }, new[] { status(), status() });
             Assert.Equal("COMPLETED", Out<Backup>(new CloudDatabaseCreateBackup(), new { DatabaseInstanceId = other, BackupName = "b", BackupDescription = "d", WaitForCompletion = (bool?)true }, "Backup").Status.Name);
@@ -137,7 +146,8 @@ namespace Tasks.Automation.Tests.OpenStack
             Assert.Equal(new[] { "sales" }, Names(ListDatabases(Instance("restored", backup: backup))));
 
             Assert.Equal(true, Run(new CloudDatabaseRemoveBackup(), new { BackupId = backup })["IsRequestCompleted"]);
-            Fails<ItemNotFoundException>(new CloudDatabaseGetBackup(), new { BackupId = backup });
+            var removed = Run(new CloudDatabaseGetBackup(), new { BackupId = backup });
+            Assert.Equal(new object[] { true, null }, new[] { removed["IsRequestFaulted"], removed["Backup"] });
         }
     }
 }

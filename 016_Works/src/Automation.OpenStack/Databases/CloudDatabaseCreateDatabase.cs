@@ -55,7 +55,7 @@ namespace Tasks.Automation.OpenStack
                                                      databaseConfiguration,
                                                      cancellationToken);            
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
             
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);           

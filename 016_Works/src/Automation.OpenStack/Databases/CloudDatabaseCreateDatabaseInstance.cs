@@ -67,9 +67,9 @@ namespace Tasks.Automation.OpenStack
                                                                                cancellationToken,
                                                                                null);
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
             IsRequestFaulted.Set(context, task.IsFaulted);
-            OutDatabaseInstance.Set(context, task.Result);            
+            OutDatabaseInstance.Set(context, task.IsFaulted ? null : task.Result);            
         }
 
         private void NotifyProgress(DatabaseInstance obj)

@@ -58,7 +58,7 @@ namespace Tasks.Automation.OpenStack
                                                  userConfiguration,
                                                  cancellationToken);            
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
             
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompelted.Set(context, task.IsCompleted);           

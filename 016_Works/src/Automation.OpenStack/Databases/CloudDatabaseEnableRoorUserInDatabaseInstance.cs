@@ -38,12 +38,12 @@ namespace Tasks.Automation.OpenStack
             Task<RootUser> task = provider.EnableRootUserAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), 
                                                  cancellationToken);
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             IsRequestFaulted.Set(context, task.IsFaulted);
 
-            OutRootUser.Set(context, task.Result);
-            if (task.Result != null)
+            OutRootUser.Set(context, task.IsFaulted ? null : task.Result);
+            if (!task.IsFaulted && task.Result != null)
             {
                 OutRootUserName.Set(context, task.Result.Name);
                 OutRootUserPassword.Set(context, task.Result.Password);

@@ -36,9 +36,9 @@ namespace Tasks.Automation.OpenStack
             Task<Backup> task = provider.GetBackupAsync(new BackupId(BackupId.Get(context)), 
                                                 cancellationToken);
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            Backup.Set(context, task.Result);            
+            Backup.Set(context, task.IsFaulted ? null : task.Result);            
             IsRequestFaulted.Set(context, task.IsFaulted);            
         }
 

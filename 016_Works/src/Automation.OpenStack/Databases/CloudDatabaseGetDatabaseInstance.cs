@@ -36,9 +36,9 @@ namespace Tasks.Automation.OpenStack
             Task<DatabaseInstance> task = provider.GetDatabaseInstanceAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), 
                                                                               cancellationToken);
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            DatabaseInstance.Set(context, task.Result);            
+            DatabaseInstance.Set(context, task.IsFaulted ? null : task.Result);            
             IsRequestFaulted.Set(context, task.IsFaulted);            
         }
 

@@ -36,9 +36,9 @@ namespace Tasks.Automation.OpenStack
             Task<DatabaseFlavor> task = provider.GetFlavorAsync(new FlavorId(FlavorId.Get(context)), cancellationToken);
                                                      
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            DatabaseFlavor.Set(context, task.Result);
+            DatabaseFlavor.Set(context, task.IsFaulted ? null : task.Result);
 
             IsRequestFaulted.Set(context, task.IsFaulted);            
         }

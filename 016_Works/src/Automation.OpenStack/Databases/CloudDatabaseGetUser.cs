@@ -40,9 +40,9 @@ namespace Tasks.Automation.OpenStack
                                                             new UserName(UserId.Get(context)),
                                                             cancellationToken);
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            DatabaseUser.Set(context, task.Result);
+            DatabaseUser.Set(context, task.IsFaulted ? null : task.Result);
 
             IsRequestFaulted.Set(context, task.IsFaulted);            
         }

@@ -43,7 +43,7 @@ namespace Tasks.Automation.OpenStack
                                                       new UserName(UserId.Get(context)),                                                 
                                                       cancellationToken);            
 
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
             
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);           

@@ -33,10 +33,10 @@ namespace Tasks.Automation.OpenStack
             CancellationToken cancellationToken = new CancellationToken();
             
             Task<ReadOnlyCollection<Backup>> task = provider.ListBackupsAsync(cancellationToken);
-            task.Wait();           
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown           
             List<Backup> returnBackups = new List<Backup>();
 
-            foreach (Backup backup in task.Result)
+            foreach (Backup backup in task.IsFaulted ? System.Linq.Enumerable.Empty<Backup>() : task.Result)
             {
                 returnBackups.Add(backup);
             }

@@ -46,11 +46,11 @@ namespace Tasks.Automation.OpenStack
                                                                                                        Limit.Get(context), 
                                                                                                        cancellationToken);            
            
-            task.Wait();
+            Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
             List<DatabaseInstance> dbInstances = new List<DatabaseInstance>();
             DatabaseInstance lastDatabase = null;
 
-            foreach (DatabaseInstance dbInstance in task.Result)
+            foreach (DatabaseInstance dbInstance in task.IsFaulted ? System.Linq.Enumerable.Empty<DatabaseInstance>() : task.Result)
             {
                 dbInstances.Add(dbInstance);
                 lastDatabase = dbInstance;
@@ -61,7 +61,7 @@ namespace Tasks.Automation.OpenStack
                 MarkerDatabaseInstanceIdForNextPage.Set(context, lastDatabase.Id.Value);
             }
 
-            bool canHaveNextpage = task.Result.CanHaveNextPage;
+            bool canHaveNextpage = !task.IsFaulted && task.Result.CanHaveNextPage;
 
             CanHaveNextPage.Set(context, canHaveNextpage);
             IsRequestFaulted.Set(context, task.IsFaulted);

@@ -50,10 +50,10 @@ namespace Tasks.Automation.OpenStack
             CancellationToken cancellationToken = new CancellationToken();
 
             var task = cloudDatabasesProvider.ListUserAccessAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), new UserName(DatabaseUsername.Get(context)), cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             List<string> dbUsers = new List<string>();
-            foreach (DatabaseName dbName in task.Result)
+            foreach (DatabaseName dbName in task.IsFaulted ? System.Linq.Enumerable.Empty<DatabaseName>() : task.Result)
             {
                 dbUsers.Add(dbName.Value);
             }

@@ -62,11 +62,11 @@ namespace Tasks.Automation.OpenStack
             }
 
             var task = cloudDatabasesProvider.ListDatabaseUsersAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), marker, Limit.Get(context), cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             List<DatabaseUser> dbUsers = new List<DatabaseUser>();
             DatabaseUser db = null;
-            foreach (DatabaseUser dbUser in task.Result)
+            foreach (DatabaseUser dbUser in task.IsFaulted ? System.Linq.Enumerable.Empty<DatabaseUser>() : task.Result)
             {
                 dbUsers.Add(dbUser);
                 db = dbUser;
@@ -76,7 +76,7 @@ namespace Tasks.Automation.OpenStack
             {
                 MarkerDatabaseUserNameForNextPage.Set(context, db.UserName.Value);
             }
-            bool value = task.Result.CanHaveNextPage;
+            bool value = !task.IsFaulted && task.Result.CanHaveNextPage;
             CanHaveNextPage.Set(context, value);
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);

@@ -62,11 +62,11 @@ namespace Tasks.Automation.OpenStack
             }
 
             var task = cloudDatabasesProvider.ListDatabasesAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), marker, Limit.Get(context), cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             List<Database> databases = new List<Database>();
             Database db = null;
-            foreach (Database dbase in task.Result)
+            foreach (Database dbase in task.IsFaulted ? System.Linq.Enumerable.Empty<Database>() : task.Result)
             {
                 databases.Add(dbase);
                 db = dbase;
@@ -76,7 +76,7 @@ namespace Tasks.Automation.OpenStack
             {
                 MarkerDatabaseNameForNextPage.Set(context, db.Name.Value);
             }
-            bool value = task.Result.CanHaveNextPage;
+            bool value = !task.IsFaulted && task.Result.CanHaveNextPage;
             CanHaveNextPage.Set(context, value);
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);

@@ -43,10 +43,10 @@ namespace Tasks.Automation.OpenStack
             CancellationToken cancellationToken = new CancellationToken();
 
             var task = cloudDatabasesProvider.ListFlavorsAsync(cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             List<DatabaseFlavor> dbFlavors = new List<DatabaseFlavor>();
-            foreach (DatabaseFlavor dbFlavor in task.Result)
+            foreach (DatabaseFlavor dbFlavor in task.IsFaulted ? System.Linq.Enumerable.Empty<DatabaseFlavor>() : task.Result)
             {
                 dbFlavors.Add(dbFlavor);
             }

@@ -49,7 +49,7 @@ namespace Tasks.Automation.OpenStack
             CancellationToken cancellationToken = new CancellationToken();
 
             var task = cloudDatabasesProvider.RemoveBackupAsync(new osrDBO.BackupId(BackupId.Get(context)), cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);

@@ -54,7 +54,7 @@ namespace Tasks.Automation.OpenStack
             }
 
             task = cloudDatabasesProvider.RemoveDatabaseInstanceAsync(new osrDBO.DatabaseInstanceId(DatabaseInstanceId.Get(context)), completionOption, cancellationToken, null);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);

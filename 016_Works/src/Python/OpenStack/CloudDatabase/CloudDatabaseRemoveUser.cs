@@ -49,7 +49,7 @@ namespace Tasks.Automation.OpenStack
             var task = cloudDatabasesProvider.RemoveUserAsync(new osrDBO.DatabaseInstanceId(DatabaseInstanceId.Get(context)),
                                                                            new osrDBO.UserName(Username.Get(context)),
                                                                            cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);

@@ -54,7 +54,7 @@ namespace Tasks.Automation.OpenStack
                                                                                 new osrDBO.UserName(Username.Get(context)),
                                                                                 Password.Get(context),
                                                                                 cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);

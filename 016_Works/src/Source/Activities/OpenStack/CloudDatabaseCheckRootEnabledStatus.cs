@@ -27,9 +27,9 @@ namespace Tasks.Automation.OpenStack
             }
             CancellationToken cancellationToken = new CancellationToken(false);
             var task = service.CheckRootEnabledStatusAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), cancellationToken);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            IsRootEnabled.Set(context, task.Result.GetValueOrDefault());
+            IsRootEnabled.Set(context, !task.IsFaulted && task.Result.GetValueOrDefault());
             IsRequestFaulted.Set(context, task.IsFaulted);
         }
 

@@ -45,9 +45,9 @@ namespace Tasks.Automation.OpenStack
                 asyncCompletionOption = AsyncCompletionOption.RequestCompleted;
             }
             var task = service.CreateBackupAsync(configuration, asyncCompletionOption, cancellationToken, null);
-            task.Wait();
+            System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            Backup.Set(context, task.Result);
+            Backup.Set(context, task.IsFaulted ? null : task.Result);
             IsRequestFaulted.Set(context, task.IsFaulted);
         }
 
