@@ -27,7 +27,7 @@ namespace CloudStack.SDK
             SetParameterValue(key, value.ToString(CultureInfo.InvariantCulture));
         }
 
-        protected void SetParameterValue(string key, string value)
+        public void SetParameterValue(string key, string value)
         {
             if (value == null)
             {

@@ -1,7 +1,7 @@
 // Stands in for a CloudStack management server, which cannot be had here: the users, login sessions and the zones,
 // templates, offerings, networks, security groups, virtual machines and volumes of one cloud, held in memory.
 // A list call returns the items whose fields equal the request's parameters of the same name (paged by page and
-// pagesize), as CloudStack's list APIs filter; ids are numbers, as in CloudStack 2.x.
+// pagesize), as CloudStack's list APIs filter; ids are UUIDs, as in CloudStack 4.x.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,8 +21,6 @@ namespace CloudStack.SDK
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
 
         private readonly List<Item> items = new List<Item>();
-
-        private int lastId;
 
         /// <summary>The server answering at this API URL.</summary>
         public static CloudStackServer At(Uri apiUrl)
@@ -55,7 +53,7 @@ namespace CloudStack.SDK
         {
             lock (this)
             {
-                item.Id = (++lastId).ToString(CultureInfo.InvariantCulture);
+                item.Id = Guid.NewGuid().ToString();
                 items.Add(item);
                 return item;
             }

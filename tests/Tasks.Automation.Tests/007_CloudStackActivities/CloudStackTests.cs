@@ -85,6 +85,7 @@ namespace Tasks.Automation.Tests.CloudStack
             Assert.Equal(new[] { net1 }, List(new ListNetworks(), client, "NetworkCount", "Networks", "ZoneId", zone1));
             Assert.Equal(new[] { sg1, sg2 }, List(new ListSecurityGroups(), client, "SecurityGroupCount", "SecurityGroups"));
             Assert.Equal(new[] { sg2 }, List(new ListSecurityGroups(), client, "SecurityGroupCount", "SecurityGroups", "ParameterKeyValues", "page=2,pagesize=1"));
+            Assert.Equal(new[] { sg2 }, List(new ListSecurityGroups(), client, "SecurityGroupCount", "SecurityGroups", "ParameterKeyValues", "name=web"));
             Assert.Equal(new[] { vm1, vm2 }, List(new ListVirtualMachines(), client, "VitualMachineCount", "VitualMachines", "ZoneId", zone1));
             Assert.Equal(new[] { vm2 }, List(new ListVirtualMachines(), client, "VitualMachineCount", "VitualMachines", "RequestId", vm2));
             Assert.Equal(new[] { vol }, List(new ListVolumes(), client, "VolumeCount", "Volumes", "Command", "listVolumes"));

@@ -60,6 +60,7 @@ namespace Tasks.Automation.CloudStack
                     request.SetParameterValue(key, (int)valueInt);
                     continue;
                 }
+                request.SetParameterValue(key, value);
             }
             Logger.LogMessage("Request Xml:", request.ToXML());
             ListSecurityGroupsResponse response = client.ListSecurityGroups(request);

@@ -64,6 +64,7 @@ namespace Tasks.Automation.CloudStack
                     request.SetParameterValue(key, (int)valueInt);
                     continue;
                 }
+                request.SetParameterValue(key, value);
             }
             Logger.LogMessage("Request Xml:", request.ToXML());
             ListServiceOfferingsResponse response = client.ListServiceOfferings(request);

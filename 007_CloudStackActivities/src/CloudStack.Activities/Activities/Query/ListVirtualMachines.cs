@@ -68,6 +68,7 @@ namespace Tasks.Automation.CloudStack
                     request.SetParameterValue(key, (int)valueInt);
                     continue;
                 }
+                request.SetParameterValue(key, value);
             }
             request.ZoneId = ZoneId.Get(context);
 

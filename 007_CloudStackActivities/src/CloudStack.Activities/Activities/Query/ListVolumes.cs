@@ -71,6 +71,7 @@ namespace Tasks.Automation.CloudStack
                     request.SetParameterValue(key, (int)valueInt);
                     continue;
                 }
+                request.SetParameterValue(key, value);
             }
             Logger.LogMessage("Request Xml:", request.ToXML());
             ListVolumesResponse response = client.ListVolumes(request);

@@ -72,6 +72,7 @@ namespace Tasks.Automation.CloudStack
                     request.SetParameterValue(key, (int)valueInt);
                     continue;
                 }
+                request.SetParameterValue(key, value);
             }
             request.Available = Available.Get(context);
             request.ShowCapacities = ShowCapacities.Get(context);

@@ -50,6 +50,10 @@ namespace Tasks.Automation.CloudStack
                 {
                     request.SetParameterValue(pair.Key, value);
                 }
+                else
+                {
+                    request.SetParameterValue(pair.Key, pair.Value);
+                }
             }
 
             request.VirtualMachineId = VM_ID.Get(context);
