@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Nancy;
 using Nancy.Hosting.Self;
@@ -83,6 +84,11 @@ namespace Tasks.Automation.Tests.HttpServer
                 Assert.Equal("GET", got["OutRequestMethod"]);
                 Assert.Equal("/status/check", got["OutRequestPath"]);
                 Assert.Equal(new Dictionary<string, string> { { "name", "build 1" }, { "mode", "full" } }, got["OutRequestQueryString"]);
+                //the module is optional: without it the response is built and the request stays open
+                WorkflowRunner.Run(new RespondRequest(), new Dictionary<string, object>
+                {
+                    { "HttpStatusCode", 500 }, { "ContentType", "text/plain" }, { "Content", "pending" }, { "RequestContext", got["Result"] }
+                });
                 WorkflowRunner.Run(new RespondRequest(), new Dictionary<string, object>
                 {
                     { "HttpStatusCode", 202 }, { "ContentType", "text/plain" }, { "Content", "accepted" },
@@ -108,6 +114,41 @@ namespace Tasks.Automation.Tests.HttpServer
                 Run(new StopHost(), host);
             }
             Assert.ThrowsAny<WebException>(() => WebRequest.Create(url).GetResponse());
+        }
+
+        [Fact]
+        public void WaitersListenOnlyWhileWaiting()
+        {
+            string url;
+            NancyHost host = StartedHost(out url);
+            try
+            {
+                WeakReference[] waiters = AnswerOneRequest(url);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+                Assert.All(waiters, waiter => Assert.False(waiter.IsAlive));
+            }
+            finally
+            {
+                Run(new StopHost(), host);
+            }
+        }
+
+        //an answered waiter and one never run
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference[] AnswerOneRequest(string url)
+        {
+            var waiter = new WaitForRequest();
+            var get = Send("GET", url);
+            var got = WorkflowRunner.Run(waiter);
+            WorkflowRunner.Run(new RespondRequest(), new Dictionary<string, object>
+            {
+                { "HttpStatusCode", 200 }, { "ContentType", "text/plain" }, { "Content", "done" },
+                { "RequestContext", got["Result"] }, { "RequestModule", got["OutNancyModule"] }
+            });
+            get.Wait();
+            return new[] { new WeakReference(waiter), new WeakReference(new WaitForRequest()) };
         }
 
         [Fact]

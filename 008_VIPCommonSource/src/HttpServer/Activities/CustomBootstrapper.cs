@@ -13,7 +13,7 @@ namespace Tasks.Automation.Common.HttpServer
     {
         public override void Configure(Nancy.Configuration.INancyEnvironment environment)
         {
-            environment.Diagnostics(true, "admin");
+            environment.Diagnostics(true, ConfigurationManager.AppSettings["RESTDiagnosticPassword"] ?? "admin");
 
             base.Configure(environment);
         }

@@ -43,7 +43,7 @@ namespace Tasks.Automation.Common.HttpServer
             RequestContext.Get(context).Response.WithContentType(ContentType.Get(context)).WithStatusCode(HttpStatusCode.Get(context));
 
             //Trigger signal here to indivate RespondRequest has been triggered
-            ((RequestModule.Get(context) as ActionModule).mRE).Set();
+            (RequestModule.Get(context) as ActionModule)?.mRE.Set();
         }
 
         public override void PostExecute(NativeActivityContext context)
@@ -92,7 +92,7 @@ namespace Tasks.Automation.Common.HttpServer
                  .WithStatusCode(HttpStatusCode.Get(context));
 
             //Trigger signal here to indivate RespondRequest has been triggered
-            ((RequestModule.Get(context) as ActionModule).mRE).Set();
+            (RequestModule.Get(context) as ActionModule)?.mRE.Set();
         }
 
         public override void PostExecute(NativeActivityContext context)

@@ -13,18 +13,6 @@ using Nancy.IO;
 namespace Tasks.Automation.Common.HttpServer
 {
     public class WaitForRequest: AsyncCodeActivity<NancyContext> {
-        public WaitForRequest()
-        {
-            count = 0;
-
-            if (count == 0)
-            {
-                ActionModule.OnActionReceivedEvent -= new ActionModule.ActionReceivedEvent(ActionModule_OnActionReceivedEvent);
-                ActionModule.OnActionReceivedEvent += new ActionModule.ActionReceivedEvent(ActionModule_OnActionReceivedEvent);
-                count++;
-            }
-        }
-
         //Register the Request Path
         [RequiredArgument, Category("Output Properties")]
         public OutArgument<string> OutRequestPath { get; set; }
@@ -43,8 +31,6 @@ namespace Tasks.Automation.Common.HttpServer
 
         [Category("Output Properties - Query String")]
         public OutArgument<Dictionary<string,string>> OutRequestQueryString { get; set; }
-
-        private static int count;
 
         NancyContext EventContext;
 
@@ -68,6 +54,8 @@ namespace Tasks.Automation.Common.HttpServer
 
         private void ActionModule_OnActionReceivedEvent(object sender, ActionReceivedContextArgs param)
         {
+            //host threads raise the event at the same time: one of them takes the request
+            lock (manualResetEvent)
             if (!_processRequest)
             {
                 _module = sender as NancyModule;
@@ -84,6 +72,8 @@ namespace Tasks.Automation.Common.HttpServer
                 queryParams = new Dictionary<string, string>();
                 foreach (string key in EventContext.Request.Query.Keys) queryParams[key] = EventContext.Request.Query[key];
                 _processRequest = true;
+                //taken: this activity listens again only when it next waits
+                ActionModule.OnActionReceivedEvent -= new ActionModule.ActionReceivedEvent(ActionModule_OnActionReceivedEvent);
                 manualResetEvent.Set();
             }
         }
@@ -108,6 +98,9 @@ namespace Tasks.Automation.Common.HttpServer
            _requestJson = string.Empty;
            queryParams = null;
            _processRequest = false;
+           //listen only while waiting: a request that came earlier is raised again by its ActionModule until taken
+           ActionModule.OnActionReceivedEvent -= new ActionModule.ActionReceivedEvent(ActionModule_OnActionReceivedEvent);
+           ActionModule.OnActionReceivedEvent += new ActionModule.ActionReceivedEvent(ActionModule_OnActionReceivedEvent);
 
             // call the task returning method and get the task back
             var task = ExecuteAsync(context);
