@@ -139,6 +139,10 @@ namespace Tasks.Automation.Tests.MathActivities
             Assert.Equal(2, (double)gamma["ModeOfGammaDistribution"], 10);
             Assert.True(double.IsNaN((double)gamma["MedianOfGammaDistribution"]));
             Assert.Equal(0.4421745996289252, (double)gamma["CumulativeDistributionAtX"], 10);
+
+            var studentT = Run(new ContinuousDistribution(), "DistributionType", "Student-T", "First", 0.0, "Second", 1.0, "Third", 5.0, "X", 0.0);
+            Assert.Equal(0.3796066898224944, (double)studentT["DensityDistributionAtX"], 10);
+            Assert.Equal(0.5, (double)studentT["CumulativeDistributionAtX"], 10);
         }
 
         [Fact]

@@ -330,6 +330,10 @@ namespace Tasks.Automation.Math
             {
                 discreteUnivariateDistribution = new Zipf(FirstDouble.Get(context), First.Get(context));
             }
+            else
+            {
+                throw new NotSupportedException("Unknown discrete distribution type: " + DistributionType.Get(context));
+            }
 
             MeanOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Mean));
             MedianOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => discreteUnivariateDistribution.Median));
@@ -537,7 +541,7 @@ namespace Tasks.Automation.Math
             {
                 continuousUnivariateDistribution = new Stable(First.Get(context), Second.Get(context), Third.Get(context), Fourth.Get(context));
             }
-            else if (DistributionType.Get(context).ToLower() == "stundent-t" || DistributionType.Get(context).ToLower() == "stundentt")
+            else if (DistributionType.Get(context).ToLower() == "student-t" || DistributionType.Get(context).ToLower() == "studentt")
             {
                 continuousUnivariateDistribution = new StudentT(First.Get(context), Second.Get(context), Third.Get(context));
             }
@@ -548,6 +552,10 @@ namespace Tasks.Automation.Math
             else if (DistributionType.Get(context).ToLower() == "triangular")
             {
                 continuousUnivariateDistribution = new Triangular(First.Get(context), Second.Get(context), Third.Get(context));
+            }
+            else
+            {
+                throw new NotSupportedException("Unknown continuous distribution type: " + DistributionType.Get(context));
             }
 
             MeanOfGammaDistribution.Set(context, DistributionProperty.OrNaN(() => continuousUnivariateDistribution.Mean));
