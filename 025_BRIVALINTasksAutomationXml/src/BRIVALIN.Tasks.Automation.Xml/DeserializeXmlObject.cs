@@ -59,7 +59,7 @@ namespace Tasks.Automation.Xml
                 return;
             }
 
-            using (FileStream fs = new FileStream(XmlFilePath.Get(context), FileMode.Open))
+            using (FileStream fs = new FileStream(XmlFilePath.Get(context), FileMode.Open, FileAccess.Read))
             {
                 XmlSerializer XmlSearilaizer = new XmlSerializer(typeof(T));
                 var obj = (T)XmlSearilaizer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false }));

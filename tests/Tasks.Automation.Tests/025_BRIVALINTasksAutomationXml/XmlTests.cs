@@ -95,7 +95,12 @@ namespace Tasks.Automation.Tests.XmlActivities
             var order = new Order { Id = 5, Customer = "Cy", Item = new List<string> { "Pen", "Ink" } };
             WorkflowRunner.Run(new SerializeXmlObject<Order>(), new Dictionary<string, object> { ["XmlFilePath"] = path, ["ObjectToSerialize"] = order });
 
-            var fromFile = (Order)WorkflowRunner.Run(new DeserializeXmlObject<Order>(), new Dictionary<string, object> { ["XmlFilePath"] = path })["OutputObject"];
+            Order fromFile;
+            //another program has the file open for reading
+            using (File.OpenRead(path))
+            {
+                fromFile = (Order)WorkflowRunner.Run(new DeserializeXmlObject<Order>(), new Dictionary<string, object> { ["XmlFilePath"] = path })["OutputObject"];
+            }
             var fromString = (Order)WorkflowRunner.Run(new DeserializeXmlObject<Order>(), new Dictionary<string, object> { ["Xml"] = File.ReadAllText(path) })["OutputObject"];
             foreach (var copy in new[] { fromFile, fromString })
             {
