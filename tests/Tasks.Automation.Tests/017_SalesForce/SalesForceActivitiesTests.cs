@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Salesforce.Force;
 using Tasks.Automation.SalesForce;
@@ -7,6 +8,13 @@ using Xunit;
 
 namespace Tasks.Automation.Tests.SalesForce
 {
+    public class SFContract : SFBase
+    {
+        public DateTime? EndDate { get; set; }
+
+        public DayOfWeek BillingDay { get; set; }
+    }
+
     public class SalesForceActivitiesTests
     {
         private readonly ForceClient client;
@@ -45,6 +53,23 @@ namespace Tasks.Automation.Tests.SalesForce
             Assert.True((bool)Run(new DeleteById<SFLead>(), "Record", lead)["IsDeleted"]);
             leads = (List<SFLead>)Run(new Query<SFLead>(), "SelectQuery", $"SELECT Id FROM Lead WHERE Id = '{ids[1]}'")["Records"];
             Assert.Empty(leads);
+        }
+
+        [Fact]
+        public void RecordLoadsNullableAndEnumColumns()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Id");
+            table.Columns.Add("EndDate", typeof(DateTime));
+            table.Columns.Add("BillingDay");
+            table.Rows.Add("800a", new DateTime(2024, 5, 31), "Friday");
+            var contract = new SFContract();
+            using (var reader = table.CreateDataReader())
+            {
+                reader.Read();
+                contract.LoadFromDataReader(reader);
+            }
+            Assert.Equal(("800a", new DateTime(2024, 5, 31), DayOfWeek.Friday), (contract.Id, contract.EndDate, contract.BillingDay));
         }
     }
 }

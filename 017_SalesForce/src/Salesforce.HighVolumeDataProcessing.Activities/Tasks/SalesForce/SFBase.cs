@@ -35,7 +35,9 @@ namespace Tasks.Automation.SalesForce
                 PropertyInfo property = this.GetType().GetProperty(dataReader.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                 if (property != null && property.CanWrite && !dataReader.IsDBNull(i))
                 {
-                    property.SetValue(this, Convert.ChangeType(dataReader.GetValue(i), property.PropertyType));
+                    //a nullable property takes its underlying type, an enum its name or number
+                    Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                    property.SetValue(this, type.IsEnum ? Enum.Parse(type, dataReader.GetValue(i).ToString(), true) : Convert.ChangeType(dataReader.GetValue(i), type));
                 }
             }
         }
