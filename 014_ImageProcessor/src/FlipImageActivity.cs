@@ -40,6 +40,10 @@ namespace Tasks.Automation.ImageProcessor
             {
                 OutImageFactory.Set(context, ImageFactory.Get(context).Flip(false, false));
             }
+            else
+            {
+                OutImageFactory.Set(context, ImageFactory.Get(context));
+            }
         }
 
         /// <summary>

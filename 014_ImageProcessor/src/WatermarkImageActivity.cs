@@ -57,7 +57,7 @@ namespace Tasks.Automation.ImageProcessor
             Layer.FontColor = Color;
             if (FontFamily.Families.FirstOrDefault(x => x.Name == FontFamilyType.Get(context)) == null)
             {
-                Logger.LogMessage("Font family with name '{0}' not found. Default sans-serif font will be used", LoggingMode.Warning);
+                Logger.LogMessage(string.Format("Font family with name '{0}' not found. Default sans-serif font will be used", FontFamilyType.Get(context)), LoggingMode.Warning);
             }
             else
             {

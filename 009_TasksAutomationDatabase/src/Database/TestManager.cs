@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Configuration;
 using System.Linq;
 using PetaPoco;
 using System.Runtime.Serialization;
@@ -20,10 +21,10 @@ namespace TestManager
 		[ThreadStatic] static TestManager _instance;
 
 		// Constructor 1
-		// New up the Database object using the default connection string
+		// New up the Database object using the default connection string ("TestManager" in the application configuration)
 		// This constructor maintains backwards compatibility.
 		public TestManager()
-			: base("server=.;database=SqlWorkflowInstanceStore;user id=sa;password=YOUR_PASSWORD;", "System.Data.SqlClient") { }
+			: base(ConfigurationManager.ConnectionStrings["TestManager"]?.ConnectionString, "System.Data.SqlClient") { }
 
 		// Constructor 2
 		// New up the Database object using the given connection string and provider

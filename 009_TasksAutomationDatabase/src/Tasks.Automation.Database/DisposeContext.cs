@@ -19,7 +19,7 @@ namespace Tasks.Automation.Database
     /// Dispose ObjectContext
     /// </summary>        
     public class DisposeContext<T> : Common.VIPNativeActivity
-        where T : ObjectContext, new()
+        where T : ObjectContext
     {
         [Category("Input Properties")]
         public InArgument<T> ObjectContext { get; set; }

@@ -21,7 +21,7 @@ namespace Tasks.Automation.Database
     /// Use this if EDM.cs has removed its parameterless constructor.
     /// </summary>
     public class InitializeContext<T> : Common.VIPNativeActivity
-        where T : ObjectContext, new()
+        where T : ObjectContext
     {
 
         public InArgument<string> ConnectionString { get; set; }

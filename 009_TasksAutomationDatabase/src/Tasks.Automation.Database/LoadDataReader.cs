@@ -56,9 +56,6 @@ namespace Tasks.Automation.Database
             base.CacheMetadata(metadata);
         }
 
-        private IDataReader _dataReader { get; set; }
-        private IDbConnection _dbConnection { get; set; }
-
         [RequiredArgument]
         [Category("Output Properties")]
         public OutArgument<IDataReader> OutDataReader { get; set; }
@@ -80,27 +77,22 @@ namespace Tasks.Automation.Database
             dbCommand.Connection = connection;
             dbCommand.CommandText = Query.Get(context);
 
-            _dbConnection = connection;
-            _dataReader = dbCommand.ExecuteReader();
-            OutDataReader.Set(context, _dataReader);
+            // the reader belongs to this run (its out argument) and closes the connection with it
+            OutDataReader.Set(context, dbCommand.ExecuteReader(CommandBehavior.CloseConnection));
             //API - Get Ready to execute Child Activities.
-            CallInnerActivities(context);
+            CallInnerActivities(context, 0);
         }
 
-        int activityCounter = 0;
-
-        private void CallInnerActivities(NativeActivityContext context)
+        private void CallInnerActivities(NativeActivityContext context, int activityCounter)
         {
             if (activityCounter < this.Children.Count)
             {
                 context.ScheduleActivity(Children[activityCounter], OnActivityCompleted, OnActivityFaulted);
-                activityCounter++;
             }
             else
             {
-                activityCounter = 0;
                 //Close DataReader and Connection.
-                CloseReaderAndConnection();
+                CloseReaderAndConnection(context);
             }
         }
         /// <summary>
@@ -111,22 +103,20 @@ namespace Tasks.Automation.Database
         /// <param name="propagatedFrom"></param>
         private void OnActivityFaulted(NativeActivityFaultContext faultContext, Exception propagatedException, ActivityInstance propagatedFrom)
         {
-            activityCounter = 0;
-            CloseReaderAndConnection();
+            CloseReaderAndConnection(faultContext);
         }
 
         private void OnActivityCompleted(NativeActivityContext context, ActivityInstance completedInstance)
         {
             // Schedule the next activity
-            CallInnerActivities(context);
+            CallInnerActivities(context, Children.IndexOf(completedInstance.Activity) + 1);
         }
 
-        private void CloseReaderAndConnection()
+        private void CloseReaderAndConnection(NativeActivityContext context)
         {
+            IDataReader _dataReader = OutDataReader.Get(context);
             if (_dataReader != null && !_dataReader.IsClosed)
                 _dataReader.Close();
-            if (_dbConnection != null && _dbConnection.State == System.Data.ConnectionState.Open)
-                _dbConnection.Close();
         }
 
         public override void PreExecute(NativeActivityContext context)

@@ -34,7 +34,7 @@ namespace Tasks.Automation.Database
     /// Load Entities into List.
     /// </summary>
     public class LoadEntity<T,U> : Common.VIPNativeActivity
-        where T : ObjectContext, new()
+        where T : ObjectContext
         where U : EntityObject, new()
     {
         [Category("Input Properties")]

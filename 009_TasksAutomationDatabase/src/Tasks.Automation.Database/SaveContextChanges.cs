@@ -18,7 +18,7 @@ namespace Tasks.Automation.Database
     /// Save all the Changes made in the ObjectContext
     /// </summary>    
     public class SaveContextChanges<T> : Common.VIPNativeActivity
-        where T : ObjectContext, new()
+        where T : ObjectContext
     {
         public InArgument<T> ObjectContext { get; set; }
         public OutArgument<int> ChangeCount { get; set; }

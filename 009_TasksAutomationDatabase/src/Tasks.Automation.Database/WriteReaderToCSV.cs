@@ -92,7 +92,7 @@ namespace Tasks.Automation.Database
                 while (dataReader.Read())
                 {
                     sb = new StringBuilder();
-                    for (int fieldCount = 0; fieldCount < dataReader.FieldCount - 1; fieldCount++)
+                    for (int fieldCount = 0; fieldCount < dataReader.FieldCount; fieldCount++)
                     {
                         if (extIndex == fieldCount)
                             continue;
@@ -104,7 +104,7 @@ namespace Tasks.Automation.Database
                                 if (_value.IndexOf("\"") >= 0)
                                     _value = _value.Replace("\"", "\"\"");
 
-                                if (_value.IndexOf(Separator) >= 0)
+                                if (_value.IndexOf(Separator) >= 0 || _value.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0)
                                     _value = "\"" + _value + "\"";
                             }
 
@@ -113,8 +113,6 @@ namespace Tasks.Automation.Database
                         if (fieldCount < dataReader.FieldCount - 1)
                             sb.Append(Separator);
                     }
-                    if (!dataReader.IsDBNull(dataReader.FieldCount - 1) && extIndex != dataReader.FieldCount - 1)
-                        sb.Append(dataReader.GetValue(dataReader.FieldCount - 1).ToString().Replace(Separator, " "));
 
                     outPut.WriteLine(sb.ToString());
                 }

@@ -106,6 +106,14 @@ namespace Tasks.Automation.Tests.Appium
             Assert.Equal(typeof(RemoteWebDriver), driver.GetType());
             Run(new AppiumClickElementById(), "Driver", driver, "ElementID", "plus");
             Assert.Equal("1", Count(driver));
+
+            // typed text goes after what the field holds, unless it is to be cleared first
+            var field = FindById(driver, "user");
+            Run(new AppiumInputText(), "Driver", driver, "Element", field, "InputText", "bob");
+            Run(new AppiumInputText(), "Driver", driver, "Element", field, "InputText", "by", "ClearExistingValue", false);
+            Assert.Equal("bobby", field.Text);
+            Run(new AppiumInputText(), "Driver", driver, "Element", field, "InputText", "alice", "ClearExistingValue", true);
+            Assert.Equal("alice", field.Text);
             Run(new AppiumQuitDriverActivity(), "Driver", driver);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Activities;
 using System.Activities.Statements;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -8,15 +9,17 @@ using System.Data.Objects;
 using System.Data.Objects.DataClasses;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Tasks.Automation.Database;
 using TestManager;
 using Xunit;
 
 namespace Tasks.Automation.Tests.Database
 {
+    // as InitializeContext is meant for: a context without a parameterless constructor
     public class ShopContext : ObjectContext
     {
-        public ShopContext() : this("provider=Mono.Data.Sqlite;provider connection string='Data Source=:memory:'") { }
         public ShopContext(string connectionString) : base(connectionString) { }
     }
 
@@ -81,6 +84,54 @@ namespace Tasks.Automation.Tests.Database
             WorkflowRunner.Run(new Sequence { Variables = { reader }, Activities = { load } });
 
             Assert.Equal(expected, File.ReadAllText(csv).Replace(Environment.NewLine, "\n"));
+            File.Delete(csv);
+        }
+
+        class Step : NativeActivity
+        {
+            public Action<string> Ran;
+
+            protected override void Execute(NativeActivityContext context)
+            {
+                Ran(DisplayName);
+            }
+        }
+
+        [Fact]
+        public void TwoRunsOfOneLoadDataReaderEachRunTheirChildrenAndCloseTheirReader()
+        {
+            var ran = new ConcurrentQueue<string>();
+            var started = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var load = new LoadDataReader { Provider = Provider, ConnectionString = ConnectionString, CommandTimeout = 30, Query = "SELECT Id FROM Product" };
+            // the first run waits in its first child while a second run of the same definition goes through
+            load.Children.Add(new Step { DisplayName = "first", Ran = name => { ran.Enqueue(name); if (!started.IsSet) { started.Set(); release.Wait(); } } });
+            load.Children.Add(new Step { DisplayName = "second", Ran = ran.Enqueue });
+
+            var firstRun = Task.Run(() => WorkflowRunner.Run(load));
+            started.Wait();
+            var secondRun = WorkflowRunner.Run(load);
+            release.Set();
+            var first = firstRun.Result;
+
+            Assert.Equal(new[] { "first", "first", "second", "second" }, ran);
+            Assert.True(((IDataReader)first["OutDataReader"]).IsClosed);
+            Assert.True(((IDataReader)secondRun["OutDataReader"]).IsClosed);
+        }
+
+        [Fact]
+        public void CsvQuotesQuotesLineBreaksAndTheLastColumn()
+        {
+            string csv = dbFile + ".csv";
+            var table = new DataTable();
+            table.Columns.Add("Name");
+            table.Columns.Add("Note");
+            table.Rows.Add("say \"hi\"", "ink, blue");
+            table.Rows.Add("two\nlines", "4\" nail");
+
+            new WriteReaderToCSV().ToCsv(table.CreateDataReader(), csv, false, ",");
+
+            Assert.Equal("\"say \"\"hi\"\"\",\"ink, blue\"\n\"two\nlines\",\"4\"\" nail\"\n", File.ReadAllText(csv).Replace(Environment.NewLine, "\n"));
             File.Delete(csv);
         }
 

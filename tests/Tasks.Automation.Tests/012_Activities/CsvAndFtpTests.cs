@@ -81,6 +81,16 @@ namespace Tasks.Automation.Tests.FileSystem
         }
 
         [Fact]
+        public void ReadCsvToObjectListLetsGoOfAFileWithARowThatDoesNotFit()
+        {
+            string csvPath = Path.Combine(folder, "people.csv");
+            File.WriteAllText(csvPath, "name,age\nAnn,thirty\n");
+            Assert.ThrowsAny<Exception>(() => WorkflowRunner.Run(new ReadCsvToObjectList<Person, PersonMap>(), new Dictionary<string, object> { ["CsvFilePath"] = csvPath }));
+            // the file is closed again, so it can be corrected
+            File.WriteAllText(csvPath, "name,age\nAnn,30\n");
+        }
+
+        [Fact]
         public void FtpConnectThenCreateNestedDirectory()
         {
             string root = Path.Combine(folder, "ftp");

@@ -2,6 +2,7 @@ using System;
 using System.Activities;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Tasks.Automation.Common;
 using Tasks.Automation.FileSystem;
@@ -109,6 +110,22 @@ namespace Tasks.Automation.Tests.FileSystem
 
             Assert.Equal("alpha", File.ReadAllText(InFolder("new", "dir", "a.txt")));
             Assert.Equal("beta", File.ReadAllText(InFolder("new", "dir", "inner", "b.txt")));
+        }
+
+        [Fact]
+        public void GzipAndZipArchivesAreCompressed()
+        {
+            Directory.CreateDirectory(InFolder("src"));
+            File.WriteAllText(InFolder("src", "a.txt"), new string('a', 100000));
+            Run(new CreateArchive(), "SourceDirectory", InFolder("src"), "TypeOfArchive", "GZIP", "DestinationFilePath", InFolder("a.gz"));
+            Run(new CreateArchive(), "SourceDirectory", InFolder("src"), "DestinationFilePath", InFolder("a.zip"));
+            Assert.True(new FileInfo(InFolder("a.gz")).Length < 1000);
+            Assert.True(new FileInfo(InFolder("a.zip")).Length < 1000);
+
+            using (var gzip = new StreamReader(new GZipStream(File.OpenRead(InFolder("a.gz")), CompressionMode.Decompress)))
+            {
+                Assert.Equal(new string('a', 100000), gzip.ReadToEnd());
+            }
         }
 
         [Fact]

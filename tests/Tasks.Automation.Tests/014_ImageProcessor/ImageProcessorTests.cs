@@ -1,9 +1,13 @@
 using System;
 using System.Activities;
 using System.Activities.Statements;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using ImageProcessor;
 using Tasks.Automation.ImageProcessor;
 using Xunit;
@@ -86,6 +90,47 @@ namespace Tasks.Automation.Tests.Images
             var jpeg = Process(source, null, "jpeg", 95);
             Near(Red, jpeg.GetPixel(5, 10), 30);
             Near(Blue, jpeg.GetPixel(35, 10), 30);
+        }
+
+        [Fact]
+        public void FlipWithoutOptionsAndExportHandTheFactoryOn()
+        {
+            using (var factory = new ImageFactory().Load(source))
+            {
+                Assert.Same(factory, WorkflowRunner.Run(new FlipImageActivity(), new Dictionary<string, object> { { "ImageFactory", factory } })["OutImageFactory"]);
+                var exported = WorkflowRunner.Run(new ExportImageActivity(), new Dictionary<string, object> { { "ImageFactory", factory }, { "FilePath", Path.Combine(directory, "copy.png") } });
+                Assert.Same(factory, exported["OutImageFactory"]);
+            }
+        }
+
+        private class Step : NativeActivity
+        {
+            public Action<string> Ran;
+
+            protected override void Execute(NativeActivityContext context)
+            {
+                Ran(DisplayName);
+            }
+        }
+
+        [Fact]
+        public void TwoRunsOfOneProcessorEachRunAllTheirChildren()
+        {
+            var ran = new ConcurrentQueue<string>();
+            var started = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var container = new ImageProcessorActivity { FilePath = source };
+            // the first run waits in its first child while a second run of the same definition goes through
+            container.Children.Add(new Step { DisplayName = "first", Ran = name => { ran.Enqueue(name); if (!started.IsSet) { started.Set(); release.Wait(); } } });
+            container.Children.Add(new Step { DisplayName = "second", Ran = ran.Enqueue });
+
+            var firstRun = Task.Run(() => WorkflowRunner.Run(container));
+            started.Wait();
+            WorkflowRunner.Run(container);
+            release.Set();
+            firstRun.Wait();
+
+            Assert.Equal(new[] { "first", "first", "second", "second" }, ran);
         }
 
         [Fact]

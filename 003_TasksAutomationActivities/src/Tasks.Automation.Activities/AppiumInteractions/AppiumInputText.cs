@@ -74,12 +74,18 @@ namespace Tasks.Automation.Activities
                 {
                     if (element is AppiumWebElement)
                     {
-                        ((RemoteWebElement)(element as AppiumWebElement)).Clear();
+                        if (ClearExistingValue.Get(context))
+                        {
+                            ((RemoteWebElement)(element as AppiumWebElement)).Clear();
+                        }
                         (element as AppiumWebElement).SetImmediateValue(InputText.Get(context));
                     }
                     else
                     {
-                        element.Clear();
+                        if (ClearExistingValue.Get(context))
+                        {
+                            element.Clear();
+                        }
                         element.SendKeys(InputText.Get(context));
                     }
                 }

@@ -28,8 +28,8 @@ namespace Tasks.Automation.Activities
         /// <summary>
         /// The 'MultiAction' argument.
         /// </summary>
-        [System.ComponentModel.Category("Output Properties")]
-        public OutArgument<MultiAction> MultiAction { get; set; }
+        [System.ComponentModel.Category("Input Properties")]
+        public InArgument<MultiAction> MultiAction { get; set; }
 
 
         #endregion

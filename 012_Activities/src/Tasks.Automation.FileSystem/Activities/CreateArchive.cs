@@ -51,12 +51,14 @@ namespace Tasks.Automation.FileSystem
 
             // archive type
             ArchiveType archiveType = ArchiveType.Zip;
+            CompressionType compressionType = CompressionType.Deflate;
             if (!string.IsNullOrEmpty(TypeOfArchive.Get(context)))
             {
                 switch (TypeOfArchive.Get(context).ToLower())
                 {
                     case "gzip":
                         archiveType = ArchiveType.GZip;
+                        compressionType = CompressionType.GZip;
                         break;
                     case "rar":
                         archiveType = ArchiveType.Rar;
@@ -68,6 +70,7 @@ namespace Tasks.Automation.FileSystem
                         break;
                     case "tar":
                         archiveType = ArchiveType.Tar;
+                        compressionType = CompressionType.None;
                         break;
                     case "zip":
                         archiveType = ArchiveType.Zip;
@@ -80,7 +83,7 @@ namespace Tasks.Automation.FileSystem
 
             // creation
             using (Stream destFileStream = File.Create(DestinationFilePath.Get(context)))
-            using (var writer = WriterFactory.Open(destFileStream, archiveType, CompressionType.None))
+            using (var writer = WriterFactory.Open(destFileStream, archiveType, compressionType))
             {
                 writer.WriteAll(SourceDirectory.Get(context), SearchPattern.Get(context), SearchOption.AllDirectories);
             }

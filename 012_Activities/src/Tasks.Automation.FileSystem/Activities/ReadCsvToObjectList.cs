@@ -43,8 +43,6 @@ namespace Tasks.Automation.FileSystem
 
         #endregion
 
-        private int activityCounter;
-
         private TextReader reader { get; set; }
 
         /// <summary>
@@ -86,11 +84,20 @@ namespace Tasks.Automation.FileSystem
 
             csv.Configuration.RegisterClassMap<TMap>();
 
-            IEnumerable<T> records = csv.GetRecords<T>().ToList();
+            IEnumerable<T> records;
+            try
+            {
+                records = csv.GetRecords<T>().ToList();
+            }
+            catch
+            {
+                CloseReader();
+                throw;
+            }
 
             OutItems.Set(context, records);
 
-            CallInnerActivities(context);
+            CallInnerActivities(context, 0);
         }
 
         public override void PreExecute(NativeActivityContext context)
@@ -101,16 +108,14 @@ namespace Tasks.Automation.FileSystem
         {
         }
 
-        private void CallInnerActivities(NativeActivityContext context)
+        private void CallInnerActivities(NativeActivityContext context, int activityCounter)
         {
-            if (this.activityCounter < Children.Count)
+            if (activityCounter < Children.Count)
             {
                 context.ScheduleActivity(Children[activityCounter], OnActivityCompleted, OnActivityFaulted);
-                this.activityCounter++;
             }
             else
             {
-                this.activityCounter = 0;
                 CloseReader();
             }
         }
@@ -118,13 +123,12 @@ namespace Tasks.Automation.FileSystem
         private void OnActivityFaulted(
             NativeActivityFaultContext faultContext, Exception propagatedException, ActivityInstance propagatedFrom)
         {
-            this.activityCounter = 0;
             CloseReader();
         }
 
         private void OnActivityCompleted(NativeActivityContext context, ActivityInstance completedInstance)
         {
-            CallInnerActivities(context);
+            CallInnerActivities(context, Children.IndexOf(completedInstance.Activity) + 1);
         }
 
         private void CloseReader()

@@ -75,6 +75,7 @@ namespace Tasks.Automation.ImageProcessor
 			}
 
 			ImageFactory.Get(context).Save(FilePath.Get(context));
+			OutImageFactory.Set(context, ImageFactory.Get(context));
 		}
 
 		public override void PreExecute(NativeActivityContext context)

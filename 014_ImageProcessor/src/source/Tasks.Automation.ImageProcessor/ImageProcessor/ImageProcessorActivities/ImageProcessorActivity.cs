@@ -13,8 +13,6 @@ namespace Tasks.Automation.ImageProcessor
 		[DefaultValue(null)]
 		private Collection<Activity> _children;
 
-		private int activityCounter;
-
 		[RequiredArgument]
 		public InArgument<string> FilePath { get; set; }
 
@@ -47,32 +45,29 @@ namespace Tasks.Automation.ImageProcessor
 			var factory = new ImageFactory(PreserveExifData);
 			this.ImageFactory.Set(context, factory.Load(this.FilePath.Get(context)));
 			
-			activityCounter = 0;
-			ScheduleActivities(context);
+			ScheduleActivities(context, 0);
 		}
 
-		private void ScheduleActivities(NativeActivityContext context)
+		private void ScheduleActivities(NativeActivityContext context, int activityCounter)
 		{
 			if (activityCounter < Children.Count)
 			{
-				context.ScheduleActivity(Children[activityCounter++], OnActivityCompleted, OnActivityFaulted);
+				context.ScheduleActivity(Children[activityCounter], OnActivityCompleted, OnActivityFaulted);
 			}
 			else
 			{
-				activityCounter = 0;
 				DisposeImageFactory(context);
 			}
 		}
 
 		private void OnActivityFaulted(NativeActivityFaultContext faultContext, Exception propagatedException, ActivityInstance propagatedFrom)
 		{
-			activityCounter = 0;
 			DisposeImageFactory(faultContext);
 		}
 
 		private void OnActivityCompleted(NativeActivityContext context, ActivityInstance completedInstance)
 		{
-			ScheduleActivities(context);
+			ScheduleActivities(context, Children.IndexOf(completedInstance.Activity) + 1);
 		}
 
 		private void DisposeImageFactory(NativeActivityContext context)
