@@ -34,4 +34,17 @@ namespace Tasks.Automation.Tests
             return completed.Outputs;
         }
     }
+
+    /// <summary>
+    /// A child activity that reports its display name when it runs.
+    /// </summary>
+    public class Step : NativeActivity
+    {
+        public Action<string> Ran;
+
+        protected override void Execute(NativeActivityContext context)
+        {
+            Ran(DisplayName);
+        }
+    }
 }

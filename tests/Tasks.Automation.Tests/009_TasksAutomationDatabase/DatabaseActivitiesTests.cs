@@ -87,16 +87,6 @@ namespace Tasks.Automation.Tests.Database
             File.Delete(csv);
         }
 
-        class Step : NativeActivity
-        {
-            public Action<string> Ran;
-
-            protected override void Execute(NativeActivityContext context)
-            {
-                Ran(DisplayName);
-            }
-        }
-
         [Fact]
         public void TwoRunsOfOneLoadDataReaderEachRunTheirChildrenAndCloseTheirReader()
         {

@@ -103,16 +103,6 @@ namespace Tasks.Automation.Tests.Images
             }
         }
 
-        private class Step : NativeActivity
-        {
-            public Action<string> Ran;
-
-            protected override void Execute(NativeActivityContext context)
-            {
-                Ran(DisplayName);
-            }
-        }
-
         [Fact]
         public void TwoRunsOfOneProcessorEachRunAllTheirChildren()
         {
