@@ -29,7 +29,7 @@ namespace Tasks.Automation.Tests.Slack
         }
 
         /// <summary>
-        /// Alice answers in the thread of the bot's post that says <paramref name="question"/>.
+        /// Alice answers in the thread of the bot's post that says <paramref name="question"/> (its parent's thread, if it has one).
         /// </summary>
         private void ReplyInThread(string question, params Tuple<string, string>[] replies)
         {
@@ -43,7 +43,7 @@ namespace Tasks.Automation.Tests.Slack
                         foreach (var reply in replies)
                         {
                             Thread.Sleep(300);
-                            workspace.Post(reply.Item1, message.channel, reply.Item2, message.ts);
+                            workspace.Post(reply.Item1, message.channel, reply.Item2, message.thread_ts ?? message.ts);
                         }
                     });
                 }
@@ -72,6 +72,11 @@ namespace Tasks.Automation.Tests.Slack
             Assert.True((bool)asked["OutIsMessageReceivedFromSlack"]);
             Assert.Equal("yes, go", asked["OutMessageFromSlack"]);
             Assert.Equal(general, ((MessageResponse)asked["OutPostedMessage"]).channel);
+            // a follow-up question in that thread hears the answer given in the thread
+            ReplyInThread("Which region?", Tuple.Create(alice, "eu-west"));
+            var region = WorkflowRunner.Run(post, Inputs(slackBot, "ChannelName", "#general", "Message", "Which region?",
+                "ParentThreadTS", ((MessageResponse)asked["OutPostedMessage"]).ts, "WaitForResponse", true, "SecsToWaitForMessage", 5));
+            Assert.Equal("eu-west", region["OutMessageFromSlack"]);
             // the same activity again (a flowchart looping back to it), and nobody answers
             var unanswered = WorkflowRunner.Run(post, Inputs(slackBot, "ChannelName", "#general", "Message", "Anyone?", "WaitForResponse", true, "SecsToWaitForMessage", 1));
             Assert.Equal(new object[] { false, "" }, new[] { unanswered["OutIsMessageReceivedFromSlack"], unanswered["OutMessageFromSlack"] });
@@ -103,6 +108,13 @@ namespace Tasks.Automation.Tests.Slack
             var stored = JsonConvert.DeserializeObject<MessageResponse>(workspace.Messages.Single());
             Assert.Equal(new[] { general, "Build 42 is green", bot }, new[] { stored.channel, stored.text, stored.user });
             Assert.Equal(stored.ts, posted.ts);
+            ReplyInThread("Deploy build 42?", Tuple.Create(alice, "ship it"));
+            var threaded = WorkflowRunner.Run(new PostMessageToSlack(), new Dictionary<string, object>
+            {
+                { "Token", token }, { "ChannelName", "#general" }, { "Message", "Deploy build 42?" }, { "ParentThreadTS", posted.ts },
+                { "WaitForResponse", true }, { "SecsToWaitForMessage", 5 }
+            });
+            Assert.Equal("ship it", threaded["OutMessageFromSlack"]);
 
             ReplyInThread("Approve build 42?", Tuple.Create(alice, "approved"));
             var post = new PostMessageToUser();
@@ -117,6 +129,33 @@ namespace Tasks.Automation.Tests.Slack
                 { "Token", token }, { "Username", "@alice" }, { "Message", "Anyone?" }, { "WaitForResponse", true }, { "SecsToWaitForMessage", 1 }
             });
             Assert.Equal(new object[] { false, "" }, new[] { unanswered["OutIsMessageReceivedFromSlack"], unanswered["OutMessageFromSlack"] });
+        }
+
+        [Fact]
+        public void WaitForMessageRunAgainReportsEachNewMessageOnceInOrder()
+        {
+            var slackBot = (Bot)WorkflowRunner.Run(new BotConnect(), new Dictionary<string, object> { { "Token", token } })["OutSlackBot"];
+            var wait = new WaitForMessage();
+            Func<int, IDictionary<string, object>> run = secs => WorkflowRunner.Run(wait, Inputs(slackBot, "ChannelName", "#general", "SecsToWaitForMessage", secs));
+            Action<string[]> later = texts => Task.Run(() => { Thread.Sleep(200); foreach (var text in texts) workspace.Post(alice, general, text); });
+
+            // two messages at once: each is reported once, the oldest first
+            later(new[] { "one", "two" });
+            Assert.Equal(new object[] { "one", "two" }, new[] { run(5)["OutMessageFromSlack"], run(5)["OutMessageFromSlack"] });
+            // run again and nothing new comes
+            var idle = run(1);
+            Assert.Equal(new object[] { false, "" }, new[] { idle["OutIsMessageReceivedFromSlack"], idle["OutMessageFromSlack"] });
+            // with another, slow handler on the bot, each message still reaches the activity once
+            slackBot.MessageReceived += _ => Thread.Sleep(300);
+            later(new[] { "three" });
+            Assert.Equal("three", run(5)["OutMessageFromSlack"]);
+            // a message that came between runs is the next one, and the run after it waits for a new one
+            workspace.Post(alice, general, "four");
+            Thread.Sleep(500);
+            Assert.Equal("four", run(5)["OutMessageFromSlack"]);
+            later(new[] { "five" });
+            Assert.Equal("five", run(5)["OutMessageFromSlack"]);
+            Bot.DisconnectAllBots();
         }
 
         [Fact]

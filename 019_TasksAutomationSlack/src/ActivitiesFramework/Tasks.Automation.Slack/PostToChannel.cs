@@ -93,7 +93,7 @@ namespace Tasks.Automation.Slack
                 CurrbotId.MessageReceived += Bot_MessageReceived;
             }
             var sent = CurrbotId.Say(new BotMessage { ChatHub = CurrbotId.ConnectedChannels.Where(dm => dm.Name.Equals(this.ChannelName.Get(context), StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault(), Text = sentMessage, ThreadTS = ParentThreadTS.Get(context) }).Result;
-            var response = JsonConvert.DeserializeObject<MessageResponse>(sent);
+            var response = JsonConvert.DeserializeObject<MessageResponse>(sent) ?? new MessageResponse();
 
             if (response != null && !string.IsNullOrEmpty(response.user))
             {
@@ -105,7 +105,7 @@ namespace Tasks.Automation.Slack
             }
             response.text = sentMessage;
             response.thread_ts = this.ParentThreadTS.Get(context);
-            event_ts = response.ts;
+            event_ts = string.IsNullOrEmpty(response.thread_ts) ? response.ts : response.thread_ts;
             this.OutPostedMessage.Set(context, response);
 
             if (WaitForResponse.Get(context))
@@ -148,7 +148,7 @@ namespace Tasks.Automation.Slack
                         {
                             if (response.text == sentMessage)
                             {
-                                event_ts = response.event_ts;
+                                event_ts = response.thread_ts ?? response.event_ts;
                             }
                             else if (response.text != sentMessage && response.thread_ts == event_ts)
                             {

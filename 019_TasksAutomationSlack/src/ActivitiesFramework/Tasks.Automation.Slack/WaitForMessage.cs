@@ -2,6 +2,7 @@ using MargieBot;
 using Newtonsoft.Json;
 using System;
 using System.Activities;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace Tasks.Automation.Slack
         private string botId = string.Empty;
         private string sentMessage = string.Empty;
         private string event_ts = string.Empty;
-        private Queue<MessageResponse> _queueMessageResponse;
+        private ConcurrentQueue<MessageResponse> _queueMessageResponse;
         private bool DiscardBotMessage;
         private bool IsMessageReceived;
         private MessageResponse responseFromSlack;
@@ -65,20 +66,22 @@ namespace Tasks.Automation.Slack
             this.BackgroundColorName = BackgroundColors.LightGray;
             SecsToWaitForMessage = -1;
             WaitTimeInMilliSecondBeforeExit = 200;
-            _queueMessageResponse = new Queue<MessageResponse>();
+            _queueMessageResponse = new ConcurrentQueue<MessageResponse>();
         }
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
+            // a message queued from now on is either found below or wakes the wait
+            messageEvent.Reset();
             if (_queueMessageResponse.Count > 0)
             {
                 IsMessageReceived = true;
-                MessageResponse qMessage = _queueMessageResponse.Dequeue();
+                _queueMessageResponse.TryDequeue(out MessageResponse qMessage);
                 responseFromSlack = qMessage;
                 MessageFromSlack = qMessage.text;
-                this.OutMessageWithDetails.Set(context, this.responseFromSlack);
+                this.OutMessageWithDetails.Set(context, qMessage);
                 this.OutIsMessageReceivedFromSlack.Set(context, IsMessageReceived);
-                this.OutMessageFromSlack.Set(context, MessageFromSlack);
+                this.OutMessageFromSlack.Set(context, qMessage.text);
             }
             else
             {
@@ -86,6 +89,8 @@ namespace Tasks.Automation.Slack
                 this.channel = currentBot.ConnectedChannels.Where(hub => hub.Name.Equals(this.ChannelName.Get(context), StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault();
                 this.DiscardBotMessage = DiscardBotMessages.Get(context);
                 ThreadTSToLookFor = ParentThreadTS.Get(context);
+                // one handler on the bot, however often the activity runs
+                this.SlackBot.Get(context).MessageReceived -= WaitForMessage_MessageReceived;
                 this.SlackBot.Get(context).MessageReceived += WaitForMessage_MessageReceived;
                 if (this.SecsToWaitForMessage.Get(context) == -1 | this.SecsToWaitForMessage.Get(context) == 0)
                 {
@@ -96,16 +101,18 @@ namespace Tasks.Automation.Slack
                     messageEvent.WaitOne((this.SecsToWaitForMessage.Get(context)) * 1000);
                 }
 
-                if (IsMessageReceived)
+                // what this wait received: the oldest message queued
+                bool received = _queueMessageResponse.TryPeek(out MessageResponse oldest);
+                if (received)
                 {
-                    this.OutMessageWithDetails.Set(context, this.responseFromSlack);
+                    this.OutMessageWithDetails.Set(context, oldest);
                 }
-                this.OutIsMessageReceivedFromSlack.Set(context, IsMessageReceived);
-                this.OutMessageFromSlack.Set(context, MessageFromSlack);
+                this.OutIsMessageReceivedFromSlack.Set(context, received);
+                this.OutMessageFromSlack.Set(context, received ? oldest.text : string.Empty);
                 // dequeue after building response
-                if (_queueMessageResponse.Count > 0)
+                if (received)
                 {
-                    _queueMessageResponse.Dequeue();
+                    _queueMessageResponse.TryDequeue(out _);
                 }
             }
             if (this.WaitTimeInMilliSecondBeforeExit.Get(context) > 0)
@@ -139,7 +146,7 @@ namespace Tasks.Automation.Slack
                             responseFromSlack = response;
                             if(_queueMessageResponse.FirstOrDefault(x => x.ts == response.ts) == null)
                             {
-                                _queueMessageResponse.Enqueue(responseFromSlack);
+                                _queueMessageResponse.Enqueue(response);
                             }
                             messageEvent.Set();
                         }

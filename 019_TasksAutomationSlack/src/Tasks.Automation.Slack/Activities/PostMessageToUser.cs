@@ -162,7 +162,7 @@ namespace Tasks.Automation.Slack
 
             /// Bind response from Slack Messaging.
             /// Format of response is same as stated below https://api.slack.com/events/message
-            MessageResponse response = JsonConvert.DeserializeObject<MessageResponse>(responseFromSlackPostMessage);
+            MessageResponse response = JsonConvert.DeserializeObject<MessageResponse>(responseFromSlackPostMessage) ?? new MessageResponse();
 
             // Set output properties
             if(response != null && !string.IsNullOrEmpty(response.user))
@@ -177,7 +177,7 @@ namespace Tasks.Automation.Slack
             }           
             response.text = sentMessage;
             response.thread_ts = ParentThreadTS.Get(context);
-            event_ts = response.ts;
+            event_ts = string.IsNullOrEmpty(response.thread_ts) ? response.ts : response.thread_ts;
 
             OutPostedMessage.Set(context, response);
 
@@ -234,10 +234,10 @@ namespace Tasks.Automation.Slack
                         {
                             if ((response.type == "message" && !string.IsNullOrEmpty(response.text)) || response.type == "file_shared")
                             {
-                                // To fetch exact event_ts for posted message
+                                // To fetch the thread of the posted message: its parent's, or its own event_ts
                                 if (response.text == sentMessage)
                                 {
-                                    event_ts = response.event_ts;
+                                    event_ts = response.thread_ts ?? response.event_ts;
                                 }
                                 // To check parent thread id for recently posted message and exit the wait flag for activity
                                 else if (response.thread_ts == event_ts)
