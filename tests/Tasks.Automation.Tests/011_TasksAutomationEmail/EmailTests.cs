@@ -107,13 +107,13 @@ namespace Tasks.Automation.Tests.Email
             client.Disconnect(true);
         }
 
-        private IDictionary<string, object> CheckReply(string user, bool errorOut)
+        private IDictionary<string, object> CheckReply(string user, bool errorOut, string to = "", string from = "")
         {
             return WorkflowRunner.Run(new CheckSmtpEmail(), new Dictionary<string, object>
             {
                 { "Hostname", "127.0.0.1" }, { "Port", server.Pop3Port }, { "UseSsl", false }, { "Username", user },
-                { "Password", DovecotServer.Password }, { "MessageHeaderToLookFor", "Order 42" }, { "MessageEmailToToLookFor", "" },
-                { "MessageEmailFromToLookFor", "" }, { "EmailReplyStartsWith", "RE:" }, { "RetryCount", 2 },
+                { "Password", DovecotServer.Password }, { "MessageHeaderToLookFor", "Order 42" }, { "MessageEmailToToLookFor", to },
+                { "MessageEmailFromToLookFor", from }, { "EmailReplyStartsWith", "RE:" }, { "RetryCount", 2 },
                 { "WaitTimeInSecsBetweenRetry", 0 }, { "ErrorOutIfMessageCannotBeRead", errorOut }
             });
         }
@@ -138,6 +138,10 @@ namespace Tasks.Automation.Tests.Email
             Assert.Equal(new[] { "gina@example.org", "hank@example.org" }, (List<string>)outputs["EmailCC"]);
             Assert.Equal("Re: Order 42 - final", outputs["EmailSubject"]);
             Assert.Equal(5, outputs["MessageId"]);
+
+            // narrowed by sender and recipient, the older reply from carol is the one
+            Assert.Equal("Approved.", CheckReply(user, true, "TESTER@", "carol@")["MessageText"]);
+            Assert.False((bool)CheckReply(user, false, "carol@")["IsEmailRead"]);
         }
 
         [Fact]

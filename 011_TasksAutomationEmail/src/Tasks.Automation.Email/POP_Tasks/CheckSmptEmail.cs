@@ -186,7 +186,7 @@ namespace Tasks.Automation.Email
 
                 message = RetrievePopEmail.FetchSpecificMessage(Hostname.Get(context), Port.Get(context), UseSsl.Get(context),
                     Username.Get(context), Password.Get(context),
-                    MessageHeaderToLookFor.Get(context), EmailReplyStartsWith.Get(context),
+                    MessageHeaderToLookFor.Get(context), EmailReplyStartsWith.Get(context), MessageEmailToToLookFor.Get(context), MessageEmailFromToLookFor.Get(context),
                     out currentId, out from, out to, out cc, out subject);
 
                 EmailSubject.Set(context, subject);

@@ -19,7 +19,7 @@ namespace Tasks.Automation.Email
         }
 
         public static Message FetchSpecificMessage(string hostname, int port, bool useSsl, string username, string password, 
-            string messageHeaderToLookFor, string emailReplyStartsWith, 
+            string messageHeaderToLookFor, string emailReplyStartsWith, string messageEmailToToLookFor, string messageEmailFromToLookFor,
             out int messageId, out string emailFrom, out List<string> emailTo, out List<string> emailCC, out string subject)
         {
             messageId = 0;
@@ -46,7 +46,8 @@ namespace Tasks.Automation.Email
                 {
                     var mesSize = client.GetMessageHeaders(i);
 
-                    if (mesSize.Subject != null && mesSize.Subject.ToLower().StartsWith(emailReplyStartsWith.ToLower()) && mesSize.Subject.Contains(messageHeaderToLookFor))
+                    if (mesSize.Subject != null && mesSize.Subject.ToLower().StartsWith(emailReplyStartsWith.ToLower()) && mesSize.Subject.Contains(messageHeaderToLookFor)
+                        && mesSize.From.Address.ToLower().Contains(messageEmailFromToLookFor.ToLower()) && string.Join(",", mesSize.To.ConvertAll(x => x.Address)).ToLower().Contains(messageEmailToToLookFor.ToLower()))
                     {
                         emailFrom = mesSize.From.Address;
                         emailTo = mesSize.To.ConvertAll(x => x.Address);
