@@ -34,11 +34,19 @@ namespace Microsoft.VisualStudio.Services.WebApi
 
     public abstract class VssHttpClientBase : IDisposable
     {
-        internal Collection Collection;
+        private Collection collection;
+        private bool disposed;
 
-        /// <summary>Clients are cached by their connection, so disposing one leaves it usable (as in the real library).</summary>
+        internal Collection Collection
+        {
+            get { return disposed ? throw new ObjectDisposedException(GetType().FullName) : collection; }
+            set { collection = value; }
+        }
+
+        /// <summary>Closes the client for good; its connection still caches it and hands it out again (as in the real library).</summary>
         public void Dispose()
         {
+            disposed = true;
         }
     }
 

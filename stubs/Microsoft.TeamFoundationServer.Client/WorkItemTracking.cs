@@ -30,6 +30,15 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.WebApi.Models
     {
         public DateTime AsOf { get; set; }
         public IEnumerable<WorkItemReference> WorkItems { get; set; }
+        /// <summary>Filled instead of WorkItems by tree and direct-links queries (FROM WorkItemLinks), which are not run here.</summary>
+        public IEnumerable<WorkItemLink> WorkItemRelations { get; set; }
+    }
+
+    public class WorkItemLink
+    {
+        public string Rel { get; set; }
+        public WorkItemReference Source { get; set; }
+        public WorkItemReference Target { get; set; }
     }
 
     public class QueryHierarchyItem
@@ -152,12 +161,17 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.WebApi
             }
         }
 
-        /// <summary>The work items with the given fields (all when fields is null); the history is not kept, so asOf reads now.</summary>
+        /// <summary>The work items with the given fields (all when fields is null), at most 200 a request as the service allows;
+        /// the history is not kept, so asOf reads now.</summary>
         public Task<List<WorkItem>> GetWorkItemsAsync(IEnumerable<int> ids, IEnumerable<string> fields = null, DateTime? asOf = null)
         {
             if (ids == null || !ids.Any())
             {
                 throw new ArgumentException("Value cannot be null or empty.", nameof(ids));
+            }
+            if (ids.Count() > 200)
+            {
+                throw new InvalidOperationException($"VS403474: You requested {ids.Count()} work items which exceeds the limit of 200.");
             }
             lock (Collection)
             {

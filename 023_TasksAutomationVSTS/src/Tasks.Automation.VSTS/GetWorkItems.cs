@@ -56,7 +56,8 @@ namespace Tasks.Automation.VSTS
         /// and should never be cached.</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            using (WorkItemTrackingHttpClient connection = VssConnection.Get(context).GetClient<WorkItemTrackingHttpClient>())
+            // the connection caches its clients for later activities, so this one is not disposed here
+            WorkItemTrackingHttpClient connection = VssConnection.Get(context).GetClient<WorkItemTrackingHttpClient>();
             {
 
                 WorkItemQueryResult workItemQueryResult = null;
@@ -74,17 +75,22 @@ namespace Tasks.Automation.VSTS
 
                 if (workItemQueryResult != null)
                 {
-                    //get work item ids
+                    //get work item ids (a tree or direct-links query names them in its relations, once per link)
                     List<int> workItemIds = new List<int>();
-                    foreach (WorkItemReference workItemReference in workItemQueryResult.WorkItems)
+                    foreach (WorkItemReference workItemReference in workItemQueryResult.WorkItems ?? workItemQueryResult.WorkItemRelations.Select(link => link.Target))
                     {
-                        workItemIds.Add(workItemReference.Id);
+                        if (!workItemIds.Contains(workItemReference.Id))
+                            workItemIds.Add(workItemReference.Id);
                     }
 
                     List<string> fields = HelperFunctions.GetList(FieldsToLoad.Get(context), ",", true);
                     fields = fields.Select(s => s.Trim()).ToList(); //trim spaces off array
-                    //get work items loaded with Fields
-                    List<WorkItem> workItems = workItemIds.Count == 0 ? new List<WorkItem>() : connection.GetWorkItemsAsync(workItemIds.ToArray(), fields, workItemQueryResult.AsOf).Result;
+                    //get work items loaded with Fields, at most 200 a request as the service allows
+                    List<WorkItem> workItems = new List<WorkItem>();
+                    for (int i = 0; i < workItemIds.Count; i += 200)
+                    {
+                        workItems.AddRange(connection.GetWorkItemsAsync(workItemIds.Skip(i).Take(200).ToArray(), fields, workItemQueryResult.AsOf).Result);
+                    }
 
 
                     OutWorkItems.Set(context, workItems);

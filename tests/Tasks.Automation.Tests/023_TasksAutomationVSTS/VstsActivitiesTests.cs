@@ -80,6 +80,8 @@ namespace Tasks.Automation.Tests.VSTS
 
             var found = (List<WorkItem>)Run(new GetWorkItems(), ("ProjectName", Project),
                 ("QueryWiql", "SELECT [System.Id], [System.Title] FROM WorkItems WHERE [Work Item Type] = 'Bug' AND [System.State] = 'New'"))["OutWorkItems"];
+            // a later activity on the same connection still works with its work item client
+            AddWorkItem("Bug", "Crash on load");
             Run(new VssDisconnectAction());
 
             Assert.Equal(new object[] { "Crash on save", "Slow start" }, found.Select(w => w.Fields["System.Title"]));
@@ -95,6 +97,20 @@ namespace Tasks.Automation.Tests.VSTS
                 ("QueryWiql", "SELECT [System.Id] FROM WorkItems WHERE [System.WorkItemType] = 'Epic'"))["OutWorkItems"];
 
             Assert.Empty(found);
+        }
+
+        [Fact]
+        public void GetWorkItemsGivesMoreItemsThanTheServiceSendsAtOnce()
+        {
+            var client = connection.GetClient<WorkItemTrackingHttpClient>();
+            for (int i = 0; i < 201; i++)
+            {
+                client.CreateWorkItemAsync(new JsonPatchDocument { Fields("Task", "Task " + i)[0] }, Project, "Task").Wait();
+            }
+
+            var found = (List<WorkItem>)Run(new GetWorkItems(), ("ProjectName", Project), ("QueryWiql", "SELECT [System.Id] FROM WorkItems"))["OutWorkItems"];
+
+            Assert.Equal(Enumerable.Range(0, 201).Select(i => "Task " + i), found.Select(w => w.Fields["System.Title"]));
         }
 
         [Fact]
