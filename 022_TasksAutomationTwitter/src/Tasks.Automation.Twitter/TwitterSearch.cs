@@ -114,7 +114,7 @@ namespace Tasks.Automation.Twitter
                 TweetSearchFilters filters = TweetSearchFilters.None;
                 foreach (var filter in this.TweetFilters.Get(context).Split(",".ToCharArray()))
                 {
-                    switch (filter.ToLower())
+                    switch (filter.Trim().ToLower())
                     {
                         case "hashtags":
                             {
