@@ -52,7 +52,7 @@ namespace Tasks.Automation.WebBrowser
             switch ((SelectBy.Get(context) ?? string.Empty).ToLower())
             {
                 case "index":
-                    element.SelectByIndex(index);
+                    element.SelectByIndex(int.Parse(SelectValue.Get(context)));
                     break;
                 case "value":
                     element.SelectByValue(SelectValue.Get(context));
