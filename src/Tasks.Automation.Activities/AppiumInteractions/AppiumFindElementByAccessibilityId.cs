@@ -63,11 +63,11 @@ namespace Tasks.Automation.Activities
         {
             // Inputs
             var driver = Driver.Get(context);
-            var accesId = AccessibilityID.Get(context);
+            var accessibilityId = AccessibilityID.Get(context);
 
             if (driver != null)
             {
-                var element = (driver as AppiumDriver).FindElementByAccessibilityId(accesId);
+                var element = (driver as AppiumDriver).FindElementByAccessibilityId(accessibilityId);
                 OutElement.Set(context, element);
             }
             else
