@@ -76,7 +76,7 @@ namespace Tasks.Automation.Activities
                     {
                         if (ClearExistingValue.Get(context))
                         {
-                            ((RemoteWebElement)(element as AppiumWebElement)).Clear();
+                            (element as AppiumWebElement).Clear();
                         }
                         (element as AppiumWebElement).SetImmediateValue(InputText.Get(context));
                     }
