@@ -44,7 +44,6 @@ namespace Tasks.Automation.Atlassian
                 }
                 catch (Exception e)
                 {
-                    var ex = task.Exception;
                     throw e;
                 }
             }
