@@ -27,8 +27,8 @@ namespace Tasks.Automation.AWS
             {
                 ServiceURL = this.ServiceURL.Get(context)
             };
-            IAmazonEC2 amazonIEC2Client = Amazon.AWSClientFactory.CreateAmazonEC2Client(awsAccessKey, awsSecretAccessKey, amazonEC2Config);
-            OutIAmazonEC2Client.Set(context, amazonIEC2Client);
+            IAmazonEC2 amazonEC2Client = Amazon.AWSClientFactory.CreateAmazonEC2Client(awsAccessKey, awsSecretAccessKey, amazonEC2Config);
+            OutIAmazonEC2Client.Set(context, amazonEC2Client);
         }
 
         public override void PreExecute(NativeActivityContext context)

@@ -28,8 +28,8 @@ namespace Tasks.Automation.AWS
             {
                 ServiceURL = this.ServiceURL.Get(context)
             };
-            IAmazonS3 amazonIS3Client = Amazon.AWSClientFactory.CreateAmazonS3Client(awsAccessKey, awsSecretAccessKey, amazonS3Config);
-            OutIAmazonS3Client.Set(context, amazonIS3Client);
+            IAmazonS3 amazonS3Client = Amazon.AWSClientFactory.CreateAmazonS3Client(awsAccessKey, awsSecretAccessKey, amazonS3Config);
+            OutIAmazonS3Client.Set(context, amazonS3Client);
         }
 
         public override void PostExecute(NativeActivityContext context)

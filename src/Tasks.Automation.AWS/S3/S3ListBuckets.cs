@@ -16,8 +16,8 @@ namespace Tasks.Automation.AWS
         public OutArgument<ListBucketsResponse> OutListBucketsResponse { get; set; }
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var lisBucketsResponse = S3Client.Get(context).ListBuckets();
-            OutListBucketsResponse.Set(context, lisBucketsResponse);
+            var listBucketsResponse = S3Client.Get(context).ListBuckets();
+            OutListBucketsResponse.Set(context, listBucketsResponse);
         }
 
         public override void PostExecute(NativeActivityContext context)
