@@ -61,7 +61,7 @@ namespace Tasks.Automation.CloudStack
                 int valueInt;
                 if (int.TryParse(value, out valueInt))
                 {
-                    request.SetParameterValue(key, (int)valueInt);
+                    request.SetParameterValue(key, valueInt);
                     continue;
                 }
                 request.SetParameterValue(key, value);
