@@ -37,13 +37,13 @@ namespace Tasks.Automation.CloudStack
             }
 
             AttachVolumeRequest request = new AttachVolumeRequest();
-            Dictionary<string, string> parametesr = new Dictionary<string, string>();
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
             if (!string.IsNullOrEmpty(ParameterKeyValues.Get(context)))
             {
-                parametesr = HelperFunctions.GetDictionary(ParameterKeyValues.Get(context), ",", "=");
+                parameters = HelperFunctions.GetDictionary(ParameterKeyValues.Get(context), ",", "=");
             }
 
-            foreach (var pair in parametesr)
+            foreach (var pair in parameters)
             {
                 int value = 0;
                 if (int.TryParse(pair.Value, out value))
