@@ -92,14 +92,14 @@ namespace Tasks.Automation.Database
                 while (dataReader.Read())
                 {
                     sb = new StringBuilder();
-                    for (int fieldCount = 0; fieldCount < dataReader.FieldCount; fieldCount++)
+                    for (int fieldIndex = 0; fieldIndex < dataReader.FieldCount; fieldIndex++)
                     {
-                        if (extIndex == fieldCount)
+                        if (extIndex == fieldIndex)
                             continue;
-                        if (!dataReader.IsDBNull(fieldCount))
+                        if (!dataReader.IsDBNull(fieldIndex))
                         {
-                            string _value = dataReader.GetValue(fieldCount).ToString();
-                            if (dataReader.GetFieldType(fieldCount) == typeof(string))
+                            string _value = dataReader.GetValue(fieldIndex).ToString();
+                            if (dataReader.GetFieldType(fieldIndex) == typeof(string))
                             {
                                 if (_value.IndexOf("\"") >= 0)
                                     _value = _value.Replace("\"", "\"\"");
@@ -110,7 +110,7 @@ namespace Tasks.Automation.Database
 
                             sb.Append(_value);
                         }
-                        if (fieldCount < dataReader.FieldCount - 1)
+                        if (fieldIndex < dataReader.FieldCount - 1)
                             sb.Append(Separator);
                     }
 
