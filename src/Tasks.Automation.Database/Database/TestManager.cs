@@ -28,8 +28,8 @@ namespace TestManager
 
 		// Constructor 2
 		// New up the Database object using the given connection string and provider
-		public TestManager(string connectionStringName, string provider)
-			: base(connectionStringName, provider) { }
+		public TestManager(string connectionString, string provider)
+			: base(connectionString, provider) { }
 
 
 		public static IFactory Factory { get; set; }
