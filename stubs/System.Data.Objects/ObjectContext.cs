@@ -152,7 +152,7 @@ namespace System.Data.Objects.DataClasses
 
 namespace System.Data.Entity
 {
-    // The 009 TEST_* files import this namespace (EF 4.1's DbContext API); nothing in it is used.
+    // The Tasks.Automation.Database TEST_* files import this namespace (EF 4.1's DbContext API); nothing in it is used.
     internal static class NamespaceMarker
     {
     }
