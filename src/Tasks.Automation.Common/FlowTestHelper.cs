@@ -100,12 +100,4 @@ namespace Tasks.Automation.Common
 
         }
     }
-
-    public static class GenericListDataReaderExtensions
-    {
-        public static GenericListDataReader<T> GetDataReader<T>(this IEnumerable<T> list)
-        {
-            return new GenericListDataReader<T>(list);
-        }
-    }
 }

@@ -90,4 +90,12 @@ namespace Tasks.Automation.Common
 
         public void Dispose() { Close(); }
     }
+
+    public static class GenericListDataReaderExtensions
+    {
+        public static GenericListDataReader<T> GetDataReader<T>(this IEnumerable<T> list)
+        {
+            return new GenericListDataReader<T>(list);
+        }
+    }
 }
