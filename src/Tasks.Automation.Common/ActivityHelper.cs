@@ -42,8 +42,7 @@ namespace Tasks.Automation.Common
             System.Xaml.XamlServices.Save(ActivityXamlServices.CreateBuilderWriter(
                 new System.Xaml.XamlXmlWriter(new StringWriter(activityXaml), new System.Xaml.XamlSchemaContext())), activityBuilder);
 
-            Activity act = ActivityXamlServices.Load(new StringReader(activityXaml.ToString()));
-            return act;
+            return ActivityXamlServices.Load(new StringReader(activityXaml.ToString()));
         }
 
         public Activity GetActivity(string flowPath)

@@ -366,7 +366,7 @@ namespace Tasks.Automation.Common
             int i = 1;
             if (activity is DynamicActivity)
             {
-                var current = (DynamicActivity)(activity as DynamicActivity);
+                var current = activity as DynamicActivity;
                 foreach (var prop in current.Properties)
                 {
                     if (prop.Type.Name == "InArgument`1")
