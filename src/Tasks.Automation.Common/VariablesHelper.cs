@@ -77,8 +77,8 @@ namespace Tasks.Automation.Common
             }
 
             var v = new Variable<T>(variableName, tDefault);
-            var properties2 = designer.Context.Services.GetService<ModelService>().Root.Content.Value.Properties["Variables"];
-            miv = properties2.Collection.Add(v);
+            var variablesProperty = designer.Context.Services.GetService<ModelService>().Root.Content.Value.Properties["Variables"];
+            miv = variablesProperty.Collection.Add(v);
             return v;
         }
 
@@ -96,8 +96,8 @@ namespace Tasks.Automation.Common
                 .Variables.FirstOrDefault(x => x.Name == v.Name);
             }
 
-            var properties1 = designer.Context.Services.GetService<ModelService>().Root.Content.Value.Properties["Variables"];
-            miv = properties1.Collection.Add(v);
+            var variablesProperty = designer.Context.Services.GetService<ModelService>().Root.Content.Value.Properties["Variables"];
+            miv = variablesProperty.Collection.Add(v);
             return v;
         }
 
@@ -378,17 +378,17 @@ namespace Tasks.Automation.Common
 
             var flowVariables = GetVariables(activity);
 
-            Collection<Variable> variables1 = null;
+            Collection<Variable> activityVariables = null;
             if (activity is Flowchart)
-                variables1 = (activity as Flowchart).Variables;
+                activityVariables = (activity as Flowchart).Variables;
             else if (activity is Sequence)
-                variables1 = (activity as Sequence).Variables;
+                activityVariables = (activity as Sequence).Variables;
             else if (activity is TryCatch)
-                variables1 = (activity as TryCatch).Variables;
+                activityVariables = (activity as TryCatch).Variables;
 
-            if (variables1 != null)
+            if (activityVariables != null)
             {
-                foreach (var var in variables1)
+                foreach (var var in activityVariables)
                 {
                     if (variables
                         .FirstOrDefault(x => x.VariableName == var.Name) != null)
