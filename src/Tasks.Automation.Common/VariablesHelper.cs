@@ -376,8 +376,6 @@ namespace Tasks.Automation.Common
                 }
             }
 
-            var flowVariables = GetVariables(activity);
-
             Collection<Variable> activityVariables = null;
             if (activity is Flowchart)
                 activityVariables = (activity as Flowchart).Variables;
@@ -428,8 +426,6 @@ namespace Tasks.Automation.Common
 
         public static void SetVariablesFromEnvironment(Activity activity)
         {
-            var flowVariables = GetVariables(activity);
-
             Collection<Variable> variables = null;
 
             if (activity is Flowchart)
