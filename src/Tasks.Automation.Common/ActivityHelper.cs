@@ -29,13 +29,13 @@ namespace Tasks.Automation.Common
             localWd.Load();
             ActivityBuilder activityBuilder = localWd.Context.Services.GetService<ModelService>().Root
                                                          .GetCurrentValue() as ActivityBuilder;
-            Flowchart flowArg = null;
+            Flowchart flowchart = null;
             if (activityBuilder != null)
             {
-                flowArg = activityBuilder.Implementation as Flowchart;
+                flowchart = activityBuilder.Implementation as Flowchart;
             }
 
-            Flowchart updatedFlowchart = VariablesHelper.UpdateFlowEncryptedVariablesForRun(flowArg);
+            Flowchart updatedFlowchart = VariablesHelper.UpdateFlowEncryptedVariablesForRun(flowchart);
             activityBuilder.Implementation = updatedFlowchart;
 
             StringBuilder activityXaml = new StringBuilder();

@@ -11,7 +11,7 @@ namespace Tasks.Automation.Common
         public static List<List<T>> Combinations(List<T> array, int startingIndex = 0, int combinationLenght = 2)
         {
             List<List<T>> result = new List<List<T>>();
-            List<List<T>> result2;
+            List<List<T>> combinations;
 
             if (combinationLenght == 2)
             {
@@ -34,7 +34,7 @@ namespace Tasks.Automation.Common
             }
             else
             {
-                result2 = new List<List<T>>();
+                combinations = new List<List<T>>();
                 for (int x = startingIndex; x < array.Count - combinationLenght + 1; x++)
                 {
                     result = Combinations(array, x + 1, combinationLenght - 1);
@@ -45,11 +45,11 @@ namespace Tasks.Automation.Common
 
                     for (int z = 0; z < result.Count; z++)
                     {
-                        result2.Add(result[z]);
+                        combinations.Add(result[z]);
                     }
                 }
             }
-            return result2;
+            return combinations;
         }
 
         [RequiredArgument]

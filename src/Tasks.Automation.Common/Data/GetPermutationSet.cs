@@ -11,13 +11,13 @@ namespace Tasks.Automation.Common
         {
             if (length == 1) return list.Select(t => new List<T>() { t }).ToList();
 
-            var placeholder = GetPermutations(list, length - 1).
+            var permutations = GetPermutations(list, length - 1).
                               SelectMany(t => list.Where(e => !t.Contains(e)),
                                          (t1, t2) => t1.Concat(new T[] { t2 }));
 
             List<List<T>> listOflist = new List<List<T>>();
 
-            foreach (var item in placeholder)
+            foreach (var item in permutations)
             {
                 List<T> innerlist = new List<T>();
                 listOflist.Add(innerlist);
