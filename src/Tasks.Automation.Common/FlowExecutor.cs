@@ -19,8 +19,6 @@ namespace Tasks.Automation.Common
 {
     using System.Activities;
     using System.Activities.DurableInstancing;
-    using xa = System.Xaml;
-    using aa = System.Activities.Tracking;
     using System.Activities.Tracking;
     using System.Activities.XamlIntegration;
     using System.Activities.Presentation;
