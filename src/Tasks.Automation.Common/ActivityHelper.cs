@@ -29,21 +29,20 @@ namespace Tasks.Automation.Common
             localWd.Load();
             ActivityBuilder activityBuilder = localWd.Context.Services.GetService<ModelService>().Root
                                                          .GetCurrentValue() as ActivityBuilder;
-            Flowchart flowArg = null;
+            Flowchart flowchart = null;
             if (activityBuilder != null)
             {
-                flowArg = activityBuilder.Implementation as Flowchart;
+                flowchart = activityBuilder.Implementation as Flowchart;
             }
 
-            Flowchart updatedFlowchart = VariablesHelper.UpdateFlowEncryptedVariablesForRun(flowArg);
+            Flowchart updatedFlowchart = VariablesHelper.UpdateFlowEncryptedVariablesForRun(flowchart);
             activityBuilder.Implementation = updatedFlowchart;
 
             StringBuilder activityXaml = new StringBuilder();
             System.Xaml.XamlServices.Save(ActivityXamlServices.CreateBuilderWriter(
                 new System.Xaml.XamlXmlWriter(new StringWriter(activityXaml), new System.Xaml.XamlSchemaContext())), activityBuilder);
 
-            Activity act = ActivityXamlServices.Load(new StringReader(activityXaml.ToString()));
-            return act;
+            return ActivityXamlServices.Load(new StringReader(activityXaml.ToString()));
         }
 
         public Activity GetActivity(string flowPath)
