@@ -3,12 +3,7 @@ using System.Activities;
 using Tasks.Automation.Common;
 using System.Activities.Validation;
 
-using os = net.openstack;
-using osp = net.openstack.Providers;
-using osr = net.openstack.Providers.Rackspace;
-using osrO = net.openstack.Providers.Rackspace.Objects;
 using osrDBO = net.openstack.Providers.Rackspace.Objects.Databases;
-using osco = net.openstack.Core;
 using System.Threading;
 using net.openstack.Providers.Rackspace;
 
