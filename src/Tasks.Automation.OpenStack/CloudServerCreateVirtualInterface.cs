@@ -34,7 +34,7 @@ namespace Tasks.Automation.OpenStack
                 Region.Get(context),
                 CloudIdentityToUse.Get(context));
 
-            OutVirtualInterface.Set(context, (object)outVirtualInterface);
+            OutVirtualInterface.Set(context, outVirtualInterface);
         }
 
         public override void PreExecute(NativeActivityContext context)
