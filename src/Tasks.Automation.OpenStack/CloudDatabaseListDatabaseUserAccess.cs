@@ -52,15 +52,15 @@ namespace Tasks.Automation.OpenStack
             var task = cloudDatabasesProvider.ListUserAccessAsync(new DatabaseInstanceId(DatabaseInstanceId.Get(context)), new UserName(DatabaseUsername.Get(context)), cancellationToken);
             System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
-            List<string> dbUsers = new List<string>();
+            List<string> databaseNames = new List<string>();
             foreach (DatabaseName dbName in task.IsFaulted ? System.Linq.Enumerable.Empty<DatabaseName>() : task.Result)
             {
-                dbUsers.Add(dbName.Value);
+                databaseNames.Add(dbName.Value);
             }
 
             IsRequestFaulted.Set(context, task.IsFaulted);
             IsRequestCompleted.Set(context, task.IsCompleted);
-            Databases.Set(context, dbUsers);
+            Databases.Set(context, databaseNames);
 
         }
         /// <summary>

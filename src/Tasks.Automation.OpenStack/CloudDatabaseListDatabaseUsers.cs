@@ -65,16 +65,16 @@ namespace Tasks.Automation.OpenStack
             System.Threading.Tasks.Task.WaitAny(task); // a fault is reported in IsRequestFaulted, not thrown
 
             List<DatabaseUser> dbUsers = new List<DatabaseUser>();
-            DatabaseUser db = null;
+            DatabaseUser lastUser = null;
             foreach (DatabaseUser dbUser in task.IsFaulted ? System.Linq.Enumerable.Empty<DatabaseUser>() : task.Result)
             {
                 dbUsers.Add(dbUser);
-                db = dbUser;
+                lastUser = dbUser;
             }
 
-            if (db != null)
+            if (lastUser != null)
             {
-                MarkerDatabaseUserNameForNextPage.Set(context, db.UserName.Value);
+                MarkerDatabaseUserNameForNextPage.Set(context, lastUser.UserName.Value);
             }
             bool value = !task.IsFaulted && task.Result.CanHaveNextPage;
             CanHaveNextPage.Set(context, value);

@@ -42,9 +42,9 @@ namespace Tasks.Automation.OpenStack
                 cHeaders = Common.HelperFunctions.GetDictionary(CommaSeparatedHeaderKeyValues.Get(context), ",", "=");
             }
 
-            var opSta = cloudFilesProvider.CreateContainer(ContainerName.Get(context), cHeaders,
+            var containerStatus = cloudFilesProvider.CreateContainer(ContainerName.Get(context), cHeaders,
                 Region.Get(context), UseInternalURL.Get(context), InCloudIdentity.Get(context));
-            if (opSta == ObjectStore.ContainerCreated)
+            if (containerStatus == ObjectStore.ContainerCreated)
             {
                 IsCreated.Set(context, true);
             }

@@ -26,12 +26,12 @@ namespace Tasks.Automation.OpenStack
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var CloudDatabasesProvider = new CloudDatabasesProvider(
+            var provider = new CloudDatabasesProvider(
                 CloudIdentity.Get(context),
                 DefaultRegion.Get(context),
                 IIdentityProvider.Get(context));
 
-            OutCloudDatabasesProvider.Set(context, CloudDatabasesProvider);
+            OutCloudDatabasesProvider.Set(context, provider);
         }
 
         public override void PreExecute(NativeActivityContext context)

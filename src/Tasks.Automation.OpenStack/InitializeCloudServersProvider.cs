@@ -18,9 +18,9 @@ namespace Tasks.Automation.OpenStack
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var CloudServersProvider = new CloudServersProvider(CloudIdentity.Get(context));
+            var provider = new CloudServersProvider(CloudIdentity.Get(context));
 
-            OutCloudServersProvider.Set(context, CloudServersProvider);
+            OutCloudServersProvider.Set(context, provider);
         }
 
         public override void PreExecute(NativeActivityContext context)

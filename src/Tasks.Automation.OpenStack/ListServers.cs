@@ -32,9 +32,9 @@ namespace Tasks.Automation.OpenStack
         public override void ExecuteActivity(NativeActivityContext context)
         {
 
-            var Servers = CloudServersProvider.Get(context).ListServers(ImageId.Get(context), FlavorId.Get(context), Name.Get(context), null, MarkerId.Get(context), Limit.Get(context), null, Region.Get(context), null).ToList();
+            var servers = CloudServersProvider.Get(context).ListServers(ImageId.Get(context), FlavorId.Get(context), Name.Get(context), null, MarkerId.Get(context), Limit.Get(context), null, Region.Get(context), null).ToList();
 
-            OutServers.Set(context, Servers);
+            OutServers.Set(context, servers);
         }
 
         public override void PreExecute(NativeActivityContext context)
