@@ -10,8 +10,8 @@ using Xunit;
 namespace Tasks.Automation.Tests.OpenStack
 {
     /// <summary>
-    /// Runs the 016 activities one after the other as a flow joins them: each test signs a new account in with
-    /// InitializeCloudIdentity and passes the identity, the providers and the returned ids on as inputs.
+    /// Runs the Tasks.Automation.OpenStack activities one after the other as a flow joins them: each test signs a new
+    /// account in with InitializeCloudIdentity and passes the identity, the providers and the returned ids on as inputs.
     /// </summary>
     public abstract class OpenStackChain
     {
