@@ -81,25 +81,25 @@ namespace Tasks.Automation.Slack
             IsMessageReceived = false;
             MessageFromSlack = string.Empty;
             responseFromSlack = null;
-            var CurrbotId = this.SlackBot.Get(context);
-            this.currentBot = CurrbotId;
-            this.botId = CurrbotId.UserID;
+            var currentBot = this.SlackBot.Get(context);
+            this.currentBot = currentBot;
+            this.botId = currentBot.UserID;
             this.DiscardBotMessage = DiscardBotMessages.Get(context);
             this.DiscardSelfPostedMessage = DiscardSelfPostedMessages.Get(context);
 
             sentMessage = this.Message.Get(context);
             if (this.WaitForResponse.Get(context))
             {
-                CurrbotId.MessageReceived += Bot_MessageReceived;
+                currentBot.MessageReceived += Bot_MessageReceived;
             }
-            var sent = CurrbotId.Say(new BotMessage { ChatHub = CurrbotId.ConnectedChannels.Where(dm => dm.Name.Equals(this.ChannelName.Get(context), StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault(), Text = sentMessage, ThreadTS = ParentThreadTS.Get(context) }).Result;
+            var sent = currentBot.Say(new BotMessage { ChatHub = currentBot.ConnectedChannels.Where(dm => dm.Name.Equals(this.ChannelName.Get(context), StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault(), Text = sentMessage, ThreadTS = ParentThreadTS.Get(context) }).Result;
             var response = JsonConvert.DeserializeObject<MessageResponse>(sent) ?? new MessageResponse();
 
             if (response != null && !string.IsNullOrEmpty(response.user))
             {
                 if (this.currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                 {
-                    var UserName = CurrbotId.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
+                    var UserName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                     response.user_name = UserName;
                 }
             }
@@ -113,12 +113,12 @@ namespace Tasks.Automation.Slack
                 if (this.SecsToWaitForMessage.Get(context) == -1 | this.SecsToWaitForMessage.Get(context) == 0)
                 {
                     messageEvent.WaitOne(-1);
-                    CurrbotId.MessageReceived -= Bot_MessageReceived;
+                    currentBot.MessageReceived -= Bot_MessageReceived;
                 }
                 else
                 {
                     messageEvent.WaitOne((this.SecsToWaitForMessage.Get(context)) * 1000);
-                    CurrbotId.MessageReceived -= Bot_MessageReceived;
+                    currentBot.MessageReceived -= Bot_MessageReceived;
                 }
             }
 
