@@ -170,9 +170,7 @@ namespace Tasks.Automation.Slack
                 if (currentBot != null &&
                         currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                 {
-                    string userName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-
-                    response.user_name = userName;
+                    response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                 }                
             }           
             response.text = sentMessage;
@@ -253,8 +251,7 @@ namespace Tasks.Automation.Slack
                                     if (currentBot != null &&
                                             currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                                     {
-                                        string userName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-                                        response.user_name = userName;
+                                        response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                                     }                                    
                                 }
                             }

@@ -99,8 +99,7 @@ namespace Tasks.Automation.Slack
             {
                 if (this.currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                 {
-                    var UserName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-                    response.user_name = UserName;
+                    response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                 }
             }
             response.text = sentMessage;
@@ -157,13 +156,11 @@ namespace Tasks.Automation.Slack
                                 IsMessageReceived = true;
                                 messageEvent.Set();
                             }
-                            var botConnections = currentBot;
-                            if (response != null && !string.IsNullOrEmpty(response.user) && botConnections != null)
+                            if (response != null && !string.IsNullOrEmpty(response.user) && currentBot != null)
                             {
-                                if (botConnections.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
+                                if (currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                                 {
-                                    var UserName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-                                    response.user_name = UserName;
+                                    response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                                 }
                             }
                         }

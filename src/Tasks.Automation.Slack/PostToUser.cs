@@ -168,8 +168,7 @@ namespace Tasks.Automation.Slack
                 if (currentBot != null &&
                         currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                 {
-                    string userName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-                    response.user_name = userName;
+                    response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                 }
             }            
             response.text = sentMessage;
@@ -249,8 +248,7 @@ namespace Tasks.Automation.Slack
                                     if (currentBot != null &&
                                             currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                                     {
-                                        string userName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-                                        response.user_name = userName;
+                                        response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                                     }
                                 }
                             }

@@ -124,13 +124,11 @@ namespace Tasks.Automation.Slack
         private void WaitForMessage_MessageReceived(string messageText)
         {
             var response = JsonConvert.DeserializeObject<MessageResponse>(messageText);
-            var botConnections = currentBot;
-            if (response != null && !string.IsNullOrEmpty(response.user) && botConnections != null)
+            if (response != null && !string.IsNullOrEmpty(response.user) && currentBot != null)
             {
-                if (botConnections.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
+                if (currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user) != null)
                 {
-                    var UserName = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
-                    response.user_name = UserName;
+                    response.user_name = currentBot.ConnectedDMs.FirstOrDefault(x => x.ID == response.user).Name;
                 }
             }
             if (string.IsNullOrEmpty(response.bot_id) || (!this.DiscardBotMessage))
