@@ -26,8 +26,7 @@ namespace Tasks.Automation.SOAPClient
             var response = Client.Get(context).Execute<T>(Request.Get(context));
             Response.Set(context, response);
 
-            var respoObj = response.Data;
-            ResponseObj.Set(context,respoObj);
+            ResponseObj.Set(context, response.Data);
         }
 
         public override void PreExecute(NativeActivityContext context)

@@ -101,9 +101,7 @@ namespace Tasks.Automation.SOAPClient
                 {
                     using (var reader = new StreamReader(stream))
                     {
-                        var result = reader.ReadToEnd();
-
-                        return result;
+                        return reader.ReadToEnd();
                     }
                 }
             }
