@@ -75,7 +75,7 @@ namespace Tasks.Automation.Hubspot
         {
             int intPortalID = this.PortalID.Get(context);
             string strFormID = this.FormID.Get(context);
-            Dictionary<string, string> dictionary = this.FormKeyValue.Get(context);
+            Dictionary<string, string> dictFormValues = this.FormKeyValue.Get(context);
             string strHubSpotUTK = this.HubSpotUTK.Get(context);
             string strIPAddress = this.IPAddress.Get(context);
             string strPageTitle = this.PageTitle.Get(context);
@@ -83,7 +83,7 @@ namespace Tasks.Automation.Hubspot
             string strMessage = string.Empty;
             bool blnIsSuccessful = false;
 
-            blnIsSuccessful = Post_To_HubSpot_FormsAPI(intPortalID, strFormID, dictionary, strHubSpotUTK, strIPAddress, strPageTitle, strPageURL, ref strMessage);
+            blnIsSuccessful = Post_To_HubSpot_FormsAPI(intPortalID, strFormID, dictFormValues, strHubSpotUTK, strIPAddress, strPageTitle, strPageURL, ref strMessage);
 
             this.Message.Set(context, strMessage);
             this.IsSuccessful.Set(context, blnIsSuccessful);
