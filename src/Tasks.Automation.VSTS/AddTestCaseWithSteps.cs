@@ -10,17 +10,6 @@ using Tasks.Automation.Common;
 
 namespace Tasks.Automation.VSTS
 {
-    public class TestCaseStep
-    {
-        public string Title
-        {
-            get;
-            set;
-        }
-        public string Description
-        { get; set; }
-        public string ExpectedResult { get; set; }
-    }
     public class AddTestCaseWithSteps : VIPNativeActivity
     {
         [Category("Input Properties")] [RequiredArgument] public InArgument<VssConnection> VssConnection { get; set; }
