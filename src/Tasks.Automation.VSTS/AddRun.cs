@@ -54,13 +54,13 @@ namespace Tasks.Automation.VSTS
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var VssConnection = this.VssConnection.Get(context);
+            var connection = this.VssConnection.Get(context);
 
-            var client = VssConnection.GetClient<TestManagementHttpClient>();
-            var Name = this.RunName.Get(context);
+            var client = connection.GetClient<TestManagementHttpClient>();
+            var runName = this.RunName.Get(context);
             var iteration = this.Iteration.Get(context);
             int[] pointIds = this.PointIds.Get(context)?.ToArray();
-            RunCreateModel RunCreateModel;
+            RunCreateModel runCreateModel;
             TestRun result;
             var planId = PlanId.Get(context);
             ShallowReference plan = new ShallowReference(planId.ToString(), "", "");
@@ -84,13 +84,13 @@ namespace Tasks.Automation.VSTS
             TimeSpan? runTimeout = this.RunTimeout.Get(context);
             var testConfigurationMapping = this.TestConfigurationMapping.Get(context);
 
-            RunCreateModel = this.RunCreateModel.Get(context) ?? new RunCreateModel(
-                Name, iteration, pointIds, plan, null, buildId, state, isAutomated, errorMessage,
+            runCreateModel = this.RunCreateModel.Get(context) ?? new RunCreateModel(
+                runName, iteration, pointIds, plan, null, buildId, state, isAutomated, errorMessage,
                 dueDate, type, controller, buildDropLocation, comment, testEnvironmentId, startedDate,
                 completedDate, configIds, null, null, null, null, buildPlatform, buildFlavor, releaseUri, releaseEnvironmentUri, runTimeout, testConfigurationMapping, null);
 
 
-            result = client.CreateTestRunAsync(RunCreateModel, ProjectName.Get(context)).Result;
+            result = client.CreateTestRunAsync(runCreateModel, ProjectName.Get(context)).Result;
             OutTestRun.Set(context, result);
         }
 

@@ -56,7 +56,7 @@ namespace Tasks.Automation.VSTS
         public override void ExecuteActivity(NativeActivityContext context)
         {
             
-           TestManagementHttpClient connection = VssConnection.Get(context).GetClient<TestManagementHttpClient>();
+            TestManagementHttpClient client = VssConnection.Get(context).GetClient<TestManagementHttpClient>();
 
             string path = FilePath.Get(context);
             string filename = Path.GetFileName(FilePath.Get(context));
@@ -70,7 +70,7 @@ namespace Tasks.Automation.VSTS
             
             var model = new TestAttachmentRequestModel(Convert.ToBase64String(System.IO.File.ReadAllBytes(path)), filename, Comment.Get(context), this.AttachmentType.Get(context));
 
-            TestAttachmentReference output = connection.CreateTestRunAttachmentAsync(model, this.ProjectName.Get(context), this.TestRunId.Get(context)).Result;
+            TestAttachmentReference output = client.CreateTestRunAttachmentAsync(model, this.ProjectName.Get(context), this.TestRunId.Get(context)).Result;
 
             if (UploadAsZipFile.Get(context))
             {

@@ -57,20 +57,20 @@ namespace Tasks.Automation.VSTS
         public override void ExecuteActivity(NativeActivityContext context)
         {
             // the connection caches its clients for later activities, so this one is not disposed here
-            WorkItemTrackingHttpClient connection = VssConnection.Get(context).GetClient<WorkItemTrackingHttpClient>();
+            WorkItemTrackingHttpClient client = VssConnection.Get(context).GetClient<WorkItemTrackingHttpClient>();
             {
 
                 WorkItemQueryResult workItemQueryResult = null;
                 if (!string.IsNullOrEmpty(Query.Get(context)))
                 {
                     //get query based upon query path
-                    QueryHierarchyItem query = connection.GetQueryAsync(ProjectName.Get(context), Query.Get(context)).Result;
-                    workItemQueryResult = connection.QueryByIdAsync(query.Id).Result;
+                    QueryHierarchyItem query = client.GetQueryAsync(ProjectName.Get(context), Query.Get(context)).Result;
+                    workItemQueryResult = client.QueryByIdAsync(query.Id).Result;
                 }
                 else
                 {
                     //perform raw query
-                    workItemQueryResult = connection.QueryByWiqlAsync(new Wiql() { Query = QueryWiql.Get(context) }).Result;
+                    workItemQueryResult = client.QueryByWiqlAsync(new Wiql() { Query = QueryWiql.Get(context) }).Result;
                 }
 
                 if (workItemQueryResult != null)
@@ -89,7 +89,7 @@ namespace Tasks.Automation.VSTS
                     List<WorkItem> workItems = new List<WorkItem>();
                     for (int i = 0; i < workItemIds.Count; i += 200)
                     {
-                        workItems.AddRange(connection.GetWorkItemsAsync(workItemIds.Skip(i).Take(200).ToArray(), fields, workItemQueryResult.AsOf).Result);
+                        workItems.AddRange(client.GetWorkItemsAsync(workItemIds.Skip(i).Take(200).ToArray(), fields, workItemQueryResult.AsOf).Result);
                     }
 
 

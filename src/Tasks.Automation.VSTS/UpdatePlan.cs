@@ -89,8 +89,8 @@ namespace Tasks.Automation.VSTS
                 string iteration = Iteration.Get(context);
                 
 
-                PlanUpdateModel pc = new PlanUpdateModel(planName, planDescription, null, iteration, null, StartDate.Get(context).HasValue ? StartDate.Get(context).Value.ToString("yyyy-MM-dd") : String.Empty, EndDate.Get(context).HasValue ? EndDate.Get(context).Value.ToString("yyyy-MM-dd") : String.Empty, ManualTestEnvironment.Get(context), AutomatedTestEnvironment.Get(context), ManualTestSettings.Get(context), AutomatedTestSettings.Get(context), null, State.Get(context), Status.Get(context));
-                updatedTestplan = client.UpdateTestPlanAsync(pc, ProjectName.Get(context), TestPlanId.Get(context)).Result;
+                PlanUpdateModel planUpdateModel = new PlanUpdateModel(planName, planDescription, null, iteration, null, StartDate.Get(context).HasValue ? StartDate.Get(context).Value.ToString("yyyy-MM-dd") : String.Empty, EndDate.Get(context).HasValue ? EndDate.Get(context).Value.ToString("yyyy-MM-dd") : String.Empty, ManualTestEnvironment.Get(context), AutomatedTestEnvironment.Get(context), ManualTestSettings.Get(context), AutomatedTestSettings.Get(context), null, State.Get(context), Status.Get(context));
+                updatedTestplan = client.UpdateTestPlanAsync(planUpdateModel, ProjectName.Get(context), TestPlanId.Get(context)).Result;
             }
             
             OutTestPlan.Set(context, updatedTestplan);                           
