@@ -43,7 +43,6 @@ namespace Tasks.Automation.VSTS
         /// and should never be cached.</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            Uri rootUri = new Uri(CollectionURL.Get(context));            
             VssConnection vssConnection = new VssConnection(new Uri(CollectionURL.Get(context)), new VssBasicCredential(string.Empty, Token.Get(context)));
             VssConnection.Set(context, vssConnection);
         }
