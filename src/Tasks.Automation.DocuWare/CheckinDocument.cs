@@ -33,8 +33,8 @@ namespace Tasks.Automation.DocuWare
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var startingLocation = LocalFilePath.Get(context);
-            if (File.Exists(startingLocation))
+            var localFilePath = LocalFilePath.Get(context);
+            if (File.Exists(localFilePath))
             {
                 var response = string.IsNullOrEmpty(Comments.Get(context)) &&
                                         MajorVersion.Get(context) == null &&

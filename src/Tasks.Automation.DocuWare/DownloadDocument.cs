@@ -22,11 +22,11 @@ namespace Tasks.Automation.DocuWare
             var doc = DocumentToDownload.Get(context);
             if (doc.FileDownloadRelationLink == null)
                 doc = doc.GetDocumentFromSelfRelation();
-            var stream = doc.PostToFileDownloadRelationForStreamAsync(new FileDownload { TargetFileType = FileDownloadType.Auto }).Result;
-            var headers = stream.ContentHeaders;
+            var response = doc.PostToFileDownloadRelationForStreamAsync(new FileDownload { TargetFileType = FileDownloadType.Auto }).Result;
+            var headers = response.ContentHeaders;
             var fileName = Path.GetFileName(headers.ContentDisposition.FileName);
             using (var fileStream = File.Create(Path.Combine(DirectoryToSaveDocument.Get(context), fileName)))
-                using (var fromStream = stream.Content)
+                using (var fromStream = response.Content)
                     fromStream.CopyTo(fileStream);
         
         }
