@@ -1,4 +1,5 @@
 using DocuWare.Platform.ServerClient;
+using DocuWare.Services.Http;
 using System.Activities;
 using System.ComponentModel;
 using System.IO;
@@ -29,7 +30,7 @@ namespace Tasks.Automation.DocuWare
         public OutArgument<bool> IsSuccessStatusCode { get; set; }
 
         [Category("Output Properties")]
-        public OutArgument<global::DocuWare.Services.Http.DeserializedHttpResponse<global::DocuWare.Platform.ServerClient.Document>> ResponseDocument { get; set; }
+        public OutArgument<DeserializedHttpResponse<Document>> ResponseDocument { get; set; }
 
         public override void ExecuteActivity(NativeActivityContext context)
         {

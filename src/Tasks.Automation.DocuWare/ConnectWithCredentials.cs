@@ -32,7 +32,7 @@ namespace Tasks.Automation.DocuWare
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var conn = ServiceConnection.Create(new Uri(URL.Get(context)), Username.Get(context), Password.Get(context), Organization.Get(context: context));
+            var conn = ServiceConnection.Create(new Uri(URL.Get(context)), Username.Get(context), Password.Get(context), Organization.Get(context));
             OutServiceConnection.Set(context, conn);
         }
 

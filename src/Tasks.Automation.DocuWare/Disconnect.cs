@@ -14,8 +14,7 @@ namespace Tasks.Automation.DocuWare
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var temp = DocuWareServiceConnection.Get(context);
-            temp.Disconnect();
+            DocuWareServiceConnection.Get(context).Disconnect();
         }
 
         public override void PreExecute(NativeActivityContext context)

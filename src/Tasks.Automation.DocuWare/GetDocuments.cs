@@ -26,7 +26,7 @@ namespace Tasks.Automation.DocuWare
         public override void ExecuteActivity(NativeActivityContext context)
         {
             var response = DocuWareServiceConnection.Get(context)
-                .GetFromDocumentsForDocumentsQueryResultAsync(FileCabinetId.Get(context), (string)null, (string[])null, (string[])null, (int?)null, (int?)null, Count.Get(context), (string)null);
+                .GetFromDocumentsForDocumentsQueryResultAsync(FileCabinetId.Get(context), null, null, null, null, null, Count.Get(context), null);
 
             response.Wait();
             var result = response.Result;
