@@ -51,8 +51,7 @@ namespace Tasks.Automation.ImageProcessor
             }
             if ((X.Get(context) != null) && (Y.Get(context) != null))
             {
-                Point pos = new Point(X.Get(context).GetValueOrDefault(), Y.Get(context).GetValueOrDefault());
-                Layer.Position = pos;
+                Layer.Position = new Point(X.Get(context).GetValueOrDefault(), Y.Get(context).GetValueOrDefault());
             }
 
             OutImageFactory.Set(context, ImageFactory.Get(context).Overlay(Layer));
