@@ -44,15 +44,15 @@ namespace Tasks.Automation.Email
                 // Message with greatest (most recent email) first.
                 for (int i = messageCount; i > 0; i--)
                 {
-                    var mesSize = client.GetMessageHeaders(i);
+                    var headers = client.GetMessageHeaders(i);
 
-                    if (mesSize.Subject != null && mesSize.Subject.ToLower().StartsWith(emailReplyStartsWith.ToLower()) && mesSize.Subject.Contains(messageHeaderToLookFor)
-                        && mesSize.From.Address.ToLower().Contains(messageEmailFromToLookFor.ToLower()) && string.Join(",", mesSize.To.ConvertAll(x => x.Address)).ToLower().Contains(messageEmailToToLookFor.ToLower()))
+                    if (headers.Subject != null && headers.Subject.ToLower().StartsWith(emailReplyStartsWith.ToLower()) && headers.Subject.Contains(messageHeaderToLookFor)
+                        && headers.From.Address.ToLower().Contains(messageEmailFromToLookFor.ToLower()) && string.Join(",", headers.To.ConvertAll(x => x.Address)).ToLower().Contains(messageEmailToToLookFor.ToLower()))
                     {
-                        emailFrom = mesSize.From.Address;
-                        emailTo = mesSize.To.ConvertAll(x => x.Address);
-                        emailCC = mesSize.Cc.ConvertAll(x => x.Address);
-                        subject = mesSize.Subject;
+                        emailFrom = headers.From.Address;
+                        emailTo = headers.To.ConvertAll(x => x.Address);
+                        emailCC = headers.Cc.ConvertAll(x => x.Address);
+                        subject = headers.Subject;
                         messageId = i;
                         message = client.GetMessage(i);
                         break;
