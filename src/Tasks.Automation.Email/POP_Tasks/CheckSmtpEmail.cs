@@ -160,7 +160,7 @@ namespace Tasks.Automation.Email
         public CheckSmtpEmail()
         {
             if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["EmailReplyStartsWith"]))
-                EmailReplyStartsWith = (InArgument<string>)ConfigurationManager.AppSettings["EmailReplyStartsWith"];
+                EmailReplyStartsWith = ConfigurationManager.AppSettings["EmailReplyStartsWith"];
 
             RetryCount = 1;
             WaitTimeInSecsBetweenRetry = 30;
