@@ -81,24 +81,24 @@ namespace Tasks.Automation.Scheduling
 
         public async Task Execute(IJobExecutionContext context)
         {
-            var flph = context.JobDetail.JobDataMap["FlowPath"].ToString();
+            var flowPath = context.JobDetail.JobDataMap["FlowPath"].ToString();
             var logDir = context.JobDetail.JobDataMap["LogDirectory"].ToString();
-            FlowExecutor executor = new FlowExecutor(flph, Path.Combine(logDir, DateTime.Now.ToString("yyyyMMdd_HHmmssfff")));
+            FlowExecutor executor = new FlowExecutor(flowPath, Path.Combine(logDir, DateTime.Now.ToString("yyyyMMdd_HHmmssfff")));
             try
             {
 
 
                 Logger.LogMessage(string.Format("Execution starting: {0} - {1}", context.JobDetail.Key.Name,
-                    flph), LoggingMode.Independent);
+                    flowPath), LoggingMode.Independent);
 
                 Activity flowActivity = null;
                 if (ExecutionProperty.IsInConsoleMode)
                 {
-                    flowActivity = new ActivityHelper().GetActivity(flph);
+                    flowActivity = new ActivityHelper().GetActivity(flowPath);
                 }
                 else
                 {
-                    flowActivity = new ActivityHelper().GetActivity(flph);
+                    flowActivity = new ActivityHelper().GetActivity(flowPath);
                 }
                 var parameters = new Dictionary<string, object>();
                 var jArgs = context.JobDetail.JobDataMap["FlowArguments"] as List<DynamicArgument>;
@@ -208,8 +208,8 @@ namespace Tasks.Automation.Scheduling
             }
             catch (Exception e)
             {
-                Console.WriteLine(string.Format("Execution failed: {0} - {1} - {2} - {3}", context.JobDetail.Key.Name, flph,e.Message,e.StackTrace));
-                Logger.LogMessageToMainLog(string.Format("Execution failed: {0} - {1} - {2} - {3}", context.JobDetail.Key.Name, flph, e.Message, e.StackTrace), LoggingMode.Independent);
+                Console.WriteLine(string.Format("Execution failed: {0} - {1} - {2} - {3}", context.JobDetail.Key.Name, flowPath,e.Message,e.StackTrace));
+                Logger.LogMessageToMainLog(string.Format("Execution failed: {0} - {1} - {2} - {3}", context.JobDetail.Key.Name, flowPath, e.Message, e.StackTrace), LoggingMode.Independent);
                 if (e.InnerException != null)
                 {
                     Console.WriteLine(e.InnerException.Message);
