@@ -557,9 +557,9 @@ namespace Tasks.Automation.Solr
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            global::SolrNet.Startup.InitContainer();
-            global::SolrNet.Startup.Init<T>(ServerURL.Get(context));
-            this.Solr.Set(context, Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<global::SolrNet.ISolrOperations<T>>());
+            Startup.InitContainer();
+            Startup.Init<T>(ServerURL.Get(context));
+            this.Solr.Set(context, Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ISolrOperations<T>>());
         }
 
         public override void PreExecute(NativeActivityContext context)
