@@ -6,7 +6,6 @@ using Tasks.Automation.Common;
 using System.Reflection;
 using System.IO;
 using NDesk.Options;
-using slack = Tasks.Automation.Slack;
 using Tasks.Automation.Common.Licensing;
 
 namespace Tasks.Automation.Executor
