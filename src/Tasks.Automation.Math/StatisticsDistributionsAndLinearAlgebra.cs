@@ -357,7 +357,7 @@ namespace Tasks.Automation.Math
     }
 
     // Linear algebraic
-    // First Slice -Vectors
+    // Vectors
 
     public class CreateVector : VIPNativeActivity
     {
@@ -393,7 +393,7 @@ namespace Tasks.Automation.Math
     }
 
 
-    // Second Slice - Matrices / reading from delimited files
+    // Matrices / reading from delimited files
 
     public class ExcelMatrixDataReader : VIPNativeActivity
     {
