@@ -37,10 +37,10 @@ namespace Tasks.Automation.Math
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var matrix = InMatrix.Get(context).Cholesky();
-            OutCholeskyFactorization.Set(context, matrix);
-            Determinant.Set(context, matrix.Determinant);
-            DeterminantLn.Set(context, matrix.DeterminantLn);
+            var cholesky = InMatrix.Get(context).Cholesky();
+            OutCholeskyFactorization.Set(context, cholesky);
+            Determinant.Set(context, cholesky.Determinant);
+            DeterminantLn.Set(context, cholesky.DeterminantLn);
         }
 
         #endregion

@@ -27,13 +27,13 @@ namespace Tasks.Automation.Math
 
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var tmpHisto = new Histogram(Data.Get(context), NoOfBuckets.Get(context));
-            var hBuckets = new List<Bucket>();
-            for (int t =0;t< tmpHisto.BucketCount; t++)
+            var histogram = new Histogram(Data.Get(context), NoOfBuckets.Get(context));
+            var buckets = new List<Bucket>();
+            for (int i =0;i< histogram.BucketCount; i++)
             {
-                hBuckets.Add(tmpHisto[t]);
+                buckets.Add(histogram[i]);
             }
-            OutBuckets.Set(context, hBuckets);
+            OutBuckets.Set(context, buckets);
         }
 
         #endregion
