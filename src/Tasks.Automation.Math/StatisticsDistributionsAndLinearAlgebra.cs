@@ -225,23 +225,14 @@ namespace Tasks.Automation.Math
         {
             var descriptiveStatistics = new DescriptiveStatistics(InputData.Get(context), IncreasedAccuracy);
             
-            var dsCount = descriptiveStatistics.Count;
-            var dsKurtosis = descriptiveStatistics.Kurtosis;
-            var dsMaximum = descriptiveStatistics.Maximum;
-            var dsMean = descriptiveStatistics.Mean;
-            var dsMinimum = descriptiveStatistics.Minimum;
-            var dsSkewness = descriptiveStatistics.Skewness;
-            var dsStandardDeviation = descriptiveStatistics.StandardDeviation;
-            var dsVariance = descriptiveStatistics.Variance;
-
-            OutCount.Set(context, dsCount);
-            OutKurtosis.Set(context, dsKurtosis);
-            OutMaximum.Set(context, dsMaximum);
-            OutMean.Set(context, dsMean);
-            OutMinimum.Set(context, dsMinimum);
-            OutSkewness.Set(context, dsSkewness);
-            OutStandardDeviation.Set(context, dsStandardDeviation);
-            OutVariance.Set(context, dsVariance);
+            OutCount.Set(context, descriptiveStatistics.Count);
+            OutKurtosis.Set(context, descriptiveStatistics.Kurtosis);
+            OutMaximum.Set(context, descriptiveStatistics.Maximum);
+            OutMean.Set(context, descriptiveStatistics.Mean);
+            OutMinimum.Set(context, descriptiveStatistics.Minimum);
+            OutSkewness.Set(context, descriptiveStatistics.Skewness);
+            OutStandardDeviation.Set(context, descriptiveStatistics.StandardDeviation);
+            OutVariance.Set(context, descriptiveStatistics.Variance);
         }
 
         public override void PreExecute(NativeActivityContext context)
@@ -424,8 +415,7 @@ namespace Tasks.Automation.Math
                 cultureInfo = System.Globalization.CultureInfo.InvariantCulture;
             }
 
-            var result = DelimitedReader.Read<double>(FilePath.Get(context), ConstructSparseMatrix, Delimiter.Get(context), HasHeader, cultureInfo, MissingValue.Get(context));
-            OutMatrix.Set(context, result);
+            OutMatrix.Set(context, DelimitedReader.Read<double>(FilePath.Get(context), ConstructSparseMatrix, Delimiter.Get(context), HasHeader, cultureInfo, MissingValue.Get(context)));
         }
 
         public override void PreExecute(NativeActivityContext context)
