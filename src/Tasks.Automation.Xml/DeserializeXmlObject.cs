@@ -52,8 +52,8 @@ namespace Tasks.Automation.Xml
             {
                 using (StringReader reader = new StringReader(xmlContent))
                 {
-                    XmlSerializer XmlSearilaizer = new XmlSerializer(typeof(T));
-                    var obj = (T)XmlSearilaizer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings() { IgnoreWhitespace = false }));
+                    XmlSerializer serializer = new XmlSerializer(typeof(T));
+                    var obj = (T)serializer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings() { IgnoreWhitespace = false }));
                     OutputObject.Set(context, obj);
                 }
                 return;
@@ -61,8 +61,8 @@ namespace Tasks.Automation.Xml
 
             using (FileStream fs = new FileStream(XmlFilePath.Get(context), FileMode.Open, FileAccess.Read))
             {
-                XmlSerializer XmlSearilaizer = new XmlSerializer(typeof(T));
-                var obj = (T)XmlSearilaizer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false }));
+                XmlSerializer serializer = new XmlSerializer(typeof(T));
+                var obj = (T)serializer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false }));
                 OutputObject.Set(context, obj);
             }
 

@@ -38,10 +38,10 @@ namespace Tasks.Automation.Xml
         public override void ExecuteActivity(NativeActivityContext context)
         {
             
-            XmlSerializer XmlSearilaizer = new XmlSerializer(typeof(T));
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
             using (TextWriter writer = new StreamWriter(XmlFilePath.Get(context)))
             {
-                XmlSearilaizer.Serialize(writer, ObjectToSerialize.Get(context));
+                serializer.Serialize(writer, ObjectToSerialize.Get(context));
                 writer.Close();
             }
             
