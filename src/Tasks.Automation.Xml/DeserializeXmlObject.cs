@@ -53,8 +53,7 @@ namespace Tasks.Automation.Xml
                 using (StringReader reader = new StringReader(xmlContent))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(T));
-                    var obj = (T)serializer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings() { IgnoreWhitespace = false }));
-                    OutputObject.Set(context, obj);
+                    OutputObject.Set(context, (T)serializer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings() { IgnoreWhitespace = false })));
                 }
                 return;
             }
@@ -62,8 +61,7 @@ namespace Tasks.Automation.Xml
             using (FileStream fs = new FileStream(XmlFilePath.Get(context), FileMode.Open, FileAccess.Read))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
-                var obj = (T)serializer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false }));
-                OutputObject.Set(context, obj);
+                OutputObject.Set(context, (T)serializer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false })));
             }
 
         }

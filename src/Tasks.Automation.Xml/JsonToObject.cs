@@ -31,8 +31,7 @@ namespace Tasks.Automation.Xml
         /// <param name="context">Native Activity Context</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            T xobject = JsonConvert.DeserializeObject<T>(Json.Get(context));
-            Object.Set(context, xobject);
+            Object.Set(context, JsonConvert.DeserializeObject<T>(Json.Get(context)));
         }
 
         /// <summary>

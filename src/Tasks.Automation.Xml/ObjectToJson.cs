@@ -31,8 +31,7 @@ namespace Tasks.Automation.Xml
         /// <param name="context">Native Activity Context</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var output = JsonConvert.SerializeObject(Object.Get(context), Formatting.Indented);
-            Json.Set(context, output);
+            Json.Set(context, JsonConvert.SerializeObject(Object.Get(context), Formatting.Indented));
         }
 
         /// <summary>

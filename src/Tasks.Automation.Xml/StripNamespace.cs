@@ -27,8 +27,7 @@ namespace Tasks.Automation.Xml
         /// <param name="context">Native Activity Context</param>
         public override void ExecuteActivity(NativeActivityContext context)
         {
-            var output = XmlNamespaceStripper.StripNamespace(XmlDoc.Get(context).InnerXml);
-            OutXmlDocument.Set(context, output);
+            OutXmlDocument.Set(context, XmlNamespaceStripper.StripNamespace(XmlDoc.Get(context).InnerXml));
         }
 
         /// <summary>

@@ -45,8 +45,7 @@ namespace Tasks.Automation.Xml
                 {
                     format = Newtonsoft.Json.Formatting.Indented;
                 }
-                string output = JsonConvert.SerializeXmlNode(XmlDocument.Get(context), format);
-                Json.Set(context, output);
+                Json.Set(context, JsonConvert.SerializeXmlNode(XmlDocument.Get(context), format));
             }
             else
             {
