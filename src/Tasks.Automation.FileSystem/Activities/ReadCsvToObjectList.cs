@@ -71,7 +71,7 @@ namespace Tasks.Automation.FileSystem
         {
             if (string.IsNullOrEmpty(Separator.Get(context)))
             {
-                Separator.Set(context, (","));
+                Separator.Set(context, ",");
             }
 
             reader = File.OpenText(CsvFilePath.Get(context));

@@ -73,8 +73,7 @@ namespace Tasks.Automation.FileSystem
                 {
                     while (!reader.EndOfStream)
                     {
-                        var srtLine = reader.ReadLine();
-                        sb.AppendLine(srtLine);
+                        sb.AppendLine(reader.ReadLine());
                     }
                     reader.Close();
                     stream.Close();
