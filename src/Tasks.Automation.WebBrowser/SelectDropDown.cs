@@ -47,8 +47,6 @@ namespace Tasks.Automation.WebBrowser
         public override void ExecuteActivity(NativeActivityContext context)
         {
             SelectElement element = new SelectElement(WebElement.Get(context));
-            int index = 0;
-            int.TryParse(SelectValue.Get(context),out index);
             switch ((SelectBy.Get(context) ?? string.Empty).ToLower())
             {
                 case "index":
