@@ -52,18 +52,16 @@ namespace Tasks.Automation.Xml
             {
                 using (StringReader reader = new StringReader(xmlContent))
                 {
-                    XmlSerializer XmlSearilaizer = new XmlSerializer(typeof(T));
-                    var obj = (T)XmlSearilaizer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings() { IgnoreWhitespace = false }));
-                    OutputObject.Set(context, obj);
+                    XmlSerializer serializer = new XmlSerializer(typeof(T));
+                    OutputObject.Set(context, (T)serializer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings() { IgnoreWhitespace = false })));
                 }
                 return;
             }
 
             using (FileStream fs = new FileStream(XmlFilePath.Get(context), FileMode.Open, FileAccess.Read))
             {
-                XmlSerializer XmlSearilaizer = new XmlSerializer(typeof(T));
-                var obj = (T)XmlSearilaizer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false }));
-                OutputObject.Set(context, obj);
+                XmlSerializer serializer = new XmlSerializer(typeof(T));
+                OutputObject.Set(context, (T)serializer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings() { IgnoreWhitespace = false })));
             }
 
         }
